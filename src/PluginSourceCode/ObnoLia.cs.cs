@@ -1,0 +1,799 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+
+using Tekla.Structures.Plugins;
+using Tekla.Structures.Model;
+using Tekla.Structures.Model.UI;
+using Tekla.Structures.Geometry3d;
+using cs_net_lib;
+using cs_net_lib.Object_tekla;
+
+namespace ObnoLia
+{
+    [Plugin("ObnoLia")]
+    [PluginUserInterface("ObnoLia.ObnoLiaForm")]
+    [InputObjectDependency(PluginBase.InputObjectDependency.NOT_DEPENDENT)]
+
+    //The code that will execute form input.
+    public partial class ObnoLiaPlugin : PluginBase
+    {
+        //INPUT
+        #region Fields
+
+        //Object selection types
+        private const int SelectBeamsAndControlLines = 0;
+        private const int SelectControlPoints = 1;
+        private const int SelectBeams = 2;
+        private const int SelectControlLines = 3;
+        private const int SelectFilterFunctions = 4;
+        private const int SelectNameAndPosition = 5;
+        private const int SelectPlates = 6;
+
+        //cs_net_lib Localization
+        private CSLocalization localization;
+
+        //Plugin settings
+        private PluginSettings settings;
+
+        //declarations
+        private List<InputDefinition> inputDefinitions;        //Input list
+        
+        private Model model;                                   //The Tekla model
+        
+        private string errorMessages;                          //input error messages
+        private string warningMessages;                        //input warning messages
+
+        private List<Point> leftMainObjPoints;
+        private List<Constants.FillerObject> leftMainFillerObjects;
+        private List<List<Point>> leftMainFillerContours;
+        private List<Point> rightMainObjPoints;
+        private List<Constants.FillerObject> rightMainFillerObjects;
+        private List<List<Point>> rightMainFillerContours;
+        private List<Point> leftSecObjPoints;
+        private List<Point> leftSecInObjPoints;
+        private List<Point> rightSecObjPoints;
+        private List<Point> rightSecInObjPoints;
+        private ModelObject boundaryStartObject;
+        private ModelObject boundaryEndObject;
+        private ModelObject referenceSeamObject;
+        private List<Constants.SlabDefinition> slabLayoutDefinitions;
+
+        public bool useDefaultProcedure;
+
+        private Constants.SlabDefinition defaultSlabDefinition;
+        private Constants.SlabDefinition generatedSlabDefinition;
+
+        private LineSegment baseLine;
+        private GeometricPlane baseLinePlane;
+        private LineSegment endBoundaryLine;
+        private GeometricPlane rightSeamPlane;
+
+        private List<List<Part>> partGroups;
+        private List<Point> cornerPointsA;
+        private List<Point> cornerPointsB;
+
+        private List<FiligreeObject> filigreeObjects;
+        private List<Constants.ShapeStruct> leftShapeStructs;
+        private List<FiligreeObject> rightFiligreeObjects;
+        private List<Constants.ShapeStruct> primaryShapes;
+        private List<FiligreeObject> endFiligrees;
+        private List<Constants.ShapeStruct> endShapes;
+
+        private List<Fitting> fittings;
+
+        private Constants.PointTolerance pointTolerance;
+        private List<double> dimensions;
+
+        private double leftOffset;
+        private double height;
+        private double angleX;
+        private double angleY;
+
+        #endregion
+
+        #region properties
+
+        /// <summary>
+        /// Left main contour point list
+        /// </summary>
+        public List<Point> LeftMainObjList
+        {
+            get { return leftMainObjPoints; }
+            private set { leftMainObjPoints = value; }
+        }
+        
+        /// <summary>
+        /// Left main contour filler object point list
+        /// </summary>
+        public List<Constants.FillerObject> LeftMainFillerObjectList
+        {
+            get { return leftMainFillerObjects; }
+            private set { leftMainFillerObjects = value; }
+        }
+
+        /// <summary>
+        /// Left main area opening point list
+        /// </summary>
+        public List<List<Point>> LeftMainFillerContourList
+        {
+            get { return leftMainFillerContours; }
+            private set { leftMainFillerContours = value; }
+        }
+        
+        /// <summary>
+        /// Right main contour point list
+        /// </summary>
+        public List<Point> RightMainObjList
+        {
+            get { return rightMainObjPoints; }
+            private set { rightMainObjPoints = value; }
+        }
+        
+        /// <summary>
+        /// Right main contour filler object point list
+        /// </summary>
+        public List<Constants.FillerObject> RightMainFillerObjectList
+        {
+            get { return rightMainFillerObjects; }
+            private set { rightMainFillerObjects = value; }
+        }
+        
+        /// <summary>
+        /// Right main area opening point list
+        /// </summary>
+        public List<List<Point>> RightMainFillerContourList
+        {
+            get { return rightMainFillerContours; }
+            private set { rightMainFillerContours = value; }
+        }
+
+        /// <summary>
+        /// Left secondary point list
+        /// </summary>
+        public List<Point> LeftSecObjList
+        {
+            get { return leftSecObjPoints; }
+            private set { leftSecObjPoints = value; }
+        }
+        
+        /// <summary>
+        /// Left secondary area opening point list
+        /// </summary>
+        public List<Point> LeftSecInObjList
+        {
+            get { return leftSecInObjPoints; }
+            private set { leftSecInObjPoints = value; }
+        }
+        
+        /// <summary>
+        /// Right secondary point list
+        /// </summary>
+        public List<Point> RightSecObjList
+        {
+            get { return rightSecObjPoints; }
+            private set { rightSecObjPoints = value; }
+        }
+        
+        /// <summary>
+        /// Right secondary area opening point list
+        /// </summary>
+        public List<Point> RightSecInObjList
+        {
+            get { return rightSecInObjPoints; }
+            private set { rightSecInObjPoints = value; }
+        }
+        
+        /// <summary>
+        /// Boundary start object
+        /// </summary>
+        public ModelObject BoundaryStartObject
+        {
+            get { return boundaryStartObject; }
+            private set { boundaryStartObject = value; }
+        }
+        
+        /// <summary>
+        /// Boundary end object
+        /// </summary>
+        public ModelObject BoundaryEndObject
+        {
+            get { return boundaryEndObject; }
+            private set { boundaryEndObject = value; }
+        }
+
+        /// <summary>
+        /// reference seam object beam/ controlline
+        /// </summary>
+        public ModelObject ReferenceSeamObject
+        {
+            get { return referenceSeamObject; }
+            private set { referenceSeamObject = value; }
+        }
+        
+        /// <summary>
+        /// Slab Layout Definition list
+        /// </summary>
+        public List<Constants.SlabDefinition> SlabLayoutDefinition
+        {
+            get { return slabLayoutDefinitions; }
+            private set { slabLayoutDefinitions = value; }
+        }
+
+        #endregion
+
+        #region Constructor
+
+        /// <summary>
+        /// Build ObnoLiaPlugin class
+        /// </summary>
+        /// <param name="data">Plugin data from Tekla Structures</param>
+        public ObnoLiaPlugin(StructuresData data)
+        {
+            //0.0 Set variables
+            settings = new PluginSettings(this, data);
+
+            //1.1 initialize varables
+            localization = new CSLocalization(ReportCodes.bnn(10060));
+
+            model = new Model();   //Tekla model loading class
+
+            errorMessages = string.Empty;
+            warningMessages = string.Empty;
+
+            baseLine = new LineSegment();
+            endBoundaryLine = new LineSegment();
+
+            partGroups = new List<List<Part>>();
+            cornerPointsA = new List<Point>();
+            cornerPointsB = new List<Point>();
+
+            fittings = new List<Fitting>();
+
+            filigreeObjects = new List<FiligreeObject>();
+            leftShapeStructs = new List<Constants.ShapeStruct>();
+
+            rightFiligreeObjects = new List<FiligreeObject>();
+            primaryShapes = new List<Constants.ShapeStruct>();
+
+            endFiligrees = new List<FiligreeObject>();
+            endShapes = new List<Constants.ShapeStruct>();
+
+            //1.2 Initialize tolerances
+            InitializeTolerances();
+
+            //1.3 Set default procedure slab start values
+            leftOffset = 0;
+            height = 0;
+
+            angleX = settings.bri;
+            angleY = settings.brk;
+
+            SlabLayoutDefinition = new List<Constants.SlabDefinition>();
+
+            //0.2 Define default procedure slab
+            defaultSlabDefinition = new Constants.SlabDefinition
+            {
+                slabDirection = true,
+                slabColumnNumberList = new List<int>(),
+                slabAdjustmentType = Constants.SlabAdjustmentType.DefaultSlab,
+                slabClass = settings.bsm,
+                slabProfile = settings.bse.ToString() + ReportCodes.bnn(3631) + settings.bsf.ToString(),
+                slabPosition = 1,
+                slabProfileWidth = settings.bsf,
+            };
+
+            //0.3 Default procedure slab
+            generatedSlabDefinition = FiligreeGeometry.SelectSlabDefinition(settings.bte, settings.btf, settings.btg, settings.bth, settings.bti, defaultSlabDefinition);
+        }
+
+        #endregion
+
+        #region Override DefineInput
+
+        public override List<InputDefinition> DefineInput()
+        {
+            inputDefinitions = new List<InputDefinition>();    //Initialize new input object list
+
+            try
+            {
+                Picker picker = new Picker();
+
+                //Selection hint added to the prompts
+                string pickHint = localization.GetText(ReportCodes.bnn(3625));
+
+                //Group1 --------------------------
+                #region Group1 Link Definition list
+
+                while (true)
+                {
+                    string prompt = localization.GetText(ReportCodes.bnn(3668));
+
+                    while (true)
+                    {
+                        //Get Selected modelobjectEnumerator
+                        ModelObjectEnumerator modelObjectEnumerator = picker.PickObjects(Picker.PickObjectsEnum.PICK_N_OBJECTS, prompt + ReportCodes.bnn(3682) + pickHint);
+
+                        //Obtain identifiers of the selected objects
+                        ArrayList linkDef1 = SelectObjects(modelObjectEnumerator, settings.brs, settings.bru, settings.brt, settings.brv);
+                        inputDefinitions.Add(new InputDefinition(linkDef1));
+
+                        //Stop if no part is selected
+                        if (linkDef1.Count == 0)
+                        {
+                            errorMessages = errorMessages + localization.GetText(ReportCodes.bnn(3708)) + ReportCodes.bnn(3728);
+                            break;
+                        }
+
+                        prompt = localization.GetText(ReportCodes.bnn(3730));
+
+                        //Get Selected modelobjectEnumerator
+                        modelObjectEnumerator = picker.PickObjects(Picker.PickObjectsEnum.PICK_N_OBJECTS, prompt + ReportCodes.bnn(3682) + pickHint);
+
+                        ArrayList linkDef2 = SelectObjects(modelObjectEnumerator, settings.brw, settings.bry, settings.brx, settings.brz);
+                        inputDefinitions.Add(new InputDefinition(linkDef2));
+
+                        //Stop if no part is selected
+                        if (linkDef2.Count == 0)
+                        {
+                            errorMessages = errorMessages + localization.GetText(ReportCodes.bnn(3771)) + ReportCodes.bnn(3728);
+                            break;
+                        }
+
+                        prompt = localization.GetText(ReportCodes.bnn(3822));
+
+                        //Get Selected modelobjectEnumerator
+                        modelObjectEnumerator = picker.PickObjects(Picker.PickObjectsEnum.PICK_N_OBJECTS, prompt + ReportCodes.bnn(3682) + pickHint);
+
+                        //Obtain identifiers of the selected objects
+                        ArrayList linkDef3 = SelectObjects(modelObjectEnumerator, settings.bro, settings.brq, settings.brp, settings.brr);
+                        inputDefinitions.Add(new InputDefinition(linkDef3));
+
+                        //Stop if no part is selected
+                        if (linkDef3.Count == 0)
+                        {
+                            errorMessages = errorMessages + localization.GetText(ReportCodes.bnn(3827)) + ReportCodes.bnn(3728);
+                            break;
+                        }
+
+                        prompt = localization.GetText(ReportCodes.bnn(3362));
+
+                        //Get Selected modelobjectEnumerator
+                        modelObjectEnumerator = picker.PickObjects(Picker.PickObjectsEnum.PICK_N_OBJECTS, prompt + ReportCodes.bnn(3682) + pickHint);
+
+                        //Obtain identifiers of the selected objects
+                        ArrayList linkDef4 = SelectObjects(modelObjectEnumerator, settings.bsa, settings.bsc, settings.bsb, settings.bsd);
+                        inputDefinitions.Add(new InputDefinition(linkDef4));
+
+                        //Stop if no part is selected
+                        if (linkDef4.Count == 0)
+                        {
+                            errorMessages = errorMessages + localization.GetText(ReportCodes.bnn(3398)) + ReportCodes.bnn(3728);
+                            break;
+                        }
+
+                        //first pick object
+                        prompt = localization.GetText(ReportCodes.bnn(3440));
+                        ModelObject Mo = picker.PickObject(Picker.PickObjectEnum.PICK_ONE_OBJECT, prompt);
+
+                        if (Mo is ControlLine || Mo is ContourPlate || Mo is Beam)
+                        {
+                            inputDefinitions.Add(new InputDefinition(Mo.Identifier));
+
+                            //second pick object
+                            prompt = localization.GetText(ReportCodes.bnn(3500));
+                            Mo = picker.PickObject(Picker.PickObjectEnum.PICK_ONE_OBJECT, prompt);
+
+                            if (Mo is ControlLine || Mo is ContourPlate || Mo is Beam)
+                            {
+                                inputDefinitions.Add(new InputDefinition(Mo.Identifier));
+
+                                //third pick object
+                                prompt = localization.GetText(ReportCodes.bnn(3534));
+                                Mo = picker.PickObject(Picker.PickObjectEnum.PICK_ONE_OBJECT, prompt);
+
+                                if (Mo is ControlLine || Mo is ContourPlate || Mo is Beam)
+                                {
+                                    inputDefinitions.Add(new InputDefinition(Mo.Identifier));
+                                    break;
+                                }
+                                else
+                                {
+                                    errorMessages = errorMessages + localization.GetText(ReportCodes.bnn(3579)) + ReportCodes.bnn(3728);
+                                    break;
+                                }
+                            }
+                            else
+                            {
+                                errorMessages = errorMessages + localization.GetText(ReportCodes.bnn(3104)) + ReportCodes.bnn(3728);
+                                break;
+                            }
+                        }
+                        else
+                        {
+                            errorMessages = errorMessages + localization.GetText(ReportCodes.bnn(3166)) + ReportCodes.bnn(3728);
+                            break;
+                        }
+                    }
+                    break;
+                }
+                #endregion Group1 Link Definition list
+            }
+            catch (Exception ex)
+            {
+                ex.ToString();
+            }
+
+            if (errorMessages != string.Empty)
+            {
+                System.Windows.Forms.MessageBox.Show(errorMessages, ReportCodes.bnn(3190), System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
+                inputDefinitions = null;
+            }
+
+            if (warningMessages != string.Empty)
+            {
+                System.Windows.Forms.MessageBox.Show(warningMessages, ReportCodes.bnn(3212), System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Warning);
+            }
+
+            //Write inputfields to the settings
+            settings.amd(inputDefinitions);
+
+            return inputDefinitions;
+        }
+
+        #endregion
+
+        #region Override Run
+
+        public override bool Run(List<InputDefinition> input)
+        {
+
+            try
+            {
+                cs_net_lib.Security itemName = Security.GetInstance();
+                itemName.SecretProgramNameString = ReportCodes.bnn(3204);
+                itemName.SecretVersionNumberString = ReportCodes.bnn(3284);
+
+                var boolean = itemName.ObtainPermission(true);
+
+                if (boolean == true)
+                {
+                    //read input 
+                    if (inputDefinitions == null)
+                    {
+                        inputDefinitions = input;
+                        settings.amd(inputDefinitions);
+                    }
+
+                    if (settings.bum)
+                    {
+                        //Get the geometry of the selected model objects
+                        LoadMainAndSecondaryPoints();
+
+                        RunMain();
+                    }
+                }
+
+            }
+            catch (Exception Exc)
+            {
+                Exc.ToString();
+            }
+
+            return true;
+        }
+        #endregion
+
+        #region Get object string from ModelObjectEnumerator
+
+        private ArrayList SelectObjects(ModelObjectEnumerator modelObjectEnumerator, int radioButtonSelction, string mainPartName, string mainClass, string referencePosition)
+        {
+            ArrayList arrayList = new ArrayList();
+            int arrayCount = 0;
+
+            switch (radioButtonSelction)
+            {
+                case SelectBeamsAndControlLines:
+                    while (modelObjectEnumerator.MoveNext())
+                    {
+                        ModelObject mo = modelObjectEnumerator.Current;
+
+                        if (mo is Beam || mo is PolyBeam || mo is ControlLine || mo is ControlPoint)
+                        {
+                            arrayList.Add(mo.Identifier);
+                            arrayCount++;
+                        }
+
+                        if (arrayCount == 95)
+                        {
+                            warningMessages = warningMessages + localization.GetText(ReportCodes.bnn(3286)) + ReportCodes.bnn(3728);
+                            break;
+                        }
+                    }
+                    break;
+                case SelectControlPoints:
+                    while (modelObjectEnumerator.MoveNext())
+                    {
+                        ModelObject mo = modelObjectEnumerator.Current;
+
+                        if (mo is ControlPoint)
+                        {
+                            arrayList.Add(mo.Identifier);
+                            arrayCount++;
+                        }
+
+                        if (arrayCount == 95)
+                        {
+                            warningMessages = warningMessages + localization.GetText(ReportCodes.bnn(3286)) + ReportCodes.bnn(3728);
+                            break;
+                        }
+                    }
+                    break;
+                case SelectBeams:
+                    while (modelObjectEnumerator.MoveNext())
+                    {
+                        ModelObject mo = modelObjectEnumerator.Current;
+                        
+                        if (mo is Beam || mo is PolyBeam)
+                        {
+                            arrayList.Add(mo.Identifier);
+                            arrayCount++;
+                        }
+
+                        if (arrayCount == 95)   //-> max 95 selections to solve table header size
+                        {
+                            warningMessages = warningMessages + localization.GetText(ReportCodes.bnn(3286)) + ReportCodes.bnn(3728);
+                            break;
+                        }
+                    }
+                    break;
+                case SelectControlLines:
+                    while (modelObjectEnumerator.MoveNext())
+                    {
+                        ModelObject mo = modelObjectEnumerator.Current;
+
+                        if (mo is ControlLine)
+                        {
+                            arrayList.Add(mo.Identifier);
+                            arrayCount++;
+                        }
+
+                        if (arrayCount == 95)
+                        {
+                            warningMessages = warningMessages + localization.GetText(ReportCodes.bnn(3286)) + ReportCodes.bnn(3728);
+                            break;
+                        }
+                    }
+                    break;
+                case SelectPlates:
+                    while (modelObjectEnumerator.MoveNext())
+                    {
+                        ModelObject mo = modelObjectEnumerator.Current;
+
+                        if (mo is Beam || mo is PolyBeam || mo is ContourPlate )
+                        {
+                            arrayList.Add(mo.Identifier);
+                            arrayCount++;
+                        }
+
+                        if (arrayCount == 95)
+                        {
+                            warningMessages = warningMessages + localization.GetText(ReportCodes.bnn(3286)) + ReportCodes.bnn(3728);
+                            break;
+                        }
+                    }
+                    break;
+                case SelectNameAndPosition:
+
+                    foreach (ModelObject mo in new Model().GetModelObjectSelector().GetObjectsByFilterName(referencePosition))
+                    {
+                        if (mo is Beam)
+                        {
+                            arrayList.Add(mo.Identifier);
+                            arrayCount++;
+                        }
+
+                        if (arrayCount == 95)
+                        {
+                            warningMessages = warningMessages + localization.GetText(ReportCodes.bnn(3286)) + ReportCodes.bnn(3728);
+                            break;
+                        }
+                    }
+                    break;
+                case SelectFilterFunctions:
+                    {
+                        if (mainPartName == string.Empty && mainClass == string.Empty)
+                        {
+                            break;
+                        }
+
+                        Model m = new Model();
+                        ModelObjectEnumerator modelEnumList = null;
+
+                        if (mainPartName != string.Empty )
+                        {
+                            Tekla.Structures.Filtering.Categories.PartFilterExpressions.Name p = new Tekla.Structures.Filtering.Categories.PartFilterExpressions.Name();            //Expression
+                            Tekla.Structures.Filtering.BinaryFilterExpressionCollection binaryFilterExpressionCollection = new Tekla.Structures.Filtering.BinaryFilterExpressionCollection();  //Expression item collection
+
+                            //Split string by spaces
+                            string[] mainName = mainPartName.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+
+                            if (mainName.Length != 0)
+                            {
+                                for (int i = 0; i < mainName.Length; ++i)
+                                {
+                                    Tekla.Structures.Filtering.StringConstantFilterExpression stringConstantFilterExpression = new Tekla.Structures.Filtering.StringConstantFilterExpression(mainName[i]); //String
+                                    Tekla.Structures.Filtering.BinaryFilterExpression binaryFilterExpression1 = new Tekla.Structures.Filtering.BinaryFilterExpression(p, Tekla.Structures.Filtering.StringOperatorType.IS_EQUAL, stringConstantFilterExpression);
+                                    binaryFilterExpressionCollection.Add(new Tekla.Structures.Filtering.BinaryFilterExpressionItem(binaryFilterExpression1, Tekla.Structures.Filtering.BinaryFilterOperatorType.BOOLEAN_OR));
+                                }
+
+                                modelEnumList = m.GetModelObjectSelector().GetObjectsByFilter(binaryFilterExpressionCollection);
+                            }
+                        }
+
+                        if (mainClass != string.Empty)
+                        {
+                            Tekla.Structures.Filtering.Categories.PartFilterExpressions.Class cl = new Tekla.Structures.Filtering.Categories.PartFilterExpressions.Class();            //Expression
+                            Tekla.Structures.Filtering.BinaryFilterExpressionCollection binaryFilterExpressionCollection = new Tekla.Structures.Filtering.BinaryFilterExpressionCollection();  //Expression item collection
+
+                            //Split string by spaces
+                            string[] mainClassArray = mainClass.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+
+                            if (mainClassArray.Length != 0)
+                            {
+                                for (int i = 0; i < mainClassArray.Length; ++i)
+                                {
+                                    Tekla.Structures.Filtering.NumericConstantFilterExpression stringConstantFilterExpression = new Tekla.Structures.Filtering.NumericConstantFilterExpression(int.Parse(mainClassArray[i])); //Number
+                                    Tekla.Structures.Filtering.BinaryFilterExpression binaryFilterExpression1 = new Tekla.Structures.Filtering.BinaryFilterExpression(cl, Tekla.Structures.Filtering.NumericOperatorType.IS_EQUAL, stringConstantFilterExpression);
+                                    binaryFilterExpressionCollection.Add(new Tekla.Structures.Filtering.BinaryFilterExpressionItem(binaryFilterExpression1, Tekla.Structures.Filtering.BinaryFilterOperatorType.BOOLEAN_OR));
+                                }
+
+                                ModelObjectEnumerator modelObjectEnumeratorClass = m.GetModelObjectSelector().GetObjectsByFilter(binaryFilterExpressionCollection);
+
+                                //Vergelijk lijsten
+                                if (modelEnumList != null)
+                                {
+                                    foreach (ModelObject modelObject in modelEnumList)
+                                    {
+                                        if ( modelObject is Beam || modelObject is PolyBeam)
+                                        {
+                                            foreach (ModelObject modelObjectClass in modelObjectEnumeratorClass)
+                                            {
+                                                if (modelObject.Equals(modelObjectClass))
+                                                {
+                                                    arrayList.Add(modelObject.Identifier);
+                                                    arrayCount++;
+                                                    break;
+                                                }
+                                            }
+                                        }
+
+                                        if (arrayCount == 95)   //-> max 95 selections to solve table header size
+                                        {
+                                            warningMessages = warningMessages + localization.GetText(ReportCodes.bnn(3286)) + ReportCodes.bnn(3728);
+                                            break;
+                                        }
+                                    }
+                                }
+                                else
+                                {
+                                    modelEnumList = modelObjectEnumeratorClass;
+                                }
+                            }
+                        }
+
+                        if (arrayList.Count == 0 && modelEnumList != null)
+                        {
+                            foreach (ModelObject mo in modelEnumList)
+                            {
+                                if (mo is Beam || mo is PolyBeam)
+                                {
+                                    arrayList.Add(mo.Identifier);
+                                    arrayCount++;
+                                }
+
+                                if (arrayCount == 95)   //-> max 95 selections to solve table header size
+                                {
+                                    warningMessages = warningMessages + localization.GetText(ReportCodes.bnn(3286)) + ReportCodes.bnn(3728);
+                                    break;
+                                }
+                            }
+                        }
+                    }
+                    break;
+                default:
+                    break;
+            }
+
+            return arrayList;
+        }
+        #endregion
+
+        #region Read selected model objects
+
+        private void LoadMainAndSecondaryPoints()
+        {
+            //Left main points
+            LeftMainObjList = new List<Point>();
+            LeftMainFillerObjectList = new List<Constants.FillerObject>();
+
+            if (settings.bup.Count > 0)
+            {
+                for (int i = 0; i < settings.bup.Count; i++)
+                {
+                    LeftMainObjList.AddRange(FiligreeGeometry.GetObjectPoints(settings.bup[i]));
+                }
+            }
+            else if (settings.buq.Count > 0)
+            {
+                for (int i = 0; i < settings.buq.Count; i++)
+                {
+                    LeftMainObjList.AddRange(FiligreeGeometry.GetObjectPoints(settings.buq[i]));
+                }
+            }
+
+            //Right main points
+            RightMainObjList = new List<Point>();
+            RightMainFillerObjectList = new List<Constants.FillerObject>();
+
+            if (settings.bus.Count > 0)
+            {
+                for (int i = 0; i < settings.bus.Count; i++)
+                {
+                    RightMainObjList.AddRange(FiligreeGeometry.GetObjectPoints(settings.bus[i]));
+                }
+            }
+            else if (settings.bur.Count > 0)
+            {
+                for (int i = 0; i < settings.bur.Count; i++)
+                {
+                    RightMainObjList.AddRange(FiligreeGeometry.GetObjectPoints(settings.bur[i]));
+                }
+            }
+
+            //Left secondary points
+            LeftSecObjList = new List<Point>();
+
+            if (settings.but.Count > 0)
+            {
+                for (int i = 0; i < settings.but.Count; i++)
+                {
+                    LeftSecObjList.AddRange(FiligreeGeometry.GetObjectPoints(settings.but[i]));
+                }
+            }
+
+            //Right secondary points
+            RightSecObjList = new List<Point>();
+
+            if (settings.buu.Count > 0)
+            {
+                for (int i = 0; i < settings.buu.Count; i++)
+                {
+                    RightSecObjList.AddRange(FiligreeGeometry.GetObjectPoints(settings.buu[i]));
+                }
+            }
+
+            //Boundary and reference objects
+            BoundaryStartObject = settings.buv;
+            BoundaryEndObject = settings.buw;
+            ReferenceSeamObject = settings.bux;
+        }
+
+        private void LoadFillerObjects()
+        {
+            if (settings.buq.Count > 0)
+            {
+                LeftMainFillerObjectList = FiligreeGeometry.CreateFillers(settings.buq);
+            }
+
+            if (settings.bur.Count > 0)
+            {
+                RightMainFillerObjectList = FiligreeGeometry.CreateFillers(settings.bur);
+            }
+        }
+
+        #endregion
+
+    }
+}

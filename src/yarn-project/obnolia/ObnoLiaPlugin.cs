@@ -1,0 +1,856 @@
+using System;
+using System.Collections.Generic;
+using cs_net_lib;
+using Tekla.Structures;
+using Tekla.Structures.Geometry3d;
+using Tekla.Structures.Model;
+using Tekla.Structures.Plugins;
+
+namespace ObnoLia
+{
+    [Plugin("ObnoLia")]
+    [PluginUserInterface("ObnoLia.ObnoLiaForm")]
+    [InputObjectDependency(InputObjectDependency.GEOMETRY_DEPENDENT)]
+    public partial class ObnoLiaPlugin : PluginBase
+    {
+        #region Fields
+
+        PluginSettings settings;
+
+        Model model;
+
+        public bool useDefaultProcedure = false;
+
+        LineSegment baseLine = new LineSegment();
+        GeometricPlane baseLinePlane = new GeometricPlane();
+
+        LineSegment endBoundaryLine = new LineSegment();
+        GeometricPlane rightSeamPlane = new GeometricPlane();
+
+        List<List<Part>> partGroups = new List<List<Part>>(); // Каждый элемент списка содержит список деталей
+
+        List<FiligreeObject> filigreeObjects = new List<FiligreeObject>();             // Каждый элемент списка содержит один филигранный блок
+        List<Constants.ShapeStruct> leftShapeStructs = new List<Constants.ShapeStruct>();    // Структура, которая включает всю информацию о разделке торца одного филигранной балки
+
+        List<FiligreeObject> rightFiligreeObjects = new List<FiligreeObject>();
+        List<Constants.ShapeStruct> primaryShapes = new List<Constants.ShapeStruct>();
+
+        List<FiligreeObject> endFiligrees = new List<FiligreeObject>();
+        List<Constants.ShapeStruct> endShapes = new List<Constants.ShapeStruct>();
+
+        List<Fitting> fittings = new List<Fitting>();                                          // Cписок соединений обрезки филигранных балок
+
+        Constants.PointTolerance pointTolerance = Constants.PointTolerance.Normal;               // Настройка точности определения точек пересечения
+        List<double> dimensions = new List<double>();                                       // Отклонение
+
+        private double angleX;
+        private double angleY;
+        #endregion
+
+        /// <summary>
+        /// Shape settings for the end of the filigree beam.
+        /// </summary>
+        /// <param name="shapes">Shape Structure</param>
+        /// <param name="refresh">A flag indicating the need to update the shape structure. Default = false.</param>
+        void ModifyShapes(ref List<Constants.ShapeStruct> shapes, bool refresh = false)
+        {
+            double angleForShape = 0;
+
+            angleForShape = settings.angleForShape * cs_net_lib.Constants.DEG_TO_RAD;
+
+            Constants.SlabRightAnglesShape shapeSlab = settings.slabShape;
+
+            List<int> intersectionPointsStartIndexes = new List<int>();
+
+            if (shapeSlab != Constants.SlabRightAnglesShape.Default && filigreeObjects.Count > 0 && rightFiligreeObjects.Count > 0 && endFiligrees.Count > 0)
+            {
+                shapeSlab = Constants.SlabRightAnglesShape.PerpendicularHalfPosition;
+            }
+
+            // Processing of the left separable plates
+            for (int i = 0; i < filigreeObjects.Count; i++)
+            {
+                if (filigreeObjects[i] != null)
+                {
+                    FiligreeObject element = filigreeObjects[i];
+
+                    if (settings.shapeRefreshing == 1 && element.shapeGroupIndex >= 0 && element.intersectionPoints.Count == 4)
+                    {
+                        intersectionPointsStartIndexes.Clear();
+
+                        switch (shapeSlab)
+                        {
+                            case Constants.SlabRightAnglesShape.Default:
+                                break;
+                            case Constants.SlabRightAnglesShape.PerpendicularHalfPosition:
+                                break;
+                            default:
+                                if ((rightFiligreeObjects.Count > i && rightFiligreeObjects[i] != null && element.startDir) ||
+                                     (endFiligrees.Count > i && endFiligrees[i] != null && !element.startDir))
+                                {
+                                    intersectionPointsStartIndexes = new List<int>() { 1, 2 };
+                                }
+                                else if ((rightFiligreeObjects.Count > i && rightFiligreeObjects[i] != null && !element.startDir) ||
+                                          (endFiligrees.Count > i && endFiligrees[i] != null && element.startDir))
+                                {
+                                    intersectionPointsStartIndexes = new List<int>() { 0, 3 } ;
+                                }
+                                break;
+                        }
+
+                        if (refresh)
+                        {
+                            List<Tekla.Structures.Geometry3d.Point> rightIntersectionPoints = null;
+                            List<Tekla.Structures.Geometry3d.Point> linkIntersectionPoints = null;
+
+                            if (rightFiligreeObjects.Count > i && rightFiligreeObjects[i] != null)
+                            {
+                                if (element.startDir)
+                                {
+                                    linkIntersectionPoints = rightFiligreeObjects[i].intersectionPoints;
+                                }
+                                else
+                                {
+                                    rightIntersectionPoints = rightFiligreeObjects[i].intersectionPoints;
+                                }
+                            }
+
+                            if (endFiligrees.Count > i && endFiligrees[i] != null)
+                            {
+                                if (element.startDir)
+                                {
+                                    rightIntersectionPoints = endFiligrees[i].intersectionPoints;
+                                }
+                                else
+                                {
+                                    linkIntersectionPoints = endFiligrees[i].intersectionPoints;
+                                }
+                            }
+
+                            element.RefreshShapes(model, ref leftShapeStructs, linkIntersectionPoints, rightIntersectionPoints,
+                                pointTolerance, dimensions, useDefaultProcedure);
+                        }
+                        else
+                        {
+                            if (settings.beamSide == 0 || element.beam is Beam)
+                            {
+                                element.ModifyBeam(model, leftShapeStructs, shapeSlab, angleForShape, intersectionPointsStartIndexes,
+                                                  RightMainFillerObjectList, LeftMainFillerObjectList, useDefaultProcedure);
+                            }
+                            else
+                            {
+                                element.ModifySlab(model, leftShapeStructs, shapeSlab, angleForShape, intersectionPointsStartIndexes,
+                                                      RightMainFillerObjectList, LeftMainFillerObjectList, useDefaultProcedure);
+                            }
+                        }
+                    }
+                    else if (!refresh)
+                    {
+                        if (settings.beamSide == 0 || element.beam is Beam)
+                        {
+                            element.ModifyBeam(model, shapes, Constants.SlabRightAnglesShape.Default, 0,
+                                               null, RightMainFillerObjectList, LeftMainFillerObjectList, useDefaultProcedure);
+                        }
+                        else
+                        {
+                            element.ModifySlab(model, shapes, Constants.SlabRightAnglesShape.Default, 0,
+                                               null, RightMainFillerObjectList, LeftMainFillerObjectList, useDefaultProcedure);
+                        }
+                    }
+
+                    if (!refresh)
+                    {
+                        List<Part> partList = new List<Part>();
+                        filigreeObjects[i] = element;
+                        partList.Add(element.beam);
+                        CreateBorderBeams(element, ref partList);
+                        partGroups[i].AddRange(partList);
+                    }
+                }
+            }
+
+            // Processing of the right separable plates
+            for (int i = 0; i < rightFiligreeObjects.Count; i++)
+            {
+                if (rightFiligreeObjects[i] != null)
+                {
+                    FiligreeObject element = rightFiligreeObjects[i];
+
+                    if (settings.shapeRefreshing == 1 && element.shapeGroupIndex >= 0 && element.intersectionPoints.Count == 4)
+                    {
+                        List<Constants.ShapeStruct> Shapes = primaryShapes;
+
+                        intersectionPointsStartIndexes.Clear();
+
+                        if (element.startDir)
+                        {
+                            Shapes = endShapes;
+                        }
+
+                        if (refresh)
+                        {
+                            List<Tekla.Structures.Geometry3d.Point> leftIntersectionPoints = null;
+                            List<Tekla.Structures.Geometry3d.Point> lincIntersectionPoints = null;
+
+                            if (filigreeObjects.Count > i && filigreeObjects[i] != null)
+                            {
+                                if (element.startDir)
+                                {
+                                    leftIntersectionPoints = filigreeObjects[i].intersectionPoints;
+                                    intersectionPointsStartIndexes = new List<int>() { 1, 2 };
+                                }
+                                else
+                                {
+                                    lincIntersectionPoints = filigreeObjects[i].intersectionPoints;
+                                    intersectionPointsStartIndexes = new List<int>() { 0, 3 };
+                                }
+                            }
+
+                            element.RefreshShapes(model, ref Shapes, lincIntersectionPoints, leftIntersectionPoints,
+                                pointTolerance, dimensions, useDefaultProcedure);
+
+                            if (element.startDir)
+                            {
+                                endShapes = Shapes;
+                            }
+                            else
+                            {
+                                primaryShapes = Shapes;
+                            }  
+                        }
+                        else
+                        {
+                            intersectionPointsStartIndexes.Clear();
+
+                            if (filigreeObjects.Count > i && filigreeObjects[i] != null)
+                            {
+                                if (element.startDir)
+                                {
+                                    intersectionPointsStartIndexes = new List<int>() { 1, 2 };
+                                }
+                                else
+                                {
+                                    intersectionPointsStartIndexes = new List<int>() { 0, 3 };
+                                }
+                            }
+
+                            if (settings.beamSide == 0 || element.beam is Beam)
+                            {
+                                element.ModifyBeam(model, Shapes, settings.slabShape, angleForShape, intersectionPointsStartIndexes,
+                                                   RightMainFillerObjectList, LeftMainFillerObjectList, useDefaultProcedure, angleX);
+                            }
+                            else
+                            {
+                                element.ModifySlab(model, Shapes, settings.slabShape, angleForShape, intersectionPointsStartIndexes,
+                                                       RightMainFillerObjectList, LeftMainFillerObjectList, useDefaultProcedure, angleX);
+                            }
+                        }
+                    }
+                    else if (!refresh)
+                    {
+                        if (settings.beamSide == 0 || element.beam is Beam)
+                        {
+                            element.ModifyBeam(model, shapes, Constants.SlabRightAnglesShape.Default, 0, null,
+                                               RightMainFillerObjectList, LeftMainFillerObjectList, useDefaultProcedure, angleX);
+                        }
+                        else
+                        {
+                            element.ModifySlab(model, null, Constants.SlabRightAnglesShape.Default, 0, null,
+                                               RightMainFillerObjectList, LeftMainFillerObjectList, useDefaultProcedure, angleX);
+                        }
+                    }
+
+                    if (!refresh)
+                    {
+                        List<Part> partList = new List<Part>();
+                        partList.Add(element.beam);
+                        CreateMiddleBeam(element, ref partList, true, element.leftBorderPoints);
+                        partGroups[i].AddRange(partList);
+                    }
+                }
+            }
+
+            // Processing of the center separable plates
+            for (int i = 0; i < endFiligrees.Count; i++)
+            {
+                if (endFiligrees[i] != null)
+                {
+                    FiligreeObject element = endFiligrees[i];
+
+                    if (settings.shapeRefreshing == 1 && element.shapeGroupIndex >= 0 && element.intersectionPoints.Count == 4)
+                    {
+                        List<Constants.ShapeStruct> Shapes = primaryShapes;
+
+                        if (!element.startDir)
+                        {
+                            Shapes = endShapes;
+                        }
+
+                        if (refresh)
+                        {
+                            List<Tekla.Structures.Geometry3d.Point> rightIntersectionPoints = null;
+                            List<Tekla.Structures.Geometry3d.Point> leftIntersectionPoints = null;
+
+                            intersectionPointsStartIndexes.Clear();
+
+                            if (filigreeObjects.Count > i && filigreeObjects[i] != null)
+                            {
+                                if (element.startDir)
+                                {
+                                    leftIntersectionPoints = filigreeObjects[i].intersectionPoints;
+                                    intersectionPointsStartIndexes = new List<int>() { 0, 3 };
+                                }
+                                else
+                                {
+                                    rightIntersectionPoints = filigreeObjects[i].intersectionPoints;
+                                    intersectionPointsStartIndexes = new List<int>() { 2, 1 };
+                                }
+                            }
+
+                            element.RefreshShapes(model, ref Shapes, leftIntersectionPoints, rightIntersectionPoints,
+                                pointTolerance, dimensions, useDefaultProcedure);
+
+                            if (!element.startDir)
+                            {
+                                endShapes = Shapes;
+                            }
+                            else
+                            {
+                                primaryShapes = Shapes;
+                            }  
+                        }
+                        else
+                        {
+                            intersectionPointsStartIndexes.Clear();
+
+                            if (filigreeObjects.Count > i && filigreeObjects[i] != null)
+                            {
+                                if (element.startDir)
+                                {
+                                    intersectionPointsStartIndexes = new List<int>() { 0, 3 };
+                                }
+                                else
+                                {
+                                    intersectionPointsStartIndexes = new List<int>() { 2, 1 };
+                                }
+                            }
+
+                            if (settings.beamSide == 0 || element.beam is Beam)
+                            {
+                                element.ModifyBeam(model, Shapes, settings.slabShape, angleForShape, intersectionPointsStartIndexes,
+                                                   RightMainFillerObjectList, LeftMainFillerObjectList, useDefaultProcedure, angleY);                                
+                            }
+                            else
+                            {
+                                element.ModifySlab(model, Shapes, settings.slabShape, angleForShape, intersectionPointsStartIndexes,
+                                                       RightMainFillerObjectList, LeftMainFillerObjectList, useDefaultProcedure, angleY);                                
+                            }
+                        }
+                    }
+                    else if (!refresh)
+                    {
+                        if (settings.beamSide == 0 || element.beam is Beam)
+                        {
+                            element.ModifyBeam(model, shapes, Constants.SlabRightAnglesShape.Default, 0, null,
+                                               RightMainFillerObjectList, LeftMainFillerObjectList, useDefaultProcedure, angleY);
+                        }
+                        else
+                        {
+                            element.ModifySlab(model, null, Constants.SlabRightAnglesShape.Default, 0, null,
+                                               RightMainFillerObjectList, LeftMainFillerObjectList, useDefaultProcedure, angleY);
+                        }
+                    }
+
+                    if (!refresh)
+                    {
+                        List<Part> partList = new List<Part>();
+                        partList.Add(element.beam);
+                        CreateMiddleBeam(element, ref partList, false, element.rightBorderPoints);
+                        partGroups[i].AddRange(partList);
+                    }
+                }
+            }
+        }
+
+        void RunMain()
+        {
+            WorkPlaneHandler workPlaneHandle = model.GetWorkPlaneHandler();
+            TransformationPlane currTransformationPlane = workPlaneHandle.GetCurrentTransformationPlane();
+
+            CoordinateSystem seamCoordSyst = ComputeReferenceCoordinateSystem();
+
+            List<Part> beamForExample = new List<Part>();
+
+            try
+            {
+                #region Transformtion plane settings
+                SetPlane exampleSetPlane = new SetPlane(model);
+
+                exampleSetPlane.Add(LeftMainObjList);
+                exampleSetPlane.Add(RightMainObjList);
+
+                exampleSetPlane.Add(LeftSecObjList);
+                exampleSetPlane.Add(RightSecObjList);
+
+                exampleSetPlane.Add(baseLine.Point1, baseLine.Point2, endBoundaryLine.Point1, endBoundaryLine.Point2);
+
+                if (settings.userMainUpperLine.Count > 0)
+                {
+                    exampleSetPlane.Add(settings.userMainUpperLine);
+                }
+
+                if (settings.userMainLowerLine.Count > 0)
+                {
+                    exampleSetPlane.Add(settings.userMainLowerLine);
+                }
+
+                exampleSetPlane.Begin(seamCoordSyst);
+
+                LoadFillerObjects();
+
+                BuildCutPlanes();
+
+                bool changePosition = false;
+                bool changeDirection = false;
+
+                Constants.PolygonProperties userMainInLineProperties = PolygonGeometry.GetZBounds(LeftMainObjList);
+                FiligreeGeometry.UpdateBounds(RightMainObjList, ref userMainInLineProperties, true);
+
+                CollectFillerContours(ref exampleSetPlane, out beamForExample, out changePosition, out changeDirection);
+
+                SortObjectLists(changePosition, changeDirection);
+
+                Constants.PolygonProperties slabBoundPoints = GetMainPolygonProperties();
+
+                double minBeamLineX = slabBoundPoints.minX;
+                double maxBeamLineX = slabBoundPoints.maxX;
+                List<Part> filigreeBeamList = GetPartsInBox(slabBoundPoints, userMainInLineProperties);
+
+                BuildPointLists();
+
+                SetupSlabPlanes(minBeamLineX, maxBeamLineX);
+
+                List<Constants.ShapeStruct> shapes = null;
+
+                if (settings.shapeRefreshing == 1) // If you choose to manually adjust the form of the end of the plate filigree, then the beams are not processed now, but later
+                {
+                    ModifyShapes(ref shapes, true);
+                }
+
+                ComputeAngles();
+
+                ModifyShapes(ref shapes, false);
+
+                if (fittings.Count > 0)
+                {
+                    for (int i = fittings.Count - 1; i >= 0; i--)
+                    {
+                        fittings[i].Delete();
+                    }
+                }
+
+                // Combining into a list of lists with the result of processing plates and their components.
+                List<Part> listEx = new List<Part>();
+                List<int> unionStartIndex = new List<int>();
+                List<int> partIds = new List<int>();
+
+                for (int i = 0; i < partGroups.Count; i++)
+                {
+                    unionStartIndex.Add(listEx.Count);
+                    listEx.AddRange(partGroups[i]);
+                    partGroups[i].ForEach(x => partIds.Add(x.Identifier.ID));
+                }
+
+                ConnectParts(listEx, unionStartIndex);
+
+                CreateOffsetSlabs(filigreeBeamList, partIds, userMainInLineProperties);
+                #endregion
+
+                exampleSetPlane.End();
+            }
+            catch (Exception Exc)
+            {
+                Exc.ToString();
+            }
+            finally
+            {
+                workPlaneHandle.SetCurrentTransformationPlane(currTransformationPlane);
+
+                if (beamForExample.Count > 0)
+                {
+                    for (int i = beamForExample.Count - 1; i >= 0; i--)
+                    {
+                        beamForExample[i].Delete();
+                    }
+                }
+            }
+        }
+
+        CoordinateSystem ComputeReferenceCoordinateSystem()
+        {
+            #region Coordinate system settings
+            CoordinateSystem coordinateSystem = new CoordinateSystem();
+
+            if (ReferenceSeamObject is ControlLine)
+            {
+                ControlLine controlLine = ReferenceSeamObject as ControlLine;
+
+                Vector dirX = new Vector(controlLine.Line.Point2 - controlLine.Line.Point1);
+
+                dirX.Normalize();
+
+                coordinateSystem = new CoordinateSystem(controlLine.Line.Point1, dirX, new Vector(0, 0, 1));
+
+                SetPlane setPlane = new SetPlane(model);
+
+                setPlane.Add(ReferenceSeamObject);
+
+                setPlane.Begin(coordinateSystem);
+
+                Tekla.Structures.Geometry3d.Point r = new Tekla.Structures.Geometry3d.Point(100, 0, 0);
+                Tekla.Structures.Geometry3d.Point b = new Tekla.Structures.Geometry3d.Point(0, 100, 0);
+                Tekla.Structures.Geometry3d.Point t = new Tekla.Structures.Geometry3d.Point(0, 0, 100);
+
+                setPlane.Add(r, b, t);
+
+                setPlane.End();
+
+                coordinateSystem.AxisY = new Vector(dirX.X, dirX.Y, 0);
+
+                coordinateSystem.AxisX = new Vector(t - coordinateSystem.Origin);
+
+                coordinateSystem.AxisX.Normalize();
+            }
+            else if (ReferenceSeamObject is ContourPlate)
+            {
+                coordinateSystem = (ReferenceSeamObject as ContourPlate).GetCoordinateSystem();
+
+                SetPlane setPlane = new SetPlane(model);
+
+                setPlane.Add(ReferenceSeamObject);
+
+                setPlane.Begin(coordinateSystem);
+
+                Tekla.Structures.Geometry3d.Point r = new Tekla.Structures.Geometry3d.Point(100, 0, 0);
+                Tekla.Structures.Geometry3d.Point b = new Tekla.Structures.Geometry3d.Point(0, 100, 0);
+                Tekla.Structures.Geometry3d.Point t = new Tekla.Structures.Geometry3d.Point(0, 0, 100);
+
+                setPlane.Add(r, b, t);
+
+                setPlane.End();
+
+                coordinateSystem.AxisX = new Vector(t - coordinateSystem.Origin);
+
+                coordinateSystem.AxisX.Normalize();
+
+                if (Compare.GT(Math.Abs(new Vector(r - coordinateSystem.Origin).Z * 100), Math.Abs(new Vector(b - coordinateSystem.Origin).Z * 100)))
+                {
+                    coordinateSystem.AxisY = new Vector(b - coordinateSystem.Origin);
+                }
+                else 
+                {
+                    coordinateSystem.AxisY = new Vector(r - coordinateSystem.Origin);
+                }
+
+                coordinateSystem.AxisY.Normalize();                
+            }
+            else 
+            {
+                coordinateSystem = (ReferenceSeamObject as Beam).GetCoordinateSystem();
+
+                SetPlane setPlane = new SetPlane(model);
+
+                setPlane.Add(ReferenceSeamObject);
+
+                setPlane.Begin(coordinateSystem);
+
+                Tekla.Structures.Geometry3d.Point b = new Tekla.Structures.Geometry3d.Point(0, 100, 0);
+                Tekla.Structures.Geometry3d.Point t = new Tekla.Structures.Geometry3d.Point(0, 0, 100);
+
+                setPlane.Add(b, t);
+
+                setPlane.End();
+
+                if (Compare.GT(Math.Abs(new Vector(t - coordinateSystem.Origin).Z * 100), Math.Abs(new Vector(b - coordinateSystem.Origin).Z * 100)))
+                {
+                    coordinateSystem.AxisY = new Vector(b - coordinateSystem.Origin);
+                }
+                else
+                { 
+                    coordinateSystem.AxisY = new Vector(t - coordinateSystem.Origin);
+                }
+
+                coordinateSystem.AxisY.Normalize();                
+            }
+
+            if (BoundaryStartObject is ControlLine)
+            {
+                baseLine = (BoundaryStartObject as ControlLine).Line;
+            }
+            else if (BoundaryStartObject is ContourPlate)
+            {
+                ContourPlate boundaryStartObject = BoundaryStartObject as ContourPlate;
+
+                baseLine.Point1 = boundaryStartObject.Contour.ContourPoints[0] as Tekla.Structures.Geometry3d.Point;
+                baseLine.Point2 = boundaryStartObject.Contour.ContourPoints[1] as Tekla.Structures.Geometry3d.Point;
+
+                if (Compare.EQ(baseLine.Point1.X, baseLine.Point2.X) && Compare.EQ(baseLine.Point1.Y, baseLine.Point2.Y))
+                {
+                    baseLine.Point2 = boundaryStartObject.Contour.ContourPoints[2] as Tekla.Structures.Geometry3d.Point;
+                    baseLine.Point2.Z = baseLine.Point1.Z;
+                }
+            }
+            else
+            {
+                baseLine.Point1 = (BoundaryStartObject as Beam).StartPoint;
+                baseLine.Point2 = (BoundaryStartObject as Beam).EndPoint;
+            }
+
+            if (BoundaryEndObject is ControlLine)
+            {
+                endBoundaryLine = (BoundaryEndObject as ControlLine).Line;
+            }
+            else if (BoundaryEndObject is ContourPlate)
+            {
+                ContourPlate boundaryEndObject = BoundaryEndObject as ContourPlate;
+
+                endBoundaryLine.Point1 = boundaryEndObject.Contour.ContourPoints[0] as Tekla.Structures.Geometry3d.Point;
+                endBoundaryLine.Point2 = boundaryEndObject.Contour.ContourPoints[1] as Tekla.Structures.Geometry3d.Point;
+
+                if (Compare.EQ(endBoundaryLine.Point1.X, endBoundaryLine.Point2.X) && Compare.EQ(endBoundaryLine.Point1.Y, endBoundaryLine.Point2.Y))
+                {
+                    endBoundaryLine.Point2 = boundaryEndObject.Contour.ContourPoints[2] as Tekla.Structures.Geometry3d.Point;
+                    endBoundaryLine.Point2.Z = endBoundaryLine.Point1.Z;
+                }
+            }
+            else
+            {
+                endBoundaryLine.Point1 = (BoundaryEndObject as Beam).StartPoint;
+                endBoundaryLine.Point2 = (BoundaryEndObject as Beam).EndPoint;
+            }
+
+            bool x = false;
+            bool y = false;
+
+            List<Tekla.Structures.Geometry3d.Point> leftList;
+            List<Tekla.Structures.Geometry3d.Point> rightList;
+            if (settings.userMainLowerLineType != 6)
+            {
+                leftList = LeftMainObjList;
+            }
+            else 
+            {
+                leftList = FiligreeGeometry.GetObjectPoints(settings.userMainUpperLine[0]);
+            }
+
+            if (settings.userMainUpperLineType != 6)
+            {
+                rightList = RightMainObjList;
+            }
+            else 
+            {
+                rightList = FiligreeGeometry.GetObjectPoints(settings.userMainLowerLine[0]);
+            }
+
+            SetPlane testPlane = new SetPlane(model);
+
+            testPlane.Add(leftList);
+            testPlane.Add(rightList);
+            testPlane.Add(baseLine.Point1, endBoundaryLine.Point1);
+
+            testPlane.Begin(coordinateSystem);
+
+            leftList.Sort(PolygonGeometry.CompareByX);
+            rightList.Sort(PolygonGeometry.CompareByX);
+
+            if (Compare.GT(baseLine.Point1.X, 0) || Compare.LT(endBoundaryLine.Point1.X, 0))
+            {
+                x = true;
+            }
+
+            if (Compare.LT(leftList[0].Y, rightList[0].Y))
+            {
+                y = true;
+            }
+
+            testPlane.End();
+
+            if (x)
+            {
+                if (!y)
+                {
+                    LineSegment temp = new LineSegment(baseLine.Point1, baseLine.Point2);
+
+                    baseLine = new LineSegment(endBoundaryLine.Point1, endBoundaryLine.Point2);
+
+                    endBoundaryLine = temp;
+                }
+                else
+                {
+                    coordinateSystem.AxisX *= -1;
+                }
+            }
+
+            if (y)
+            {
+                coordinateSystem.AxisY *= -1;
+
+                if (!x)
+                {
+                    LineSegment temp = new LineSegment(baseLine.Point1, baseLine.Point2);
+
+                    baseLine = new LineSegment(endBoundaryLine.Point1, endBoundaryLine.Point2);
+
+                    endBoundaryLine = temp;
+
+                    coordinateSystem.AxisX *= -1;
+                }
+            }
+
+            if (LeftMainObjList.Count > 0 ||
+                RightMainObjList.Count > 0 ||
+                LeftSecObjList.Count > 0 ||
+                RightSecObjList.Count > 0)
+            {
+                x = false;
+
+                testPlane.Add(LeftMainObjList);
+                testPlane.Add(RightMainObjList);
+                testPlane.Add(LeftSecObjList);
+                testPlane.Add(RightSecObjList);
+
+                testPlane.Begin(coordinateSystem);
+
+                Tekla.Structures.Geometry3d.Point point = new Tekla.Structures.Geometry3d.Point(1, 0, 0);
+
+                if (ReferenceSeamObject is ControlLine)
+                {
+                    LeftMainObjList.Sort(PolygonGeometry.CompareByX);
+
+                    if (Compare.GT(Tekla.Structures.Geometry3d.Distance.PointToPoint(LeftMainObjList[0], LeftMainObjList[LeftMainObjList.Count - 1]), 1000))
+                    {
+                        x = true;
+
+                        Vector dir = new Vector(LeftMainObjList[LeftMainObjList.Count - 1] - LeftMainObjList[0]);
+
+                        dir.Normalize();
+
+                        point = dir;
+
+                        testPlane.Add(point);
+
+                        testPlane.End();
+
+                        dir = new Vector(LeftMainObjList[LeftMainObjList.Count - 1] - LeftMainObjList[0]);
+
+                        dir.Normalize();
+
+                        coordinateSystem.AxisX.Z += dir.Z;
+
+                        coordinateSystem.AxisX.Normalize();
+
+                        testPlane.Begin(coordinateSystem);
+                    }
+                }
+
+                double minY = int.MaxValue;
+                double minZ = minY;
+
+                double maxY = int.MinValue;
+                double maxZ = minY;
+
+                PolygonGeometry.GetBoundingBox(LeftMainObjList, ref minY, ref minZ, ref maxY, ref maxZ);
+                PolygonGeometry.GetBoundingBox(RightMainObjList, ref minY, ref minZ, ref maxY, ref maxZ);
+
+                if (LeftSecObjList.Count > 0)
+                {
+                    PolygonGeometry.GetBoundingBox(LeftSecObjList, ref minY, ref minZ, ref maxY, ref maxZ);
+                }
+
+                if (RightSecObjList.Count > 0)
+                {
+                    PolygonGeometry.GetBoundingBox(RightSecObjList, ref minY, ref minZ, ref maxY, ref maxZ);
+                }
+
+                Tekla.Structures.Geometry3d.Point originPoint = new Tekla.Structures.Geometry3d.Point(0, minY, minZ);
+
+                testPlane.Add(originPoint);
+
+                testPlane.End();
+
+                coordinateSystem.Origin = originPoint;
+            }
+            #endregion
+
+            return coordinateSystem;
+        }
+
+        void SortObjectLists(bool a, bool c)
+        {
+            Constants.PolygonProperties slabBoundPoints = PolygonGeometry.GetPolygonBounds(new List<Tekla.Structures.Geometry3d.Point>() { baseLine.Point1, baseLine.Point2, endBoundaryLine.Point1, endBoundaryLine.Point2 });
+
+            LeftMainObjList.Sort(PolygonGeometry.CompareByX);
+
+            List<Tekla.Structures.Geometry3d.Point> leftMainObjList = PolygonGeometry.RemoveConsecutiveDuplicates(LeftMainObjList);
+
+            LeftMainObjList = leftMainObjList;
+
+            LeftSecInObjList = new List<Tekla.Structures.Geometry3d.Point>();
+
+            LeftMainObjList.ForEach(x => LeftSecInObjList.Add(new Tekla.Structures.Geometry3d.Point(x.X, x.Y, x.Z)));
+
+            LeftSecInObjList.Sort(PolygonGeometry.CompareByX);
+
+            List<Tekla.Structures.Geometry3d.Point> a1 = FiligreeGeometry.TrimPolygonToBounds(LeftMainObjList, settings.aMainFmin, baseLinePlane, rightSeamPlane, a, slabBoundPoints);
+
+            LeftMainObjList = a1;
+
+            RightMainObjList.Sort(PolygonGeometry.CompareByX);
+
+            List<Tekla.Structures.Geometry3d.Point> sortedRightMainObjList = PolygonGeometry.RemoveConsecutiveDuplicates(RightMainObjList);
+
+            RightMainObjList = sortedRightMainObjList;
+
+            RightSecInObjList = new List<Tekla.Structures.Geometry3d.Point>();
+
+            RightMainObjList.ForEach(x => RightSecInObjList.Add(new Tekla.Structures.Geometry3d.Point(x.X, x.Y, x.Z)));
+
+            RightSecInObjList.Sort(PolygonGeometry.CompareByX);
+
+            RightMainObjList = FiligreeGeometry.TrimPolygonToBounds(RightMainObjList, -settings.dMainFplus, baseLinePlane, rightSeamPlane, c, slabBoundPoints);
+
+            LeftSecObjList.Sort(PolygonGeometry.CompareByX);
+
+            LeftSecObjList = FiligreeGeometry.TrimPolygonToBounds(LeftSecObjList, -settings.aSecFmin, baseLinePlane, rightSeamPlane, false, slabBoundPoints);
+
+            LeftSecInObjList = FiligreeGeometry.TrimPolygonToBounds(LeftSecInObjList, -settings.aSecInFmin, baseLinePlane, rightSeamPlane, a, slabBoundPoints);
+
+            RightSecObjList.Sort(PolygonGeometry.CompareByX);
+
+            RightSecObjList = FiligreeGeometry.TrimPolygonToBounds(RightSecObjList, settings.dSecFplus, baseLinePlane, rightSeamPlane, false, slabBoundPoints);
+
+            RightSecInObjList = FiligreeGeometry.TrimPolygonToBounds(RightSecInObjList, settings.dSecInFplus, baseLinePlane, rightSeamPlane, c, slabBoundPoints);
+        }
+
+        Constants.PolygonProperties GetMainPolygonProperties()
+        {
+            Constants.PolygonProperties slabBoundPoints = PolygonGeometry.GetPolygonBounds(LeftMainObjList);
+
+            List<Tekla.Structures.Geometry3d.Point> rightMainObjList = RightMainObjList;
+
+            FiligreeGeometry.UpdateBounds(rightMainObjList, ref slabBoundPoints, false);
+
+            List<Tekla.Structures.Geometry3d.Point> leftSecInObjList = LeftSecInObjList;
+
+            FiligreeGeometry.UpdateBounds(leftSecInObjList, ref slabBoundPoints, false);
+
+            FiligreeGeometry.UpdateBounds(LeftSecObjList, ref slabBoundPoints, false);
+
+            FiligreeGeometry.UpdateBounds(RightSecInObjList, ref slabBoundPoints, false);
+
+            FiligreeGeometry.UpdateBounds(RightSecObjList, ref slabBoundPoints, false);
+
+            return slabBoundPoints;
+        }
+    }
+}
