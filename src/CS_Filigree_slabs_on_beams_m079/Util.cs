@@ -2,6 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using cs_net_lib;
 using ObnoLia;
+using Constants = ObnoLia.Constants;
 using T3D = Tekla.Structures.Geometry3d;
 using TSM = Tekla.Structures.Model;
 

@@ -6,8 +6,9 @@ using Tekla.Structures.Model.UI;
 using System.Linq;
 using System.Windows.Forms;
 using cs_net_lib;
-using cs_net_lib.Intersect;
+using static cs_net_lib.Intersect;
 using ObnoLia;
+using Constants = ObnoLia.Constants;
 
 internal static class FiligreeGeometry
 {
@@ -1204,7 +1205,7 @@ internal static class FiligreeGeometry
         UpdateMaxColumn(third, ref result, ref other);
         UpdateMaxColumn(fourth, ref result, ref other);
         UpdateMaxColumn(fifth, ref result, ref other);
-        if (rest.slabAdjustmentType != Constants.SlabAdjustmentType.RestSlabInsertEmpty && rest.slabColumnNumberList.Count > 0)
+        if (rest.slabAdjustmentType != Constants.SlabAdjustmentType.DefaultSlab && rest.slabColumnNumberList.Count > 0)
         {
             if (rest.slabDirection)
             {
@@ -1253,7 +1254,7 @@ internal static class FiligreeGeometry
 
     public static Constants.SlabDirection GetSlabDirection(Constants.SlabDefinition first, Constants.SlabDefinition second, Constants.SlabDefinition third, Constants.SlabDefinition fourth, Constants.SlabDefinition fifth, ref bool allCut)
     {
-        Constants.SlabDirection result = Constants.SlabDirection.NoDirections;
+        Constants.SlabDirection result = Constants.SlabDirection.Default;
         allCut = true;
         if (UpdateSlabDirection(first, ref result, ref allCut))
         {
@@ -1290,7 +1291,7 @@ internal static class FiligreeGeometry
 
     private static bool IsEmptySlab(Constants.SlabDefinition slab)
     {
-        return slab.slabAdjustmentType == Constants.SlabAdjustmentType.RestSlabInsertEmpty || slab.slabColumnNumberList.Count <= 0;
+        return slab.slabAdjustmentType == Constants.SlabAdjustmentType.DefaultSlab || slab.slabColumnNumberList.Count <= 0;
     }
 
     private static void UpdateMaxColumn(Constants.SlabDefinition slab, ref int maxInDirection, ref int maxOther)
@@ -1318,7 +1319,7 @@ internal static class FiligreeGeometry
     private static bool IsCutSlab(Constants.SlabDefinition slab)
     {
         Constants.SlabAdjustmentType slabAdjustmentType = slab.slabAdjustmentType;
-        if (slabAdjustmentType == Constants.SlabAdjustmentType.RestSlabCutExpand || slabAdjustmentType == Constants.SlabAdjustmentType.RestSlabCutLeftSide)
+        if (slabAdjustmentType == Constants.SlabAdjustmentType.RestSlabCutBothSides || slabAdjustmentType == Constants.SlabAdjustmentType.RestSlabCutLeftSide)
         {
             return true;
         }
@@ -1328,7 +1329,7 @@ internal static class FiligreeGeometry
     private static bool UpdateSlabDirection(Constants.SlabDefinition slab, ref Constants.SlabDirection direction, ref bool allCut)
     {
         bool result = true;
-        if (slab.slabAdjustmentType == Constants.SlabAdjustmentType.RestSlabInsertEmpty)
+        if (slab.slabAdjustmentType == Constants.SlabAdjustmentType.DefaultSlab)
         {
             return result;
         }

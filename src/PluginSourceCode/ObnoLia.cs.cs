@@ -66,9 +66,9 @@ namespace ObnoLia
         private Constants.SlabDefinition generatedSlabDefinition;
 
         private LineSegment baseLine;
-        private GeometricPlane baseLinePlane;
+        private GeometricPlane baseLinePlane = new GeometricPlane();
         private LineSegment endBoundaryLine;
-        private GeometricPlane rightSeamPlane;
+        private GeometricPlane rightSeamPlane = new GeometricPlane();
 
         private List<List<Part>> partGroups;
         private List<Point> cornerPointsA;

@@ -335,14 +335,14 @@ namespace ObnoLia
 				}
 				else
 				{
-					angleX = System.Math.Atan(settings.bri * 0.01 * leftOffset / leftOffset);
+					angleX = System.Math.Atan(settings.bri * 0.01);
 				}
 			}
 			if (cs_net_lib.Compare.NZ(settings.brk))
 			{
 				if (settings.brl == 0)
 				{
-					angleY = System.Math.Atan(settings.brk * 0.01 * height / height);
+					angleY = System.Math.Atan(settings.brk * 0.01);
 					return;
 				}
 				angleY = cs_net_lib.Constants.DEG_TO_RAD * angleY;
@@ -525,7 +525,7 @@ namespace ObnoLia
 			if (isOpposite || cut != Constants.CutWithPlane.NoCut || index < 0 || index >= contour.Count)
 			{
 				Tekla.Structures.Geometry3d.Point contourPoint = null;
-				if (cut == Constants.CutWithPlane.Start || cut == Constants.CutWithPlane.NoCut && (isStart && !isOpposite || isOpposite && !isStart))
+				if (cut == Constants.CutWithPlane.CutStartPlane || cut == Constants.CutWithPlane.NoCut && (isStart && !isOpposite || isOpposite && !isStart))
 				{
 					if (cs_net_lib.Compare.GE(contour[0].X, plane.Origin.X))
 					{

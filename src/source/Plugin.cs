@@ -628,7 +628,7 @@ namespace ObnoLia
 			                                                  settings.SlabDefinition3,
 			                                                  settings.SlabDefinition4,
 			                                                  settings.SlabDefinition5);
-			mthis.useDefaultProcedure = argh;
+			mthis.useDefaultProcedure = !argh;
 			#endregion
 
 			int opcr;
@@ -639,7 +639,7 @@ namespace ObnoLia
 			                                                   settings.SlabDefinition5,
 			                                                   generatedSlabDefinition, out opcr);
 			
-			Constants.SlabDirection eins = Constants.SlabDirection.NoDirection;
+			Constants.SlabDirection eins = Constants.SlabDirection.Default;
 			bool diag = false;
 			if(!useDefaultProcedure)
 				eins = FiligreeGeometry.GetSlabDirection(settings.SlabDefinition1,

@@ -130,7 +130,7 @@ namespace ObnoLia
                 if (result != null)
                 {
                     finalResult = GetShapeWithMoveApply(result);
-                    if (shapeType != Constants.SlabRightAnglesShape.Rectangular)
+                    if (shapeType != Constants.SlabRightAnglesShape.Default)
                     {
                         PolygonGeometry.AdjustRightAngles(ref finalResult, shapeType, edgeAngle, halfOnlyPointIndex);
                         finalResult = GetShapeWithMoveApply(finalResult, true);
@@ -334,7 +334,7 @@ namespace ObnoLia
                 {
                     finalResult = GetShapeWithMoveApply(result);
 
-                    if (shapeType != Constants.SlabRightAnglesShape.Rectangular)
+                    if (shapeType != Constants.SlabRightAnglesShape.Default)
                     {
                         PolygonGeometry.AdjustRightAngles(ref finalResult, shapeType, edgeAngle, halfOnlyPointIndex);
                         finalResult = GetShapeWithMoveApply(finalResult, true);

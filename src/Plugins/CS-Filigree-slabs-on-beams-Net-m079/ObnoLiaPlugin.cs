@@ -20,9 +20,9 @@ namespace ObnoLia
             FiligreeObject.ListType listType;
 
             if (isPrimary)
-                listType = FiligreeObject.ListType.PRIMARY;
+                listType = FiligreeObject.ListType.Left;
             else
-                listType = FiligreeObject.ListType.SECONDARY;
+                listType = FiligreeObject.ListType.Right;
 
             if (settings.bsy == 1 && points.Count == 4)
             {
@@ -233,7 +233,7 @@ namespace ObnoLia
                 {
                     basePolygons[0].Contour.ForEach(delegate (ClipperLib.IntPoint n)
                     {
-                        points.Add(new Point(n.X, n.Y, 0));
+                        points.Add(BasePolygonCreator.ToPoint(n));
                     });
                 }
                 outlines.Add(points);

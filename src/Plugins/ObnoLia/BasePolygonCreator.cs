@@ -5,7 +5,7 @@ using ClipperLib;
 using cs_net_lib;
 using Tekla.Structures.Geometry3d;
 using Tekla.Structures.Model;
-using Tekla.Structures.Model.Solid;
+using static Tekla.Structures.Model.Solid;
 using Tekla.Structures.Solid;
 
 namespace ObnoLia

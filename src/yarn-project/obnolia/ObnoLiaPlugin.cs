@@ -8,45 +8,8 @@ using Tekla.Structures.Plugins;
 
 namespace ObnoLia
 {
-    [Plugin("ObnoLia")]
-    [PluginUserInterface("ObnoLia.ObnoLiaForm")]
-    [InputObjectDependency(InputObjectDependency.GEOMETRY_DEPENDENT)]
     public partial class ObnoLiaPlugin : PluginBase
     {
-        #region Fields
-
-        PluginSettings settings;
-
-        Model model;
-
-        public bool useDefaultProcedure = false;
-
-        LineSegment baseLine = new LineSegment();
-        GeometricPlane baseLinePlane = new GeometricPlane();
-
-        LineSegment endBoundaryLine = new LineSegment();
-        GeometricPlane rightSeamPlane = new GeometricPlane();
-
-        List<List<Part>> partGroups = new List<List<Part>>(); // Каждый элемент списка содержит список деталей
-
-        List<FiligreeObject> filigreeObjects = new List<FiligreeObject>();             // Каждый элемент списка содержит один филигранный блок
-        List<Constants.ShapeStruct> leftShapeStructs = new List<Constants.ShapeStruct>();    // Структура, которая включает всю информацию о разделке торца одного филигранной балки
-
-        List<FiligreeObject> rightFiligreeObjects = new List<FiligreeObject>();
-        List<Constants.ShapeStruct> primaryShapes = new List<Constants.ShapeStruct>();
-
-        List<FiligreeObject> endFiligrees = new List<FiligreeObject>();
-        List<Constants.ShapeStruct> endShapes = new List<Constants.ShapeStruct>();
-
-        List<Fitting> fittings = new List<Fitting>();                                          // Cписок соединений обрезки филигранных балок
-
-        Constants.PointTolerance pointTolerance = Constants.PointTolerance.Normal;               // Настройка точности определения точек пересечения
-        List<double> dimensions = new List<double>();                                       // Отклонение
-
-        private double angleX;
-        private double angleY;
-        #endregion
-
         /// <summary>
         /// Shape settings for the end of the filigree beam.
         /// </summary>

@@ -200,7 +200,7 @@ namespace ObnoLia
               Vector axisX = new Vector(slopedCoordination.Origin - (Point) oldPoint);
               axisX.Normalize();
               slopedCoordination.AxisX = axisX;
-              if (settings.filigreeType == 0 || currentSlabDefinition.slabAdjustmentType != Constants.SlabAdjustmentTypes.NONE)
+              if (settings.filigreeType == 0 || currentSlabDefinition.slabAdjustmentType != Constants.SlabAdjustmentType.DefaultSlab)
               {
                 setPlane1.Begin(slopedCoordination.Origin, slopedCoordination.AxisX, loftTopVector);
                 CoordinateSystem coordinateSystem = new CoordinateSystem(slopedCoordination.Origin, slopedCoordination.AxisX, loftTopVector);
@@ -404,7 +404,7 @@ namespace ObnoLia
             leftOffset = num3;
           else if (!isLeftSide && Compare.GT(num3, height))
             height = num3;
-          if (settings.filigreeType == 0 || currentSlabDefinition.slabAdjustmentType != Constants.SlabAdjustmentTypes.NONE)
+          if (settings.filigreeType == 0 || currentSlabDefinition.slabAdjustmentType != Constants.SlabAdjustmentType.DefaultSlab)
           {
             setPlane1.Begin(filigreeCoordiante.Origin, filigreeCoordiante.AxisX, loftTopVector);
             CoordinateSystem coordinateSystem = new CoordinateSystem(filigreeCoordiante.Origin, filigreeCoordiante.AxisX, loftTopVector);
