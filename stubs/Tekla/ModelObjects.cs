@@ -1,7 +1,6 @@
 // Stand-in for Tekla Structures' Open API: the model objects of Tekla.Structures.Model (parts, contours, control
 // objects, fittings, cuts, assemblies). Values stay on the instance until Insert/Modify store a copy in global
 // coordinates; Select and the enumerators read the stored copy back in the current work plane.
-using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
@@ -372,12 +371,9 @@ namespace Tekla.Structures.Model
         {
             foreach (Assembly other in Model.Objects.Values.OfType<Assembly>().Where(a => a.Identifier.ID != Identifier.ID).ToList())
             {
-                if (other.Parts.Count > 0 && Parts.Contains(other.Parts[0]))
-                {
-                    Parts.AddRange(other.Parts.Except(Parts).ToList());
-                    Model.Objects.Remove(other.Identifier.ID);
-                }
-                else other.Parts.RemoveAll(Parts.Contains);
+                if (Parts.Contains(other.Parts[0])) Parts.AddRange(other.Parts.Except(Parts).ToList());
+                other.Parts.RemoveAll(Parts.Contains);
+                if (other.Parts.Count == 0) Model.Objects.Remove(other.Identifier.ID);
             }
             return Stored == null ? Insert() : base.Modify();
         }

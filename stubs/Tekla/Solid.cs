@@ -16,7 +16,7 @@ namespace Tekla.Structures.Model
     {
         public enum SolidCreationTypeEnum { NORMAL, HIGH_ACCURACY }
 
-        internal const double Epsilon = 1e-6;
+        internal const double Epsilon = 1e-4;
         private readonly Matrix toLocal = Model.ToLocal, toGlobal = Model.ToGlobal;
         private readonly Body body;
         private List<List<List<Point>>> faces;
@@ -44,7 +44,7 @@ namespace Tekla.Structures.Model
             Point origin = toGlobal.Transform(point1);
             Vector axisX = new Vector(toGlobal.Transform(point2) - origin).GetNormal();
             Vector axisY = axisX.Cross(new Vector(toGlobal.Transform(point3) - origin)).Cross(axisX).GetNormal();
-            return body.Clip(origin, axisX, axisY, body.Section(origin, axisX, axisY), -1)
+            return body.Clip(origin, axisX, axisY, body.Section(origin, axisX, axisY), -1, false)
                 .Select(polygon => new ArrayList(Local(polygon).Select(loop => new ArrayList(loop)).ToList())).GetEnumerator();
         }
 
@@ -84,7 +84,7 @@ namespace Tekla.Structures.Model
         }
 
         // The profile's extents across the beam (Y, Z) after the rotation, and their lower bounds by depth and plane.
-        private static double[] Section(Part part, out double y0, out double z0)
+        private static double[] Extent(Part part, out double y0, out double z0)
         {
             double[] size = part.Profile.Size();
             bool turned = part.Position.Rotation == Position.RotationEnum.TOP || part.Position.Rotation == Position.RotationEnum.BELOW;
@@ -97,7 +97,7 @@ namespace Tekla.Structures.Model
         internal static Body OfBeam(Beam beam)
         {
             double y0, z0;
-            double[] extent = Section(beam, out y0, out z0);
+            double[] extent = Extent(beam, out y0, out z0);
             Body body = new Body { axes = BeamAxes(beam.StartPoint, beam.EndPoint), O = beam.StartPoint };
             body.low = new[] { 0, y0, z0 };
             body.high = new[] { Distance.PointToPoint(beam.StartPoint, beam.EndPoint), y0 + extent[0], z0 + extent[1] };
@@ -105,7 +105,8 @@ namespace Tekla.Structures.Model
             return body;
         }
 
-        // A plate: its contour (projected on its plane) extruded by the thickness; the normal points up (+Z, else +Y, else +X).
+        // A plate: its contour (projected on its plane) extruded by the thickness; the normal follows the contour's order
+        // (right hand: counterclockwise seen from above = up), so FRONT is above a counterclockwise contour.
         internal static Body OfPlate(ContourPlate plate)
         {
             List<Point> points = plate.Contour.ContourPoints.Cast<Point>().ToList();
@@ -116,7 +117,6 @@ namespace Tekla.Structures.Model
                 n = new Vector(n.X + (p.Y - q.Y) * (p.Z + q.Z), n.Y + (p.Z - q.Z) * (p.X + q.X), n.Z + (p.X - q.X) * (p.Y + q.Y));
             }
             n = n.GetNormal();
-            if (n.Z < -Parallel || Math.Abs(n.Z) <= Parallel && (n.Y < -Parallel || Math.Abs(n.Y) <= Parallel && n.X < 0)) n = -1 * n;
             Vector edge = new Vector(points[1] - points[0]);
             Vector u = new Vector(edge - edge.Dot(n) * n).GetNormal();
             double t = plate.Profile.Size()[0], z0 = Lower((int)plate.Position.Depth, t);
@@ -130,7 +130,7 @@ namespace Tekla.Structures.Model
         {
             List<Point> points = beam.Contour.ContourPoints.Cast<Point>().ToList();
             double y0, z0;
-            double[] extent = Section(beam, out y0, out z0);
+            double[] extent = Extent(beam, out y0, out z0);
             Vector[] axes = BeamAxes(points[0], points[1]);
             Body body = new Body { O = points[0], U = axes[0], V = axes[1].Cross(axes[0]), N = axes[1], Z = { y0, y0 + extent[0] } };
             List<PointD> line = points.Select(p => new PointD(Dot(p, body.O, body.U), Dot(p, body.O, body.V))).ToList();
@@ -285,7 +285,7 @@ namespace Tekla.Structures.Model
             {
                 if (corners.All(p => Dot(p, clips[j].Item1, clips[j].Item2) >= -Eps)) continue;
                 Vector normal = -1 * clips[j].Item2, a = Perpendicular(normal), b = normal.Cross(a);
-                faces.AddRange(Clip(clips[j].Item1, a, b, Section(clips[j].Item1, a, b), j));
+                faces.AddRange(Clip(clips[j].Item1, a, b, Clipper.Intersect(Section(clips[j].Item1, a, b, -1), Section(clips[j].Item1, a, b, 1), FillRule.NonZero, Precision), j));
             }
             return faces;
         }
@@ -319,8 +319,9 @@ namespace Tekla.Structures.Model
         }
 
         // The region (in the frame o + s*a + t*b) cut by every clipping half-space but the one skipped: polygons as
-        // global loops, the outer loop first, then its holes.
-        internal List<List<List<Point>>> Clip(Point o, Vector a, Vector b, PathsD region, int skip)
+        // global loops, the outer loop first, then its holes. A face (outward normal a x b) lying in a clipping plane
+        // is dropped when its material is on the removed side.
+        internal List<List<List<Point>>> Clip(Point o, Vector a, Vector b, PathsD region, int skip, bool face = true)
         {
             var polygons = new List<List<List<Point>>>();
             if (region.Count == 0) return polygons;
@@ -328,8 +329,9 @@ namespace Tekla.Structures.Model
             for (int j = 0; j < clips.Count && window.Count > 2; j++)
             {
                 double c = Dot(o, clips[j].Item1, clips[j].Item2), da = a.Dot(clips[j].Item2), db = b.Dot(clips[j].Item2);
-                if (j == skip || Math.Abs(da) < Parallel && Math.Abs(db) < Parallel && c >= -Eps) continue;
-                window = Convex(window, p => c + da * p.x + db * p.y);
+                if (j == skip) continue;
+                if (Math.Abs(da) >= Parallel || Math.Abs(db) >= Parallel) window = Convex(window, p => c + da * p.x + db * p.y);
+                else if (c < -Eps || c <= Eps && face && a.Cross(b).Dot(clips[j].Item2) > 0) return polygons;
             }
             if (window.Count < 3) return polygons;
             ClipperD clipper = new ClipperD(Precision);
@@ -356,7 +358,8 @@ namespace Tekla.Structures.Model
         }
 
         // The unclipped layers' section by the plane through q spanned by a, b (orthonormal), in that plane's frame.
-        internal PathsD Section(Point q, Vector a, Vector b)
+        // Side 1 / -1: the material just in front of / behind the plane (normal a x b), without faces lying in it.
+        internal PathsD Section(Point q, Vector a, Vector b, int side = 0)
         {
             Vector m = a.Cross(b);
             double mn = m.Dot(N), um = U.Dot(m), vm = V.Dot(m), c0 = Dot(O, q, m);
@@ -366,10 +369,10 @@ namespace Tekla.Structures.Model
             {
                 if (Math.Abs(mn) > 1 - Parallel)
                 {
-                    double z = -c0 / mn;
-                    if (z >= Z[i] - Eps && z <= Z[i + 1] + Eps) pieces.AddRange(R[i].Select(path => new PathD(path.Select(p => flat(At(p.x, p.y, z))))));
+                    double z = -c0 / mn, moved = z + side * Math.Sign(mn) * 2 * Eps;
+                    if (side == 0 ? z >= Z[i] - Eps && z <= Z[i + 1] + Eps : moved > Z[i] && moved < Z[i + 1]) pieces.AddRange(R[i].Select(path => new PathD(path.Select(p => flat(At(p.x, p.y, z))))));
                 }
-                else if (Math.Abs(mn) < Parallel)
+                else if (Math.Abs(mn) < 1e-6)
                 {
                     // The section line c0 + u*um + v*vm = 0 crosses the region in intervals s (even-odd over all edges).
                     double length = Math.Sqrt(um * um + vm * vm), du = -vm / length, dv = um / length, u0 = -c0 * um / (length * length), v0 = -c0 * vm / (length * length);
@@ -379,7 +382,7 @@ namespace Tekla.Structures.Model
                         {
                             PointD p = path[k], r = path[(k + 1) % path.Count];
                             double gp = (c0 + p.x * um + p.y * vm) / length, gr = (c0 + r.x * um + r.y * vm) / length;
-                            if (gp > Eps == gr > Eps) continue;
+                            if (gp > (side < 0 ? -Eps : Eps) == gr > (side < 0 ? -Eps : Eps)) continue;
                             double t = gp / (gp - gr);
                             crossings.Add((p.x + t * (r.x - p.x)) * du + (p.y + t * (r.y - p.y)) * dv);
                         }
