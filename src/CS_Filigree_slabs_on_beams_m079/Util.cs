@@ -1234,10 +1234,6 @@ internal static class PolygonGeometry
                 }
 
                 answer.Y -= shift;
-                points.ForEach(delegate(T3D.Point a)
-                {
-                    a.Y -= shift;
-                });
             }
 
             if (moveSecondSide)

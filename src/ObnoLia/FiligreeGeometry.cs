@@ -1157,7 +1157,7 @@ internal static class FiligreeGeometry
     public static List<double> ParseDoubles(string text)
     {
         List<double> list = new List<double>();
-        text = text.Replace('.', ',');
+        text = text.Replace(',', '.');
         List<string> parts = new List<string>();
         Input.ParseStringList(text, ref parts);
         for (int i = 0; i < parts.Count; i++)
@@ -1165,7 +1165,7 @@ internal static class FiligreeGeometry
             if (parts[i] != string.Empty)
             {
                 double item;
-                if (double.TryParse(parts[i], out item))
+                if (double.TryParse(parts[i], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out item))
                 {
                     list.Add(item);
                 }

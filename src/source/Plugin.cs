@@ -684,7 +684,7 @@ namespace ObnoLia
 			Point pt1 = null;
 			
 			#region Default case 1
-			if (eins != Constants.SlabDirection.StartDirection && !diag)
+			if (eins != Constants.SlabDirection.StartDirection && !(diag && eins == Constants.SlabDirection.BothDirections))
 			{
 				origin.X = x;
 				pl.Origin = origin;

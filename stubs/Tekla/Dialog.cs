@@ -58,6 +58,13 @@ namespace Tekla.Structures.Dialog
         public void Modify() { WriteFile(InputFile, true); }
         public void Get() { ReadFile(InputFile); }
 
+        // Like Tekla, the dialog opens with the "standard" set when there is one.
+        protected override void OnLoad(EventArgs e)
+        {
+            base.OnLoad(e);
+            ReadFile(Path.Combine(AttributeFolder, "standard." + PluginName));
+        }
+
         public void ToggleSelection()
         {
             List<CheckBox> filters = structuresExtender.Bindings.Where(b => b.Value.IsFilter).Select(b => (CheckBox)b.Key).ToList();

@@ -21,6 +21,7 @@ namespace ObnoLia.Tests
 		public ObnoLiaPlugin Plugin;
 		public List<InputDefinition> Input;
 		public string Folder;
+		public StringWriter Printed;
 
 		static string FindSample()
 		{
@@ -36,7 +37,7 @@ namespace ObnoLia.Tests
 			Model model = new Model();
 			ModelObjectEnumerator all = model.GetModelObjectSelector().GetAllObjects();
 			while (all.MoveNext())
-				all.Current.Delete();
+				all.Current?.Delete();
 			model.GetWorkPlaneHandler().SetCurrentTransformationPlane(new TransformationPlane());
 			Folder = Path.Combine(Path.GetTempPath(), "obnolia-" + Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(Folder);
@@ -57,7 +58,7 @@ namespace ObnoLia.Tests
 			try
 			{
 				Console.SetIn(new StringReader(typed + "\n"));
-				Console.SetOut(new StringWriter());
+				Console.SetOut(Printed = new StringWriter());
 				return Input = Plugin.DefineInput();
 			}
 			finally
