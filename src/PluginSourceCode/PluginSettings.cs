@@ -159,12 +159,12 @@ namespace ObnoLia
             bth = GetSlabDefinition(data.SlabDirection4, data.SlabColumnNumberList4, data.SlabAdjustmentType4, data.SlabProfile4, data.SlabProfileWidth4, data.SlabPosition4, data.SlabClass4, ref wasAdjustRest);
             bti = GetSlabDefinition(data.SlabDirection5, data.SlabColumnNumberList5, data.SlabAdjustmentType5, data.SlabProfile5, data.SlabProfileWidth5, data.SlabPosition5, data.SlabClass5, ref wasAdjustRest);
 
-            btj = FiligreeGeometry.ParseStrings(data.cutoutClass1 ?? string.Empty);
-            btk = FiligreeGeometry.ParseDoubles(data.cutoutOffset1 ?? string.Empty);
-            btl = FiligreeGeometry.ParseStrings(data.cutoutClass2 ?? string.Empty);
-            btm = FiligreeGeometry.ParseDoubles(data.cutoutOffset2 ?? string.Empty);
-            btn = FiligreeGeometry.ParseStrings(data.cutoutClass3 ?? string.Empty);
-            bto = FiligreeGeometry.ParseDoubles(data.cutoutOffset3 ?? string.Empty);
+            btj = FiligreeGeometry.ParseStrings(data.cutoutClass1);
+            btk = FiligreeGeometry.ParseDoubles(data.cutoutOffset1);
+            btl = FiligreeGeometry.ParseStrings(data.cutoutClass2);
+            btm = FiligreeGeometry.ParseDoubles(data.cutoutOffset2);
+            btn = FiligreeGeometry.ParseStrings(data.cutoutClass3);
+            bto = FiligreeGeometry.ParseDoubles(data.cutoutOffset3);
 
             btp = data.LeftBorder; btq = data.LeftBorderProfile; btr = data.LeftBorderPrefix; bts = data.LeftBorderPrefix2;
             btt = data.LeftBorderStartNum; btu = data.LeftBorderStartNum2; btv = data.LeftBorderName; btw = data.LeftBorderClass;
@@ -181,7 +181,7 @@ namespace ObnoLia
             return new Constants.SlabDefinition
             {
                 slabDirection = direction == 0,
-                slabColumnNumberList = FiligreeGeometry.ParseIntegers(columns ?? string.Empty),
+                slabColumnNumberList = FiligreeGeometry.ParseIntegers(columns),
                 slabAdjustmentType = Constants.GetSlabAdjustmentType(adjustment, ref wasAdjustRest),
                 slabProfile = profile,
                 slabProfileWidth = width,
