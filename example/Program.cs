@@ -1,5 +1,6 @@
 // Host program: does Tekla Structures' part for the ObnoLia plug-in (model file, attribute file, picks, run; or the dialog).
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
@@ -7,6 +8,7 @@ using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using ObnoLia;
+using Tekla.Structures;
 using Tekla.Structures.Geometry3d;
 using Tekla.Structures.Model;
 using Tekla.Structures.Plugins;
@@ -34,7 +36,10 @@ public static class Program
 		ObnoLiaPlugin plugin = new ObnoLiaPlugin(ReadAttributes(Path.Combine(folder, "ObnoLia.inp")));
 		List<InputDefinition> input = plugin.DefineInput();
 		if (input != null)
+		{
+			Console.WriteLine("Input: " + string.Join(" | ", input.Select(d => string.Join(" ", (d.GetInput() as ArrayList ?? new ArrayList { d.GetInput() }).Cast<Identifier>().Select(id => id.ID)))));
 			plugin.Run(input);
+		}
 		ModelObjectEnumerator all = model.GetModelObjectSelector().GetAllObjects();
 		while (all.MoveNext())
 		{
