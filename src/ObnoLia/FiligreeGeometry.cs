@@ -236,7 +236,7 @@ internal static class FiligreeGeometry
             CoordinateSystem edgeSystem;
             Vector edgeDirection;
             GeometricPlane edgePlane = ComputeEdgePlane(firstPlane, secondPlane, points, lowestIndex, out edgeSystem, out edgeDirection);
-            if (edgePlane != null)
+            if (edgeSystem != null)
             {
                 int belowIndex = FindFirstPointBelow(points, edgeSystem, model);
                 if (lowestIndex != belowIndex && belowIndex >= 0)

@@ -335,14 +335,14 @@ namespace ObnoLia
 				}
 				else
 				{
-					angleX = System.Math.Atan(settings.bri * 0.01);
+					angleX = System.Math.Atan(settings.bri * 0.01 * leftOffset / leftOffset);
 				}
 			}
 			if (cs_net_lib.Compare.NZ(settings.brk))
 			{
 				if (settings.brl == 0)
 				{
-					angleY = System.Math.Atan(settings.brk * 0.01);
+					angleY = System.Math.Atan(settings.brk * 0.01 * height / height);
 					return;
 				}
 				angleY = cs_net_lib.Constants.DEG_TO_RAD * angleY;

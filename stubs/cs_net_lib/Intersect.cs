@@ -28,6 +28,8 @@ namespace cs_net_lib
             public List<List<Point>> PlaneIntersectList(List<List<Point>> faces, Point point1, Point point2, Point point3)
             {
                 Vector normal = new Vector(point2 - point1).Cross(new Vector(point3 - point1)).GetNormal();
+                // A plane touching the solid's face gives that face whichever way the plane points.
+                if (faces.All(f => f == null || f.All(p => normal.Dot(new Vector(p - point1)) >= -Tolerance))) normal = -1 * normal;
                 var segments = new List<Point[]>();
                 foreach (List<List<Point>> face in Faces(faces))
                 {

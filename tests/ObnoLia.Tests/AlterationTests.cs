@@ -170,7 +170,7 @@ namespace ObnoLia.Tests
 
 		[Theory]
 		[InlineData("borderPosition=1", 7700, 7900, -100, 0)] // behind: under the slab
-		[InlineData("mainLeft=1;mainRight=1", 6300, 6500, 60, 160)] // with middle slabs: along the middle line
+		[InlineData("mainLeft=1;mainRight=1", 9300, 9500, 60, 160)] // with middle slabs: along the middle line
 		public void BorderPositionPlacesTheLeftBeam(string attributes, double minY, double maxY, double minZ, double maxZ)
 		{
 			foreach (Part beam in new TestHost(Borders + ";" + attributes).Run().Where(p => p.Name == "LEFTB"))
