@@ -15,9 +15,8 @@ namespace Tekla.Structures.Filtering
         internal abstract object Evaluate(Part part);
     }
 
-    public abstract class DataFilterExpression : FilterExpression { }
-    public abstract class StringFilterExpression : DataFilterExpression { }
-    public abstract class NumericFilterExpression : DataFilterExpression { }
+    public abstract class StringFilterExpression : FilterExpression { }
+    public abstract class NumericFilterExpression : FilterExpression { }
 
     public class StringConstantFilterExpression : StringFilterExpression
     {

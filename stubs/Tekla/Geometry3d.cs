@@ -84,7 +84,6 @@ namespace Tekla.Structures.Geometry3d
         public LineSegment() : this(new Point(), new Point()) { }
         public LineSegment(Point point1, Point point2) { Point1 = new Point(point1); Point2 = new Point(point2); }
 
-        public double Length() { return Distance.PointToPoint(Point1, Point2); }
         public Vector GetDirectionVector() { return new Vector(Point2 - Point1); }
     }
 
@@ -95,7 +94,6 @@ namespace Tekla.Structures.Geometry3d
 
         public Line(Point point1, Point point2) { Origin = new Point(point1); Direction = new Vector(point2 - point1); }
         public Line(Point origin, Vector direction) { Origin = new Point(origin); Direction = new Vector(direction); }
-        public Line(LineSegment lineSegment) : this(lineSegment.Point1, lineSegment.Point2) { }
     }
 
     public class CoordinateSystem
@@ -221,8 +219,6 @@ namespace Tekla.Structures.Geometry3d
                 result[column] = point.X * values[0, column] + point.Y * values[1, column] + point.Z * values[2, column] + values[3, column];
             return new Point(result[0], result[1], result[2]);
         }
-
-        public static Point operator *(Matrix matrix, Point point) { return matrix.Transform(point); }
     }
 
     public static class MatrixFactory

@@ -31,13 +31,11 @@ namespace Tekla.Structures.Model
         public WorkPlaneHandler GetWorkPlaneHandler() { return new WorkPlaneHandler(); }
         public ModelObjectSelector GetModelObjectSelector() { return new ModelObjectSelector(); }
         public ModelObject SelectModelObject(Identifier identifier) { return Get(identifier.ID); }
-        public bool CommitChanges() { return true; }
     }
 
     public class ModelInfo
     {
         public string ModelPath { get; set; } = Directory.GetCurrentDirectory();
-        public string ModelName { get { return Path.GetFileName(ModelPath.TrimEnd('/', '\\')); } }
     }
 
     public class WorkPlaneHandler
@@ -73,7 +71,7 @@ namespace Tekla.Structures.Model
                 List<Point> points = o is Part part ? part.GetSolid().Vertices() : o is ControlLine line ? new List<Point> { line.Line.Point1, line.Line.Point2 }
                     : o is ControlPoint point ? new List<Point> { point.Point } : null;
                 if (points == null || points.Count == 0) return false;
-                Func<Func<Point, double>, bool> overlaps = c => points.Min(c) <= c(MaxPoint) + Solid.Epsilon && points.Max(c) >= c(MinPoint) - Solid.Epsilon;
+                Func<Func<Point, double>, bool> overlaps = c => points.Min(c) <= c(MaxPoint) + Point.Epsilon && points.Max(c) >= c(MinPoint) - Point.Epsilon;
                 return overlaps(p => p.X) && overlaps(p => p.Y) && overlaps(p => p.Z);
             });
         }
@@ -111,7 +109,6 @@ namespace Tekla.Structures.Model
         object IEnumerator.Current { get { return Current; } }
         public bool MoveNext() { return ++index < ids.Count; }
         public void Reset() { index = -1; }
-        public int GetSize() { return ids.Count; }
         public IEnumerator GetEnumerator() { return this; }
     }
 }

@@ -32,6 +32,9 @@ namespace Tekla.Structures.Model
 
         internal ModelObject Stored { get { ModelObject stored; return Model.Objects.TryGetValue(Identifier.ID, out stored) ? stored : null; } }
 
+        // The object as the model holds it (the instance's values in global coordinates while it is not inserted).
+        internal ModelObject Global { get { return Stored ?? Clone(Model.ToGlobal); } }
+
         // Inserting an object that is already in the model inserts a copy with a new identifier.
         public virtual bool Insert()
         {
@@ -68,7 +71,7 @@ namespace Tekla.Structures.Model
 
         public CoordinateSystem GetCoordinateSystem()
         {
-            CoordinateSystem global = (Stored ?? Clone(Model.ToGlobal)).GlobalCoordinateSystem();
+            CoordinateSystem global = Global.GlobalCoordinateSystem();
             return new CoordinateSystem(Map(Model.ToLocal, global.Origin), Map(Model.ToLocal, global.AxisX), Map(Model.ToLocal, global.AxisY));
         }
 
@@ -107,7 +110,7 @@ namespace Tekla.Structures.Model
         internal abstract Body GlobalBody();
 
         public Solid GetSolid() { return GetSolid(Solid.SolidCreationTypeEnum.NORMAL); }
-        public Solid GetSolid(Solid.SolidCreationTypeEnum solidCreationType) { return new Solid((Part)(Stored ?? Clone(Model.ToGlobal))); }
+        public Solid GetSolid(Solid.SolidCreationTypeEnum solidCreationType) { return new Solid((Part)Global); }
 
         // Written to the model at once, as in Tekla.
         public bool SetUserProperty(string name, string value)
@@ -138,11 +141,10 @@ namespace Tekla.Structures.Model
 
     public class Beam : Part
     {
-        public Beam() { }
         public Beam(Point startPoint, Point endPoint) { StartPoint = startPoint; EndPoint = endPoint; }
 
-        public Point StartPoint { get; set; } = new Point();
-        public Point EndPoint { get; set; } = new Point();
+        public Point StartPoint { get; set; }
+        public Point EndPoint { get; set; }
 
         internal override void CopyFrom(ModelObject source, Matrix matrix)
         {
@@ -218,10 +220,9 @@ namespace Tekla.Structures.Model
 
     public class ContourPoint : Point
     {
-        public ContourPoint() { }
         public ContourPoint(Point point, Chamfer chamfer) : base(point) { Chamfer = chamfer ?? new Chamfer(); }
 
-        public Chamfer Chamfer { get; set; } = new Chamfer();
+        public Chamfer Chamfer { get; set; }
     }
 
     // Only the Z offset is kept; the stand-in's solids do not chamfer.
@@ -248,10 +249,9 @@ namespace Tekla.Structures.Model
 
     public class ControlPoint : ModelObject
     {
-        public ControlPoint() { }
         public ControlPoint(Point point) { Point = point; }
 
-        public Point Point { get; set; } = new Point();
+        public Point Point { get; set; }
 
         internal override void CopyFrom(ModelObject source, Matrix matrix) { Point = Map(matrix, ((ControlPoint)source).Point); }
     }
@@ -347,7 +347,7 @@ namespace Tekla.Structures.Model
         public override bool Insert()
         {
             if (OperativePart == null) return false;
-            Cutter = ((Part)(OperativePart.Stored ?? OperativePart.Clone(Model.ToGlobal))).GlobalBody();
+            Cutter = ((Part)OperativePart.Global).GlobalBody();
             return base.Insert();
         }
     }
@@ -364,7 +364,6 @@ namespace Tekla.Structures.Model
         }
 
         public ModelObject GetMainPart() { return Model.Get(Parts[0]); }
-        public ArrayList GetSecondaries() { return new ArrayList(Parts.Skip(1).Select(Model.Get).Where(o => o != null).ToList()); }
 
         // Parts added here leave their former assemblies; an added main part brings its whole assembly.
         public override bool Modify()

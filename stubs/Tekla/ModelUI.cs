@@ -16,9 +16,8 @@ namespace Tekla.Structures.Model.UI
         {
             Console.WriteLine(Prompt);
             string line = Console.ReadLine() ?? string.Empty;
-            int id = 0;
             return new ModelObjectEnumerator(line.Split(new[] { ' ', ',', '\t' }, StringSplitOptions.RemoveEmptyEntries)
-                .Where(s => int.TryParse(s, out id) && Model.Objects.ContainsKey(id)).Select(int.Parse));
+                .Select(s => int.TryParse(s, out int id) ? id : 0).Where(Model.Objects.ContainsKey));
         }
 
         public ModelObject PickObject(PickObjectEnum Enum, string Prompt)
@@ -30,11 +29,7 @@ namespace Tekla.Structures.Model.UI
 
     public class Color
     {
-        public Color(double Red, double Green, double Blue) { this.Red = Red; this.Green = Green; this.Blue = Blue; }
-
-        public double Red { get; }
-        public double Green { get; }
-        public double Blue { get; }
+        public Color(double Red, double Green, double Blue) { }
     }
 
     // Temporary graphics are not shown here.

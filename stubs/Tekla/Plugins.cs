@@ -7,7 +7,7 @@ namespace Tekla.Structures.Plugins
 {
     public abstract class PluginBase
     {
-        public enum InputObjectDependency { NOT_DEPENDENT, GEOMETRY_DEPENDENT }
+        public enum InputObjectDependency { NOT_DEPENDENT }
 
         public abstract List<InputDefinition> DefineInput();
         public abstract bool Run(List<InputDefinition> Input);
@@ -40,8 +40,7 @@ namespace Tekla.Structures.Plugins
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public class InputObjectDependencyAttribute : Attribute
     {
-        public InputObjectDependencyAttribute(PluginBase.InputObjectDependency type) { Type = type; }
-        public PluginBase.InputObjectDependency Type { get; }
+        public InputObjectDependencyAttribute(PluginBase.InputObjectDependency type) { }
     }
 
     [AttributeUsage(AttributeTargets.Field)]

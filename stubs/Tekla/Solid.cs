@@ -16,7 +16,6 @@ namespace Tekla.Structures.Model
     {
         public enum SolidCreationTypeEnum { NORMAL, HIGH_ACCURACY }
 
-        internal const double Epsilon = 1e-4;
         private readonly Matrix toLocal = Model.ToLocal, toGlobal = Model.ToGlobal;
         private readonly Body body;
         private List<List<List<Point>>> faces;
@@ -56,7 +55,7 @@ namespace Tekla.Structures.Model
     internal class Body
     {
         private const int Precision = 6;
-        private const double Eps = Solid.Epsilon, Parallel = 1e-9;
+        private const double Eps = Point.Epsilon, Parallel = 1e-9;
 
         internal Point O;
         internal Vector U, V, N;
@@ -173,7 +172,7 @@ namespace Tekla.Structures.Model
         private Body Along(int k)
         {
             int i = (k + 1) % 3, j = (k + 2) % 3;
-            return new Body { O = O, U = axes[i], V = axes[j], N = axes[k], Z = { low[k], high[k] }, R = { new PathsD { new PathD { new PointD(low[i], low[j]), new PointD(high[i], low[j]), new PointD(high[i], high[j]), new PointD(low[i], high[j]) } } } };
+            return new Body { O = O, U = axes[i], V = axes[j], N = axes[k], Z = { low[k], high[k] }, R = { new PathsD { Rectangle(low[i], low[j], high[i], high[j]) } } };
         }
 
         private void Adopt(Body form) { O = form.O; U = form.U; V = form.V; N = form.N; Z = form.Z; R = form.R; }

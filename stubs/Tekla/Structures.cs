@@ -4,7 +4,7 @@ namespace Tekla.Structures
 {
     public class Identifier
     {
-        public int ID { get; set; }
+        public int ID { get; }
 
         public Identifier() { }
         public Identifier(int id) { ID = id; }

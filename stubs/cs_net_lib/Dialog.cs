@@ -32,12 +32,7 @@ namespace cs_net_lib
         }
 
         // Replaces the text of the form and of every control in it that is a key of the file.
-        public void Localize(Form form)
-        {
-            Localize((Control)form);
-        }
-
-        private void Localize(Control control)
+        public void Localize(Control control)
         {
             if (control.Text != null && texts.TryGetValue(control.Text, out string text)) control.Text = text;
             foreach (Control child in control.Controls) Localize(child);

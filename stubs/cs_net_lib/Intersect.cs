@@ -95,7 +95,7 @@ namespace cs_net_lib
         }
 
         // XY intersection of two segments: the crossing point, or for overlapping parallel segments the two ends of
-        // the overlap (points on segment1, Z taken along it). With lines, non-parallel segments count as endless lines.
+        // the overlap (points on segment1, Z taken along it).
         public static bool IntersectLineSegmentToLineSegment2D(LineSegment segment1, LineSegment segment2, ref List<Point> result, bool lines)
         {
             result = new List<Point>();
@@ -108,7 +108,7 @@ namespace cs_net_lib
             if (Math.Abs(denominator) > 1e-9 * length1 * length2)
             {
                 double t = (qx * dy2 - qy * dx2) / denominator, u = (qx * dy1 - qy * dx1) / denominator;
-                if (lines || (Within(t, length1) && Within(u, length2))) result.Add(At(segment1, t));
+                if (Within(t, length1) && Within(u, length2)) result.Add(At(segment1, t));
             }
             else if (length1 > 0 && Compare.ZR((qx * dy1 - qy * dx1) / length1))
             {

@@ -64,7 +64,7 @@ namespace cs_net_lib
         {
             foreach (object item in list)
             {
-                if (item == null || item is System.ValueType || !seen.Add(item)) continue;
+                if (!seen.Add(item)) continue;
                 if (item is Point point)
                 {
                     Point converted = toLocal.Transform(toGlobal.Transform(point));

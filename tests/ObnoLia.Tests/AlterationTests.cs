@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using Tekla.Structures.Geometry3d;
 using Tekla.Structures.Model;
-using Tekla.Structures.Solid;
 using Xunit;
 
 namespace ObnoLia.Tests
@@ -40,18 +39,7 @@ namespace ObnoLia.Tests
 		// The slab starting at X: the top (largest Y) of its solid at its two ends, then its bottom.
 		static double[] Ends(List<Part> slabs, double minX)
 		{
-			List<Point> points = new List<Point>();
-			FaceEnumerator faces = slabs.Single(p => System.Math.Abs(XRange(p)[0] - minX) < 1).GetSolid().GetFaceEnumerator();
-			while (faces.MoveNext())
-			{
-				LoopEnumerator loops = faces.Current.GetLoopEnumerator();
-				while (loops.MoveNext())
-				{
-					VertexEnumerator vertices = ((Loop)loops.Current).GetVertexEnumerator();
-					while (vertices.MoveNext())
-						points.Add((Point)vertices.Current);
-				}
-			}
+			List<Point> points = cs_net_lib.Intersect.GetPartFacesPoints(slabs.Single(p => System.Math.Abs(XRange(p)[0] - minX) < 1), Solid.SolidCreationTypeEnum.NORMAL).SelectMany(l => l).ToList();
 			double maxX = points.Max(p => p.X);
 			return new[] { points.Where(p => p.X < minX + 1).Max(p => p.Y), points.Where(p => p.X > maxX - 1).Max(p => p.Y), points.Min(p => p.Y) };
 		}
@@ -183,16 +171,15 @@ namespace ObnoLia.Tests
 		[Fact]
 		public void CutoutCutsTheSlabsAroundPartsOfTheListedClasses()
 		{
-			List<Part> slabs = new TestHost("cutoutClass1=20;cutoutOffset1=-50", Column).Run();
+			List<Part> slabs = new TestHost("cutoutClass1=20;cutoutOffset1=-50.5", Column).Run();
 			Part cut = slabs.Single(p => Hole(p).Length > 0);
 			Assert.Equal(new[] { 2395.0, 4795 }, XRange(cut));
-			Assert.Equal(new[] { 2750.0, 3250, 3750, 4250 }, Hole(cut));
+			Assert.Equal(new[] { 2749.5, 3250.5, 3749.5, 4250.5 }, Hole(cut)); // a decimal offset, read in any culture
 			Assert.Equal(cut.Identifier.ID, Assert.Single(TestHost.Objects().OfType<BooleanPart>()).Father.Identifier.ID);
 			Assert.DoesNotContain(TestHost.Objects(), o => o is ContourPlate);
 		}
 
 		[Theory]
-		[InlineData("cutoutClass1=20;cutoutOffset1=12.5", 2812.5, 3187.5, 3812.5, 4187.5)] // decimal point, invariant culture
 		[InlineData("cutoutClass2=20;cutoutOffset2=50 10 20 30", 2850, 3180, 3830, 4190)] // one offset an edge
 		[InlineData("cutoutClass3=21 20;cutoutOffset3=0", 2800, 3200, 3800, 4200)]
 		[InlineData("cutoutClass1=21;cutoutOffset1=0")] // other classes are not cut

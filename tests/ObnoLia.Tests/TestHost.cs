@@ -35,9 +35,7 @@ namespace ObnoLia.Tests
 		public TestHost(string attributes = "", string modelText = null)
 		{
 			Model model = new Model();
-			ModelObjectEnumerator all = model.GetModelObjectSelector().GetAllObjects();
-			while (all.MoveNext())
-				all.Current?.Delete();
+			Objects().ForEach(o => o?.Delete());
 			model.GetWorkPlaneHandler().SetCurrentTransformationPlane(new TransformationPlane());
 			Folder = Path.Combine(Path.GetTempPath(), "obnolia-" + Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(Folder);
