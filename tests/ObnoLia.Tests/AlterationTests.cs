@@ -161,7 +161,9 @@ namespace ObnoLia.Tests
 		[InlineData("mainLeft=1;mainRight=1", 9300, 9500, 60, 160)] // with middle slabs: along the middle line
 		public void BorderPositionPlacesTheLeftBeam(string attributes, double minY, double maxY, double minZ, double maxZ)
 		{
-			foreach (Part beam in new TestHost(Borders + ";" + attributes).Run().Where(p => p.Name == "LEFTB"))
+			List<Part> beams = new TestHost(Borders + ";" + attributes).Run().Where(p => p.Name == "LEFTB").ToList();
+			Assert.Equal(5, beams.Count);
+			foreach (Part beam in beams)
 			{
 				Solid solid = beam.GetSolid();
 				Assert.Equal(new[] { minY, maxY, minZ, maxZ }, new[] { solid.MinimumPoint.Y, solid.MaximumPoint.Y, solid.MinimumPoint.Z, solid.MaximumPoint.Z });
