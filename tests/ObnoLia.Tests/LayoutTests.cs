@@ -81,6 +81,20 @@ namespace ObnoLia.Tests
 			Assert.Equal(Sorted(expected), Boxes(slabs));
 		}
 
+		// Left angle in degrees, right in slope %: each 1500 mm middle slab turns up about its main line, the main slabs stay flat.
+		[Fact]
+		public void AnglesTiltTheMiddleSlabs()
+		{
+			List<Part> slabs = new TestHost("mainLeft=1;mainRight=1;leftAngle=10;leftAngleType=1;rightAngle=5;rightAngleType=0").Run();
+			Assert.Equal(15, slabs.Count);
+			foreach (Solid solid in slabs.Select(p => p.GetSolid()))
+			{
+				double middleY = (solid.MinimumPoint.Y + solid.MaximumPoint.Y) / 2, angle = middleY > 8000 ? 10 * Math.PI / 180 : middleY < 0 ? Math.Atan(0.05) : 0;
+				Assert.Equal(0, solid.MinimumPoint.Z, 1.0);
+				Assert.Equal(1500 * Math.Sin(angle) + 60 * Math.Cos(angle), solid.MaximumPoint.Z, 1.0);
+			}
+		}
+
 		// Join 1: each main slab and its middle slabs form one cast unit; join 0: every slab stays alone.
 		[Theory]
 		[InlineData(1, 3)]
