@@ -491,7 +491,7 @@ public partial class ObnoLiaForm : PluginFormBase {
 		string templateDirectory = string.Empty;
 		string rebarTemplateDirectory = string.Empty;
 		string rebarTemplateDirectoryExtra = string.Empty;
-		Tekla.Structures.TeklaStructuresSettings.GetAdvancedOption("template_date", ref templateDirectory);
+		Tekla.Structures.TeklaStructuresSettings.GetAdvancedOption("template_dir", ref templateDirectory);
 		Tekla.Structures.TeklaStructuresSettings.GetAdvancedOption("rebar_template_dir", ref rebarTemplateDirectory);
 		Tekla.Structures.TeklaStructuresSettings.GetAdvancedOption("rebar_template_dir_extra", ref rebarTemplateDirectoryExtra);
 		List<string> folders = new List<string>();

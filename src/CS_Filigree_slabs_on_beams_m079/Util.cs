@@ -989,7 +989,7 @@ internal static class PolygonGeometry
     {
         List<T3D.Point> answer = new List<T3D.Point>();
 
-        if (points.Count > 1)
+        if (points.Count > 0)
         {
             answer.Add(points[0]);
             for (int i = 1; i < points.Count; i++)
@@ -1299,7 +1299,7 @@ internal static class PolygonGeometry
                 points[3].Y -= shift;
             }
 
-            answer.Y = -shift;
+            answer.Y -= shift;
         }
 
         if (Compare.NZ(otherShift) && isSecondSideSkewed && (shape == Constants.SlabRightAnglesShape.PerpendicularHalfPosition || moveSecondSide))

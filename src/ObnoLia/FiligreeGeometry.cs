@@ -153,7 +153,7 @@ internal static class FiligreeGeometry
             {
                 if (Compare.GT(points[points.Count - 1].X, cut.X))
                 {
-                    if (object.Equals(points[points.Count - 2], cut))
+                    if (points.Count > 1 && object.Equals(points[points.Count - 2], cut))
                     {
                         Vector vector3 = new Vector(points[points.Count - 2] - points[points.Count - 1]);
                         int index = points.Count - 2;

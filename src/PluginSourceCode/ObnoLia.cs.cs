@@ -422,7 +422,7 @@ namespace ObnoLia
             }
             catch (Exception ex)
             {
-                ex.ToString();
+                errorMessages = errorMessages + ex.Message + ReportCodes.bnn(3728);
             }
 
             if (errorMessages != string.Empty)
@@ -479,6 +479,7 @@ namespace ObnoLia
             catch (Exception Exc)
             {
                 Exc.ToString();
+                return false;
             }
 
             return true;
@@ -658,6 +659,7 @@ namespace ObnoLia
                                     {
                                         if ( modelObject is Beam || modelObject is PolyBeam)
                                         {
+                                            modelObjectEnumeratorClass.Reset();
                                             foreach (ModelObject modelObjectClass in modelObjectEnumeratorClass)
                                             {
                                                 if (modelObject.Equals(modelObjectClass))

@@ -78,8 +78,8 @@ namespace ObnoLia
         public double Filler_Side__Keep_Mid_Right1_Contour => brg;
         public int useMiddleLeftSlabInput => brm;
         public int useMiddleRightSlabInput => brn;
-        public int userMainLowerLineType => brs;
-        public int userMainUpperLineType => brw;
+        public int userMainUpperLineType => brs;
+        public int userMainLowerLineType => brw;
         public int SlabProfileThickness => bse;
         public string SlabPrefix => bsg;
         public string SlabPrefix2 => bsh;

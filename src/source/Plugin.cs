@@ -111,7 +111,7 @@ namespace ObnoLia
 				{
 					interBeam = new List<List<Point>>();
 				}
-				ArrayList bammboozled_faces = PolygonGeometry.IntersectSolidFaces(current0.GetSolid(),
+				ArrayList bammboozled_faces = PolygonGeometry.IntersectSolidFaces(partList[0].GetSolid(),
 				                                                                  pl.Origin,
 				                                                                  new Point(pl.Origin + new Vector(0, 0, 100)),
 				                                                                  new Point(pl.Origin + new Vector(0, 100, 0)));
@@ -183,7 +183,7 @@ namespace ObnoLia
 						else
 						{
 							bool inside = false;
-							if (idstart >= 0 && idstart < Origins.Count)
+							if (idstart >= 0 && idstart < Origins.Count && Origins.Count > 1)
 							{
 								if (planeCut == Constants.CutWithPlane.CutStartPlane
 								    || (planeCut == Constants.CutWithPlane.NoCut

@@ -135,6 +135,17 @@ namespace ObnoLia.Tests
 			Near(100, before[2]);
 		}
 
+		// All inside, both sides skewed by 500 over 5000, side 0 kept at the half position: side 1 squared inside (+500) and side 0
+		// moved half way (-250) both count in the polygon's shift.
+		[Fact]
+		public void RightAnglesShiftAddsBothSides()
+		{
+			object[] args = { new List<Point> { new Point(0, 0), new Point(0, 2400), new Point(5000, 2900), new Point(5000, 500) },
+				Constants.SlabRightAnglesShape.PerpendicularAllInside, 0.01, new List<int> { 0, 3 } };
+			Vector shift = (Vector)typeof(ObnoLiaPlugin).Assembly.GetType("PolygonGeometry").GetMethod("AdjustRightAngles").Invoke(null, args);
+			Assert.Equal(250, shift.Y, 3);
+		}
+
 		[Fact]
 		public void BorderBeamsLieAlongTheSlabEdgesInTheSlabsCastUnit()
 		{

@@ -39,13 +39,16 @@ namespace ObnoLia.Tests
 			Assert.Equal("Pick the reference seam object (control line, contour plate or beam)", printed[6]);
 		}
 
-		// Nothing picked or a wrong object: the error box, closed with OK as a user does, and no input; too many objects: the warning.
+		// Nothing picked, a wrong object or a wrong setting: the error box, closed with OK as a user does, and no input; too many objects
+		// (by name and class: each name match is looked for among all the class matches): the warning.
 		[Theory]
 		[InlineData("", "", "ObnoLia Error", "No left main objects selected.\n")]
 		[InlineData("", "1/2/3 4/11", "ObnoLia Error", "No right secondary objects selected.\n")]
 		[InlineData("", "1/2/3 4/5 6/10/8/9", "ObnoLia Error", "The boundary start object must be a control line, contour plate or beam.\n")]
 		[InlineData("", "1/2/3 4/5 6/7/8/", "ObnoLia Error", "The reference seam object must be a control line, contour plate or beam.\n")]
 		[InlineData("leftMainObjects=4;leftMainName=MANY", "1/2/3 4/5 6/7/8/9", "ObnoLia Warning", "The limit of 95 objects was reached; the other objects are ignored.\n")]
+		[InlineData("leftMainObjects=4;leftMainName=MAIN_LEFT MANY;leftMainClass=9", "1/2/3 4/5 6/7/8/9", "ObnoLia Warning", "The limit of 95 objects was reached; the other objects are ignored.\n")]
+		[InlineData("leftMainObjects=4;leftMainClass=X", "1/2/3 4/5 6/7/8/9", "ObnoLia Error", "Input string was not in a correct format.\n")]
 		public void MessageBoxTellsWhatIsWrong(string attributes, string picks, string title, string message)
 		{
 			TestHost host = new TestHost(attributes, Model);

@@ -61,6 +61,16 @@ namespace ObnoLia.Tests
 			}
 		}
 
+		// A line of one point past the end boundary, cut in pairs: the point moves onto the boundary.
+		[Fact]
+		public void OnePointLineIsTrimmedToTheEndBoundary()
+		{
+			GeometricPlane start = new GeometricPlane(new Point(0, 0, 0), new Vector(1, 0, 0)), end = new GeometricPlane(new Point(10000, 0, 0), new Vector(1, 0, 0));
+			object[] args = { new List<Point> { new Point(10500, 100, 0) }, 0.0, start, end, true, new Constants.PolygonProperties { minX = 0, maxX = 10000 } };
+			List<Point> trimmed = (List<Point>)typeof(ObnoLiaPlugin).Assembly.GetType("FiligreeGeometry").GetMethod("TrimPolygonToBounds").Invoke(null, args);
+			Assert.Equal(new[] { new Point(10000, 100, 0) }, trimmed);
+		}
+
 		// Slabs that fit the bounds exactly: no empty slab after the last one stops the layout.
 		[Fact]
 		public void SlabsFittingTheBoundsExactlyFillThemOnBothSides()

@@ -40,6 +40,7 @@ namespace ObnoLia
             catch (Exception e)
             {
                 e.ToString();
+                throw;
             }
 
             var polygonsToReturn = new List<ClipperPolygon>();

@@ -434,6 +434,7 @@ namespace ObnoLia
             catch (Exception Exc)
             {
                 Exc.ToString();
+                throw;
             }
             finally
             {
@@ -597,7 +598,7 @@ namespace ObnoLia
 
             List<Tekla.Structures.Geometry3d.Point> leftList;
             List<Tekla.Structures.Geometry3d.Point> rightList;
-            if (settings.userMainLowerLineType != 6)
+            if (settings.userMainUpperLineType != 6)
             {
                 leftList = LeftMainObjList;
             }
@@ -606,7 +607,7 @@ namespace ObnoLia
                 leftList = FiligreeGeometry.GetObjectPoints(settings.userMainUpperLine[0]);
             }
 
-            if (settings.userMainUpperLineType != 6)
+            if (settings.userMainLowerLineType != 6)
             {
                 rightList = RightMainObjList;
             }

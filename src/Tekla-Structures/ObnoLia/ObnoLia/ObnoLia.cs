@@ -374,7 +374,13 @@ namespace ObnoLia
           if (mainBorder.Count > 1)
             mainBorder = this.ProjectPointsToPlane(mainBorder, geometricPlane, line1, line2);
           if (points.Count <= 2)
+          {
+            if (isLeftSide)
+              rightFiligreeObjects.Add((FiligreeObject) null);
+            else
+              endFiligrees.Add((FiligreeObject) null);
             return;
+          }
           SetPlane setPlane1 = new SetPlane(model);
           setPlane1.Add((IList) points);
           setPlane1.Begin(filigreeCoordiante.Origin, filigreeCoordiante.AxisX, loftTopVector);
@@ -451,7 +457,7 @@ namespace ObnoLia
             }
             else
             {
-              FiligreeObject filigreeObject = new FiligreeObject(points, filigreeCoordiante, baseContourPlate, new List<Point>()
+              FiligreeObject filigreeObject = new FiligreeObject(points, coordinateSystem, baseContourPlate, new List<Point>()
               {
                 point3,
                 point4
