@@ -1280,7 +1280,7 @@ internal static class FiligreeGeometry
         beam.Position.Depth = Position.DepthEnum.MIDDLE;
         beam.Position.Plane = Position.PlaneEnum.RIGHT;
         beam.Insert();
-        beam.GetReportProperty(ReportCodes.bnn(10019), ref result);
+        beam.GetReportProperty(ReportCodes.GetString(10019), ref result);
         beam.Delete();
         if (Compare.ZR(result))
         {

@@ -14,9 +14,9 @@ namespace ObnoLia
 			double minY = outline.minY;
 			double maxY = outline.maxY;
 			System.Collections.Generic.List<string> classes = new System.Collections.Generic.List<string>();
-			classes.AddRange(settings.btj);
-			classes.AddRange(settings.btl);
-			classes.AddRange(settings.btn);
+			classes.AddRange(settings.CutoutClasses1);
+			classes.AddRange(settings.CutoutClasses2);
+			classes.AddRange(settings.CutoutClasses3);
 			System.Collections.Generic.List<Tekla.Structures.Model.Part> parts = new System.Collections.Generic.List<Tekla.Structures.Model.Part>();
 			if (classes.Count > 0)
 			{
@@ -327,22 +327,22 @@ namespace ObnoLia
 		
 		private void ComputeAngles()
 		{
-			if (cs_net_lib.Compare.NZ(settings.bri))
+			if (cs_net_lib.Compare.NZ(settings.LeftSlabAngle))
 			{
-				if (settings.brj != 0)
+				if (settings.LeftSlabAngleType != 0)
 				{
 					angleX = cs_net_lib.Constants.DEG_TO_RAD * angleX;
 				}
 				else
 				{
-					angleX = System.Math.Atan(settings.bri * 0.01 * leftOffset / leftOffset);
+					angleX = System.Math.Atan(settings.LeftSlabAngle * 0.01 * leftOffset / leftOffset);
 				}
 			}
-			if (cs_net_lib.Compare.NZ(settings.brk))
+			if (cs_net_lib.Compare.NZ(settings.RightSlabAngle))
 			{
-				if (settings.brl == 0)
+				if (settings.RightSlabAngleType == 0)
 				{
-					angleY = System.Math.Atan(settings.brk * 0.01 * height / height);
+					angleY = System.Math.Atan(settings.RightSlabAngle * 0.01 * height / height);
 					return;
 				}
 				angleY = cs_net_lib.Constants.DEG_TO_RAD * angleY;
@@ -353,7 +353,7 @@ namespace ObnoLia
 		{
 			cornerPointsA.Add(LeftMainObjList[0]);
 			cornerPointsA.Add(RightMainObjList[0]);
-			if (settings.brm == 1)
+			if (settings.MainLeftSlab == 1)
 			{
 				cornerPointsA.Add(LeftSecObjList[0]);
 				cornerPointsB.Add(LeftSecObjList[LeftSecObjList.Count - 1]);
@@ -373,7 +373,7 @@ namespace ObnoLia
 				}
 				cornerPointsA.Add(LeftMainObjList[firstIndex]);
 				cornerPointsB.Add(LeftMainObjList[LeftMainObjList.Count - lastOffset]);
-				if (settings.brm == 1)
+				if (settings.MainLeftSlab == 1)
 				{
 					cornerPointsA.Add(LeftSecInObjList[firstIndex]);
 					cornerPointsB.Add(LeftSecInObjList[LeftSecInObjList.Count - lastOffset]);
@@ -381,7 +381,7 @@ namespace ObnoLia
 			}
 			cornerPointsB.Add(LeftMainObjList[LeftMainObjList.Count - 1]);
 			cornerPointsB.Add(RightMainObjList[RightMainObjList.Count - 1]);
-			if (settings.brn == 1)
+			if (settings.MainRightSlab == 1)
 			{
 				cornerPointsA.Add(RightSecObjList[0]);
 				cornerPointsB.Add(RightSecObjList[RightSecObjList.Count - 1]);
@@ -400,7 +400,7 @@ namespace ObnoLia
 				}
 				cornerPointsA.Add(RightMainObjList[firstIndex]);
 				cornerPointsB.Add(RightMainObjList[RightMainObjList.Count - lastOffset]);
-				if (settings.brn == 1)
+				if (settings.MainRightSlab == 1)
 				{
 					cornerPointsA.Add(RightSecInObjList[firstIndex]);
 					cornerPointsB.Add(RightSecInObjList[RightSecInObjList.Count - lastOffset]);

@@ -24,7 +24,7 @@ namespace ObnoLia
             else
                 listType = FiligreeObject.ListType.Right;
 
-            if (settings.bsy == 1 && points.Count == 4)
+            if (settings.UnifySlabs == 1 && points.Count == 4)
             {
                 bool useEndShapes = (isPrimary && isFirst) || (!isPrimary && !isFirst);
                 List<Constants.ShapeStruct> shapes;
@@ -116,13 +116,13 @@ namespace ObnoLia
             {
                 double height = properties.maxZ - properties.minZ;
 
-                if (Compare.LT(height, settings.bse))
+                if (Compare.LT(height, settings.SlabProfileThickness))
                     height = 1000;
 
                 List<List<Point>> outlines = BuildOutlinePolygons(parts, properties.minZ + height / 2);
 
                 height *= 2;
-                if (Compare.NZ(settings.bri) || Compare.NZ(settings.brk))
+                if (Compare.NZ(settings.LeftSlabAngle) || Compare.NZ(settings.RightSlabAngle))
                     height *= 1.5;
 
                 CreateContourPlates(parts, outlines, cutPartIds, Math.Round(height, 0));
@@ -135,28 +135,28 @@ namespace ObnoLia
             {
                 double margin = 0;
                 List<double> margins = new List<double>();
-                bool isPrimaryClass = settings.btj.Contains(parts[i].Class);
+                bool isPrimaryClass = settings.CutoutClasses1.Contains(parts[i].Class);
 
                 if (isPrimaryClass)
                 {
-                    if (settings.btk.Count > 0)
+                    if (settings.CutoutOffsets1.Count > 0)
                     {
-                        margin = settings.btk[0];
-                        margins = settings.btk;
+                        margin = settings.CutoutOffsets1[0];
+                        margins = settings.CutoutOffsets1;
                     }
                 }
-                else if (settings.btl.Contains(parts[i].Class))
+                else if (settings.CutoutClasses2.Contains(parts[i].Class))
                 {
-                    if (settings.btm.Count > 0)
+                    if (settings.CutoutOffsets2.Count > 0)
                     {
-                        margin = settings.btm[0];
-                        margins = settings.btm;
+                        margin = settings.CutoutOffsets2[0];
+                        margins = settings.CutoutOffsets2;
                     }
                 }
-                else if (settings.btn.Contains(parts[i].Class) && settings.bto.Count > 0)
+                else if (settings.CutoutClasses3.Contains(parts[i].Class) && settings.CutoutOffsets3.Count > 0)
                 {
-                    margin = settings.bto[0];
-                    margins = settings.bto;
+                    margin = settings.CutoutOffsets3[0];
+                    margins = settings.CutoutOffsets3;
                 }
 
                 Polygon outline = Geo.ConvertPolygon(outlines[i]);
@@ -185,9 +185,9 @@ namespace ObnoLia
                 {
                     plate.AddContourPoint(new ContourPoint(point, null));
                 }
-                plate.Profile.ProfileString = ReportCodes.bnn(3318) + thickness.ToString();
+                plate.Profile.ProfileString = ReportCodes.GetString(3318) + thickness.ToString();
                 plate.Position.Depth = TS.DepthEnum.MIDDLE;
-                plate.Material.MaterialString = ReportCodes.bnn(3315);
+                plate.Material.MaterialString = ReportCodes.GetString(3315);
                 plate.Insert();
                 plate.Class = BooleanPart.BooleanOperativeClassName;
 
@@ -258,14 +258,14 @@ namespace ObnoLia
             {
                 for (int j = 0; j < parts.Count; j++)
                 {
-                    if (i != j && (settings.bsx == 0 || (settings.bsx == 1 && !skippedIndexes.Contains(i))))
+                    if (i != j && (settings.SlabJoin == 0 || (settings.SlabJoin == 1 && !skippedIndexes.Contains(i))))
                     {
                         Cnect.ConnectPartToPart(parts[i], parts[j], cs_net_lib.Constants.ConnectionType.CREATE_NO_CONNECTION, null);
                     }
                 }
             }
 
-            if (settings.bsx == 1 && (settings.brm == 1 || settings.brn == 1 || settings.btp == 1 || settings.bua == 1))
+            if (settings.SlabJoin == 1 && (settings.MainLeftSlab == 1 || settings.MainRightSlab == 1 || settings.LeftBorder == 1 || settings.RightBorder == 1))
             {
                 for (int i = 0; i < partGroups.Count; i++)
                 {
@@ -409,17 +409,17 @@ namespace ObnoLia
 
             beam = new Beam(start, end);
 
-            beam.Name = settings.bsl;
-            beam.Class = settings.bsm;
-            beam.Profile.ProfileString = settings.bse + "*" + settings.bsf;
-            beam.Material.MaterialString = settings.bsk;
-            beam.PartNumber.Prefix = settings.bsg;
-            beam.PartNumber.StartNumber = settings.bsi;
-            beam.AssemblyNumber.Prefix = settings.bsh;
-            beam.AssemblyNumber.StartNumber = settings.bsj;
-            beam.Finish = settings.bsp;
+            beam.Name = settings.SlabName;
+            beam.Class = settings.SlabClass;
+            beam.Profile.ProfileString = settings.SlabProfileThickness + "*" + settings.SlabProfileWidth;
+            beam.Material.MaterialString = settings.SlabMaterial;
+            beam.PartNumber.Prefix = settings.SlabPrefix;
+            beam.PartNumber.StartNumber = settings.SlabStartNum;
+            beam.AssemblyNumber.Prefix = settings.SlabPrefix2;
+            beam.AssemblyNumber.StartNumber = settings.SlabStartNum2;
+            beam.Finish = settings.SlabFinish;
             beam.Position.Depth = TS.DepthEnum.FRONT;
-            beam.PartNumber.Prefix = settings.bsw;
+            beam.PartNumber.Prefix = settings.SlabBeamPrefix;
             beam.Position.Plane = plane;
 
             if (slab.slabAdjustmentType != 0)
@@ -433,18 +433,18 @@ namespace ObnoLia
 
             if (!Point.AreEqual(start, end) && beam.Insert())
             {
-                if (settings.bsn != string.Empty)
-                    beam.SetUserProperty("User_Defined_Attributes", settings.bsn);
-                if (settings.bso != string.Empty)
-                    beam.SetUserProperty("concrete_strength_(fck)", settings.bso);//betonin lujuus
-                if (settings.bsq != string.Empty)
-                    beam.SetUserProperty("DistK1", settings.bsq);//suoja-etaisyys
-                if (settings.bsr != string.Empty)
-                    beam.SetUserProperty("FilSizeN1", settings.bsr);
-                if (settings.bss != string.Empty)
-                    beam.SetUserProperty("GdivQ2", settings.bss);
-                if (settings.bst != string.Empty)
-                    beam.SetUserProperty("HdivR2", settings.bst);
+                if (settings.SlabComment != string.Empty)
+                    beam.SetUserProperty("User_Defined_Attributes", settings.SlabComment);
+                if (settings.SlabComment2 != string.Empty)
+                    beam.SetUserProperty("concrete_strength_(fck)", settings.SlabComment2);//betonin lujuus
+                if (settings.SlabUserField1 != string.Empty)
+                    beam.SetUserProperty("DistK1", settings.SlabUserField1);//suoja-etaisyys
+                if (settings.SlabUserField2 != string.Empty)
+                    beam.SetUserProperty("FilSizeN1", settings.SlabUserField2);
+                if (settings.SlabUserField3 != string.Empty)
+                    beam.SetUserProperty("GdivQ2", settings.SlabUserField3);
+                if (settings.SlabUserField4 != string.Empty)
+                    beam.SetUserProperty("HdivR2", settings.SlabUserField4);
 
                 beam.Modify();
                 inserted = true;
@@ -465,18 +465,18 @@ namespace ObnoLia
 
             beam = new Beam(start, end);
 
-            beam.Name = settings.btv;
-            beam.Class = settings.btw;
-            beam.Profile.ProfileString = settings.btq;
-            beam.Material.MaterialString = settings.bsk;
-            beam.PartNumber.Prefix = settings.btr;
-            beam.PartNumber.StartNumber = settings.btt;
-            beam.AssemblyNumber.Prefix = settings.bts;
-            beam.AssemblyNumber.StartNumber = settings.btu;
-            beam.Finish = settings.bty;
-            beam.Position.Rotation = FiligreeGeometry.ToRotation(settings.btz);
+            beam.Name = settings.LeftBorderName;
+            beam.Class = settings.LeftBorderClass;
+            beam.Profile.ProfileString = settings.LeftBorderProfile;
+            beam.Material.MaterialString = settings.SlabMaterial;
+            beam.PartNumber.Prefix = settings.LeftBorderPrefix;
+            beam.PartNumber.StartNumber = settings.LeftBorderStartNum;
+            beam.AssemblyNumber.Prefix = settings.LeftBorderPrefix2;
+            beam.AssemblyNumber.StartNumber = settings.LeftBorderStartNum2;
+            beam.Finish = settings.LeftBorderFinish;
+            beam.Position.Rotation = FiligreeGeometry.ToRotation(settings.LeftBorderRotation);
 
-            if (settings.bul == 0)
+            if (settings.BorderPosition == 0)
                 beam.Position.Depth = TS.DepthEnum.FRONT;
             else
                 beam.Position.Depth = TS.DepthEnum.BEHIND;
@@ -485,9 +485,9 @@ namespace ObnoLia
 
             if (!Point.AreEqual(start, end) && beam.Insert())
             {
-                if (settings.btx != string.Empty)
+                if (settings.LeftBorderComment != string.Empty)
                 {
-                    beam.SetUserProperty("User_Defined_Attributes", settings.btx);
+                    beam.SetUserProperty("User_Defined_Attributes", settings.LeftBorderComment);
                     beam.Modify();
                 }
                 created = true;
@@ -501,18 +501,18 @@ namespace ObnoLia
 
             beam = new Beam(start, end);
 
-            beam.Name = settings.bug;
-            beam.Class = settings.buh;
-            beam.Profile.ProfileString = settings.bub;
-            beam.Material.MaterialString = settings.bsk;
-            beam.PartNumber.Prefix = settings.buc;
-            beam.PartNumber.StartNumber = settings.bue;
-            beam.AssemblyNumber.Prefix = settings.bud;
-            beam.AssemblyNumber.StartNumber = settings.buf;
-            beam.Finish = settings.buj;
-            beam.Position.Rotation = FiligreeGeometry.ToRotation(settings.buk);
+            beam.Name = settings.RightBorderName;
+            beam.Class = settings.RightBorderClass;
+            beam.Profile.ProfileString = settings.RightBorderProfile;
+            beam.Material.MaterialString = settings.SlabMaterial;
+            beam.PartNumber.Prefix = settings.RightBorderPrefix;
+            beam.PartNumber.StartNumber = settings.RightBorderStartNum;
+            beam.AssemblyNumber.Prefix = settings.RightBorderPrefix2;
+            beam.AssemblyNumber.StartNumber = settings.RightBorderStartNum2;
+            beam.Finish = settings.RightBorderFinish;
+            beam.Position.Rotation = FiligreeGeometry.ToRotation(settings.RightBorderRotation);
 
-            if (settings.bul == 0)
+            if (settings.BorderPosition == 0)
                 beam.Position.Depth = TS.DepthEnum.FRONT;
             else
                 beam.Position.Depth = TS.DepthEnum.BEHIND;
@@ -521,9 +521,9 @@ namespace ObnoLia
 
             if (!Point.AreEqual(start, end) && beam.Insert())
             {
-                if (settings.bui != string.Empty)
+                if (settings.RightBorderComment != string.Empty)
                 {
-                    beam.SetUserProperty("User_Defined_Attributes", settings.bui);
+                    beam.SetUserProperty("User_Defined_Attributes", settings.RightBorderComment);
                     beam.Modify();
                 }
                 created = true;

@@ -235,7 +235,7 @@ namespace ObnoLia
             settings = new PluginSettings(this, data);
 
             //1.1 initialize varables
-            localization = new CSLocalization(ReportCodes.bnn(10060));
+            localization = new CSLocalization(ReportCodes.GetString(10060));
 
             model = new Model();   //Tekla model loading class
 
@@ -267,8 +267,8 @@ namespace ObnoLia
             leftOffset = 0;
             height = 0;
 
-            angleX = settings.bri;
-            angleY = settings.brk;
+            angleX = settings.LeftSlabAngle;
+            angleY = settings.RightSlabAngle;
 
             SlabLayoutDefinition = new List<Constants.SlabDefinition>();
 
@@ -278,14 +278,14 @@ namespace ObnoLia
                 slabDirection = true,
                 slabColumnNumberList = new List<int>(),
                 slabAdjustmentType = Constants.SlabAdjustmentType.DefaultSlab,
-                slabClass = settings.bsm,
-                slabProfile = settings.bse.ToString() + ReportCodes.bnn(3631) + settings.bsf.ToString(),
+                slabClass = settings.SlabClass,
+                slabProfile = settings.SlabProfileThickness.ToString() + ReportCodes.GetString(3631) + settings.SlabProfileWidth.ToString(),
                 slabPosition = 1,
-                slabProfileWidth = settings.bsf,
+                slabProfileWidth = settings.SlabProfileWidth,
             };
 
             //0.3 Default procedure slab
-            generatedSlabDefinition = FiligreeGeometry.SelectSlabDefinition(settings.bte, settings.btf, settings.btg, settings.bth, settings.bti, defaultSlabDefinition);
+            generatedSlabDefinition = FiligreeGeometry.SelectSlabDefinition(settings.SlabDefinition1, settings.SlabDefinition2, settings.SlabDefinition3, settings.SlabDefinition4, settings.SlabDefinition5, defaultSlabDefinition);
         }
 
         #endregion
@@ -301,80 +301,80 @@ namespace ObnoLia
                 Picker picker = new Picker();
 
                 //Selection hint added to the prompts
-                string pickHint = localization.GetText(ReportCodes.bnn(3625));
+                string pickHint = localization.GetText(ReportCodes.GetString(3625));
 
                 //Group1 --------------------------
                 #region Group1 Link Definition list
 
                 while (true)
                 {
-                    string prompt = localization.GetText(ReportCodes.bnn(3668));
+                    string prompt = localization.GetText(ReportCodes.GetString(3668));
 
                     while (true)
                     {
                         //Get Selected modelobjectEnumerator
-                        ModelObjectEnumerator modelObjectEnumerator = picker.PickObjects(Picker.PickObjectsEnum.PICK_N_OBJECTS, prompt + ReportCodes.bnn(3682) + pickHint);
+                        ModelObjectEnumerator modelObjectEnumerator = picker.PickObjects(Picker.PickObjectsEnum.PICK_N_OBJECTS, prompt + ReportCodes.GetString(3682) + pickHint);
 
                         //Obtain identifiers of the selected objects
-                        ArrayList linkDef1 = SelectObjects(modelObjectEnumerator, settings.brs, settings.bru, settings.brt, settings.brv);
+                        ArrayList linkDef1 = SelectObjects(modelObjectEnumerator, settings.LeftMainObjects, settings.LeftMainNames, settings.LeftMainClasses, settings.LeftMainFilter);
                         inputDefinitions.Add(new InputDefinition(linkDef1));
 
                         //Stop if no part is selected
                         if (linkDef1.Count == 0)
                         {
-                            errorMessages = errorMessages + localization.GetText(ReportCodes.bnn(3708)) + ReportCodes.bnn(3728);
+                            errorMessages = errorMessages + localization.GetText(ReportCodes.GetString(3708)) + ReportCodes.GetString(3728);
                             break;
                         }
 
-                        prompt = localization.GetText(ReportCodes.bnn(3730));
+                        prompt = localization.GetText(ReportCodes.GetString(3730));
 
                         //Get Selected modelobjectEnumerator
-                        modelObjectEnumerator = picker.PickObjects(Picker.PickObjectsEnum.PICK_N_OBJECTS, prompt + ReportCodes.bnn(3682) + pickHint);
+                        modelObjectEnumerator = picker.PickObjects(Picker.PickObjectsEnum.PICK_N_OBJECTS, prompt + ReportCodes.GetString(3682) + pickHint);
 
-                        ArrayList linkDef2 = SelectObjects(modelObjectEnumerator, settings.brw, settings.bry, settings.brx, settings.brz);
+                        ArrayList linkDef2 = SelectObjects(modelObjectEnumerator, settings.RightMainObjects, settings.RightMainNames, settings.RightMainClasses, settings.RightMainFilter);
                         inputDefinitions.Add(new InputDefinition(linkDef2));
 
                         //Stop if no part is selected
                         if (linkDef2.Count == 0)
                         {
-                            errorMessages = errorMessages + localization.GetText(ReportCodes.bnn(3771)) + ReportCodes.bnn(3728);
+                            errorMessages = errorMessages + localization.GetText(ReportCodes.GetString(3771)) + ReportCodes.GetString(3728);
                             break;
                         }
 
-                        prompt = localization.GetText(ReportCodes.bnn(3822));
+                        prompt = localization.GetText(ReportCodes.GetString(3822));
 
                         //Get Selected modelobjectEnumerator
-                        modelObjectEnumerator = picker.PickObjects(Picker.PickObjectsEnum.PICK_N_OBJECTS, prompt + ReportCodes.bnn(3682) + pickHint);
+                        modelObjectEnumerator = picker.PickObjects(Picker.PickObjectsEnum.PICK_N_OBJECTS, prompt + ReportCodes.GetString(3682) + pickHint);
 
                         //Obtain identifiers of the selected objects
-                        ArrayList linkDef3 = SelectObjects(modelObjectEnumerator, settings.bro, settings.brq, settings.brp, settings.brr);
+                        ArrayList linkDef3 = SelectObjects(modelObjectEnumerator, settings.LeftSecondaryObjects, settings.LeftSecondaryNames, settings.LeftSecondaryClasses, settings.LeftSecondaryFilter);
                         inputDefinitions.Add(new InputDefinition(linkDef3));
 
                         //Stop if no part is selected
                         if (linkDef3.Count == 0)
                         {
-                            errorMessages = errorMessages + localization.GetText(ReportCodes.bnn(3827)) + ReportCodes.bnn(3728);
+                            errorMessages = errorMessages + localization.GetText(ReportCodes.GetString(3827)) + ReportCodes.GetString(3728);
                             break;
                         }
 
-                        prompt = localization.GetText(ReportCodes.bnn(3362));
+                        prompt = localization.GetText(ReportCodes.GetString(3362));
 
                         //Get Selected modelobjectEnumerator
-                        modelObjectEnumerator = picker.PickObjects(Picker.PickObjectsEnum.PICK_N_OBJECTS, prompt + ReportCodes.bnn(3682) + pickHint);
+                        modelObjectEnumerator = picker.PickObjects(Picker.PickObjectsEnum.PICK_N_OBJECTS, prompt + ReportCodes.GetString(3682) + pickHint);
 
                         //Obtain identifiers of the selected objects
-                        ArrayList linkDef4 = SelectObjects(modelObjectEnumerator, settings.bsa, settings.bsc, settings.bsb, settings.bsd);
+                        ArrayList linkDef4 = SelectObjects(modelObjectEnumerator, settings.RightSecondaryObjects, settings.RightSecondaryNames, settings.RightSecondaryClasses, settings.RightSecondaryFilter);
                         inputDefinitions.Add(new InputDefinition(linkDef4));
 
                         //Stop if no part is selected
                         if (linkDef4.Count == 0)
                         {
-                            errorMessages = errorMessages + localization.GetText(ReportCodes.bnn(3398)) + ReportCodes.bnn(3728);
+                            errorMessages = errorMessages + localization.GetText(ReportCodes.GetString(3398)) + ReportCodes.GetString(3728);
                             break;
                         }
 
                         //first pick object
-                        prompt = localization.GetText(ReportCodes.bnn(3440));
+                        prompt = localization.GetText(ReportCodes.GetString(3440));
                         ModelObject Mo = picker.PickObject(Picker.PickObjectEnum.PICK_ONE_OBJECT, prompt);
 
                         if (Mo is ControlLine || Mo is ContourPlate || Mo is Beam)
@@ -382,7 +382,7 @@ namespace ObnoLia
                             inputDefinitions.Add(new InputDefinition(Mo.Identifier));
 
                             //second pick object
-                            prompt = localization.GetText(ReportCodes.bnn(3500));
+                            prompt = localization.GetText(ReportCodes.GetString(3500));
                             Mo = picker.PickObject(Picker.PickObjectEnum.PICK_ONE_OBJECT, prompt);
 
                             if (Mo is ControlLine || Mo is ContourPlate || Mo is Beam)
@@ -390,7 +390,7 @@ namespace ObnoLia
                                 inputDefinitions.Add(new InputDefinition(Mo.Identifier));
 
                                 //third pick object
-                                prompt = localization.GetText(ReportCodes.bnn(3534));
+                                prompt = localization.GetText(ReportCodes.GetString(3534));
                                 Mo = picker.PickObject(Picker.PickObjectEnum.PICK_ONE_OBJECT, prompt);
 
                                 if (Mo is ControlLine || Mo is ContourPlate || Mo is Beam)
@@ -400,19 +400,19 @@ namespace ObnoLia
                                 }
                                 else
                                 {
-                                    errorMessages = errorMessages + localization.GetText(ReportCodes.bnn(3579)) + ReportCodes.bnn(3728);
+                                    errorMessages = errorMessages + localization.GetText(ReportCodes.GetString(3579)) + ReportCodes.GetString(3728);
                                     break;
                                 }
                             }
                             else
                             {
-                                errorMessages = errorMessages + localization.GetText(ReportCodes.bnn(3104)) + ReportCodes.bnn(3728);
+                                errorMessages = errorMessages + localization.GetText(ReportCodes.GetString(3104)) + ReportCodes.GetString(3728);
                                 break;
                             }
                         }
                         else
                         {
-                            errorMessages = errorMessages + localization.GetText(ReportCodes.bnn(3166)) + ReportCodes.bnn(3728);
+                            errorMessages = errorMessages + localization.GetText(ReportCodes.GetString(3166)) + ReportCodes.GetString(3728);
                             break;
                         }
                     }
@@ -422,22 +422,22 @@ namespace ObnoLia
             }
             catch (Exception ex)
             {
-                errorMessages = errorMessages + ex.Message + ReportCodes.bnn(3728);
+                errorMessages = errorMessages + ex.Message + ReportCodes.GetString(3728);
             }
 
             if (errorMessages != string.Empty)
             {
-                System.Windows.Forms.MessageBox.Show(errorMessages, ReportCodes.bnn(3190), System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
+                System.Windows.Forms.MessageBox.Show(errorMessages, ReportCodes.GetString(3190), System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
                 inputDefinitions = null;
             }
 
             if (warningMessages != string.Empty)
             {
-                System.Windows.Forms.MessageBox.Show(warningMessages, ReportCodes.bnn(3212), System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Warning);
+                System.Windows.Forms.MessageBox.Show(warningMessages, ReportCodes.GetString(3212), System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Warning);
             }
 
             //Write inputfields to the settings
-            settings.amd(inputDefinitions);
+            settings.SetInput(inputDefinitions);
 
             return inputDefinitions;
         }
@@ -452,8 +452,8 @@ namespace ObnoLia
             try
             {
                 cs_net_lib.Security itemName = Security.GetInstance();
-                itemName.SecretProgramNameString = ReportCodes.bnn(3204);
-                itemName.SecretVersionNumberString = ReportCodes.bnn(3284);
+                itemName.SecretProgramNameString = ReportCodes.GetString(3204);
+                itemName.SecretVersionNumberString = ReportCodes.GetString(3284);
 
                 var boolean = itemName.ObtainPermission(true);
 
@@ -463,10 +463,10 @@ namespace ObnoLia
                     if (inputDefinitions == null)
                     {
                         inputDefinitions = input;
-                        settings.amd(inputDefinitions);
+                        settings.SetInput(inputDefinitions);
                     }
 
-                    if (settings.bum)
+                    if (settings.IsInputComplete)
                     {
                         //Get the geometry of the selected model objects
                         LoadMainAndSecondaryPoints();
@@ -508,7 +508,7 @@ namespace ObnoLia
 
                         if (arrayCount == 95)
                         {
-                            warningMessages = warningMessages + localization.GetText(ReportCodes.bnn(3286)) + ReportCodes.bnn(3728);
+                            warningMessages = warningMessages + localization.GetText(ReportCodes.GetString(3286)) + ReportCodes.GetString(3728);
                             break;
                         }
                     }
@@ -526,7 +526,7 @@ namespace ObnoLia
 
                         if (arrayCount == 95)
                         {
-                            warningMessages = warningMessages + localization.GetText(ReportCodes.bnn(3286)) + ReportCodes.bnn(3728);
+                            warningMessages = warningMessages + localization.GetText(ReportCodes.GetString(3286)) + ReportCodes.GetString(3728);
                             break;
                         }
                     }
@@ -544,7 +544,7 @@ namespace ObnoLia
 
                         if (arrayCount == 95)   //-> max 95 selections to solve table header size
                         {
-                            warningMessages = warningMessages + localization.GetText(ReportCodes.bnn(3286)) + ReportCodes.bnn(3728);
+                            warningMessages = warningMessages + localization.GetText(ReportCodes.GetString(3286)) + ReportCodes.GetString(3728);
                             break;
                         }
                     }
@@ -562,7 +562,7 @@ namespace ObnoLia
 
                         if (arrayCount == 95)
                         {
-                            warningMessages = warningMessages + localization.GetText(ReportCodes.bnn(3286)) + ReportCodes.bnn(3728);
+                            warningMessages = warningMessages + localization.GetText(ReportCodes.GetString(3286)) + ReportCodes.GetString(3728);
                             break;
                         }
                     }
@@ -580,7 +580,7 @@ namespace ObnoLia
 
                         if (arrayCount == 95)
                         {
-                            warningMessages = warningMessages + localization.GetText(ReportCodes.bnn(3286)) + ReportCodes.bnn(3728);
+                            warningMessages = warningMessages + localization.GetText(ReportCodes.GetString(3286)) + ReportCodes.GetString(3728);
                             break;
                         }
                     }
@@ -597,7 +597,7 @@ namespace ObnoLia
 
                         if (arrayCount == 95)
                         {
-                            warningMessages = warningMessages + localization.GetText(ReportCodes.bnn(3286)) + ReportCodes.bnn(3728);
+                            warningMessages = warningMessages + localization.GetText(ReportCodes.GetString(3286)) + ReportCodes.GetString(3728);
                             break;
                         }
                     }
@@ -673,7 +673,7 @@ namespace ObnoLia
 
                                         if (arrayCount == 95)   //-> max 95 selections to solve table header size
                                         {
-                                            warningMessages = warningMessages + localization.GetText(ReportCodes.bnn(3286)) + ReportCodes.bnn(3728);
+                                            warningMessages = warningMessages + localization.GetText(ReportCodes.GetString(3286)) + ReportCodes.GetString(3728);
                                             break;
                                         }
                                     }
@@ -697,7 +697,7 @@ namespace ObnoLia
 
                                 if (arrayCount == 95)   //-> max 95 selections to solve table header size
                                 {
-                                    warningMessages = warningMessages + localization.GetText(ReportCodes.bnn(3286)) + ReportCodes.bnn(3728);
+                                    warningMessages = warningMessages + localization.GetText(ReportCodes.GetString(3286)) + ReportCodes.GetString(3728);
                                     break;
                                 }
                             }
@@ -720,18 +720,18 @@ namespace ObnoLia
             LeftMainObjList = new List<Point>();
             LeftMainFillerObjectList = new List<Constants.FillerObject>();
 
-            if (settings.bup.Count > 0)
+            if (settings.LeftMainObjectList.Count > 0)
             {
-                for (int i = 0; i < settings.bup.Count; i++)
+                for (int i = 0; i < settings.LeftMainObjectList.Count; i++)
                 {
-                    LeftMainObjList.AddRange(FiligreeGeometry.GetObjectPoints(settings.bup[i]));
+                    LeftMainObjList.AddRange(FiligreeGeometry.GetObjectPoints(settings.LeftMainObjectList[i]));
                 }
             }
-            else if (settings.buq.Count > 0)
+            else if (settings.userMainUpperLine.Count > 0)
             {
-                for (int i = 0; i < settings.buq.Count; i++)
+                for (int i = 0; i < settings.userMainUpperLine.Count; i++)
                 {
-                    LeftMainObjList.AddRange(FiligreeGeometry.GetObjectPoints(settings.buq[i]));
+                    LeftMainObjList.AddRange(FiligreeGeometry.GetObjectPoints(settings.userMainUpperLine[i]));
                 }
             }
 
@@ -739,59 +739,59 @@ namespace ObnoLia
             RightMainObjList = new List<Point>();
             RightMainFillerObjectList = new List<Constants.FillerObject>();
 
-            if (settings.bus.Count > 0)
+            if (settings.RightMainObjectList.Count > 0)
             {
-                for (int i = 0; i < settings.bus.Count; i++)
+                for (int i = 0; i < settings.RightMainObjectList.Count; i++)
                 {
-                    RightMainObjList.AddRange(FiligreeGeometry.GetObjectPoints(settings.bus[i]));
+                    RightMainObjList.AddRange(FiligreeGeometry.GetObjectPoints(settings.RightMainObjectList[i]));
                 }
             }
-            else if (settings.bur.Count > 0)
+            else if (settings.userMainLowerLine.Count > 0)
             {
-                for (int i = 0; i < settings.bur.Count; i++)
+                for (int i = 0; i < settings.userMainLowerLine.Count; i++)
                 {
-                    RightMainObjList.AddRange(FiligreeGeometry.GetObjectPoints(settings.bur[i]));
+                    RightMainObjList.AddRange(FiligreeGeometry.GetObjectPoints(settings.userMainLowerLine[i]));
                 }
             }
 
             //Left secondary points
             LeftSecObjList = new List<Point>();
 
-            if (settings.but.Count > 0)
+            if (settings.LeftSecondaryObjectList.Count > 0)
             {
-                for (int i = 0; i < settings.but.Count; i++)
+                for (int i = 0; i < settings.LeftSecondaryObjectList.Count; i++)
                 {
-                    LeftSecObjList.AddRange(FiligreeGeometry.GetObjectPoints(settings.but[i]));
+                    LeftSecObjList.AddRange(FiligreeGeometry.GetObjectPoints(settings.LeftSecondaryObjectList[i]));
                 }
             }
 
             //Right secondary points
             RightSecObjList = new List<Point>();
 
-            if (settings.buu.Count > 0)
+            if (settings.RightSecondaryObjectList.Count > 0)
             {
-                for (int i = 0; i < settings.buu.Count; i++)
+                for (int i = 0; i < settings.RightSecondaryObjectList.Count; i++)
                 {
-                    RightSecObjList.AddRange(FiligreeGeometry.GetObjectPoints(settings.buu[i]));
+                    RightSecObjList.AddRange(FiligreeGeometry.GetObjectPoints(settings.RightSecondaryObjectList[i]));
                 }
             }
 
             //Boundary and reference objects
-            BoundaryStartObject = settings.buv;
-            BoundaryEndObject = settings.buw;
-            ReferenceSeamObject = settings.bux;
+            BoundaryStartObject = settings.BoundaryStart;
+            BoundaryEndObject = settings.BoundaryEnd;
+            ReferenceSeamObject = settings.ReferenceSeam;
         }
 
         private void LoadFillerObjects()
         {
-            if (settings.buq.Count > 0)
+            if (settings.userMainUpperLine.Count > 0)
             {
-                LeftMainFillerObjectList = FiligreeGeometry.CreateFillers(settings.buq);
+                LeftMainFillerObjectList = FiligreeGeometry.CreateFillers(settings.userMainUpperLine);
             }
 
-            if (settings.bur.Count > 0)
+            if (settings.userMainLowerLine.Count > 0)
             {
-                RightMainFillerObjectList = FiligreeGeometry.CreateFillers(settings.bur);
+                RightMainFillerObjectList = FiligreeGeometry.CreateFillers(settings.userMainLowerLine);
             }
         }
 

@@ -12,167 +12,143 @@ namespace ObnoLia
     {
         #region Fields
 
-        private double brc, brd, bre, brf, brg, brh;
-        public double bri;
-        public int brj;
-        public double brk;
-        public int brl, brm, brn, bro;
-        public string brp, brq, brr;
-        public int brs;
-        public string brt, bru, brv;
-        public int brw;
-        public string brx, bry, brz;
-        public int bsa;
-        public string bsb, bsc, bsd;
-        public int bse, bsf;
-        public string bsg, bsh;
-        public int bsi, bsj;
-        public string bsk, bsl, bsm, bsn, bso, bsp, bsq, bsr, bss, bst;
-        private double bsu;
-        private int bsv;
-        public string bsw;
-        public int bsx, bsy;
-        private double bsz, bta, btb;
-        private Constants.SlabRightAnglesShape btc;
-        private double btd;
-        public Constants.SlabDefinition bte, btf, btg, bth, bti;
-        public List<string> btj;
-        public List<double> btk;
-        public List<string> btl;
-        public List<double> btm;
-        public List<string> btn;
-        public List<double> bto;
-        public int btp;
-        public string btq, btr, bts;
-        public int btt, btu;
-        public string btv, btw, btx, bty;
-        public int btz, bua;
-        public string bub, buc, bud;
-        public int bue, buf;
-        public string bug, buh, bui, buj;
-        public int buk, bul;
+        private double leftLeftDist, leftRightDist, mainLeftDist, mainRightDist, rightLeftDist, rightRightDist;
+        public double LeftSlabAngle;
+        public int LeftSlabAngleType;
+        public double RightSlabAngle;
+        public int RightSlabAngleType, MainLeftSlab, MainRightSlab, LeftSecondaryObjects;
+        public string LeftSecondaryClasses, LeftSecondaryNames, LeftSecondaryFilter;
+        public int LeftMainObjects;
+        public string LeftMainClasses, LeftMainNames, LeftMainFilter;
+        public int RightMainObjects;
+        public string RightMainClasses, RightMainNames, RightMainFilter;
+        public int RightSecondaryObjects;
+        public string RightSecondaryClasses, RightSecondaryNames, RightSecondaryFilter;
+        public int SlabProfileThickness, SlabProfileWidth;
+        public string SlabPrefix, SlabPrefix2;
+        public int SlabStartNum, SlabStartNum2;
+        public string SlabMaterial, SlabName, SlabClass, SlabComment, SlabComment2, SlabFinish, SlabUserField1, SlabUserField2, SlabUserField3, SlabUserField4;
+        private double playBetweenSlabs;
+        private int slabType;
+        public string SlabBeamPrefix;
+        public int SlabJoin, UnifySlabs;
+        public double UnifyBiggerTolerance, UnifySmallerTolerance;
+        private double unifyAngleTolerance;
+        private Constants.SlabRightAnglesShape rightAnglesStart;
+        private double rightAnglesShapeStartValue;
+        public Constants.SlabDefinition SlabDefinition1, SlabDefinition2, SlabDefinition3, SlabDefinition4, SlabDefinition5;
+        public List<string> CutoutClasses1;
+        public List<double> CutoutOffsets1;
+        public List<string> CutoutClasses2;
+        public List<double> CutoutOffsets2;
+        public List<string> CutoutClasses3;
+        public List<double> CutoutOffsets3;
+        public int LeftBorder;
+        public string LeftBorderProfile, LeftBorderPrefix, LeftBorderPrefix2;
+        public int LeftBorderStartNum, LeftBorderStartNum2;
+        public string LeftBorderName, LeftBorderClass, LeftBorderComment, LeftBorderFinish;
+        public int LeftBorderRotation, RightBorder;
+        public string RightBorderProfile, RightBorderPrefix, RightBorderPrefix2;
+        public int RightBorderStartNum, RightBorderStartNum2;
+        public string RightBorderName, RightBorderClass, RightBorderComment, RightBorderFinish;
+        public int RightBorderRotation, BorderPosition;
 
         //Picked input
-        public bool bum;
-        public List<ModelObject> bup = new List<ModelObject>();
-        public List<Part> buq = new List<Part>();
-        public List<Part> bur = new List<Part>();
-        public List<ModelObject> bus = new List<ModelObject>();
-        public List<ModelObject> but = new List<ModelObject>();
-        public List<ModelObject> buu = new List<ModelObject>();
-        public ModelObject buv, buw, bux;
+        public bool IsInputComplete;
+        public List<ModelObject> LeftMainObjectList = new List<ModelObject>();
+        public List<Part> userMainUpperLine = new List<Part>();
+        public List<Part> userMainLowerLine = new List<Part>();
+        public List<ModelObject> RightMainObjectList = new List<ModelObject>();
+        public List<ModelObject> LeftSecondaryObjectList = new List<ModelObject>();
+        public List<ModelObject> RightSecondaryObjectList = new List<ModelObject>();
+        public ModelObject BoundaryStart, BoundaryEnd, ReferenceSeam;
 
         #endregion
 
         #region Other names of the same values
 
-        public double aSecFmin => brc;
-        public double aSecInFmin => brd;
-        public double aMainFmin => bre;
-        public double dMainFplus => brf;
-        public double dSecInFplus => brg;
-        public double dSecFplus => brh;
-        public double Filler_Side__Keep_Mid_Left1_Contour => brd;
-        public double Filler_Side__Keep_Main_Left_Contour => bre;
-        public double Filler_Side__Keep_Main_Right_Contour => brf;
-        public double Filler_Side__Keep_Mid_Right1_Contour => brg;
-        public int useMiddleLeftSlabInput => brm;
-        public int useMiddleRightSlabInput => brn;
-        public int userMainUpperLineType => brs;
-        public int userMainLowerLineType => brw;
-        public int SlabProfileThickness => bse;
-        public string SlabPrefix => bsg;
-        public string SlabPrefix2 => bsh;
-        public int SlabStartNum => bsi;
-        public int SlabStartNum2 => bsj;
-        public string SlabMaterial => bsk;
-        public string SlabName => bsl;
-        public string SlabClass => bsm;
-        public string SlabComment => bsn;
-        public string SlabComment2 => bso;
-        public string SlabFinish => bsp;
-        public string SlabUserField1 => bsq;
-        public string SlabUserField2 => bsr;
-        public string SlabUserField3 => bss;
-        public string SlabUserField4 => bst;
-        public double Spacing => bsu;
-        public double Main_Column__spacer_between_slabs => bsu;
-        public int filigreeType => bsv;
-        public int beamSide => bsv;
-        public string SlabBeamPrefix => bsw;
-        public int groupSameShapes => bsy;
-        public int shapeRefreshing => bsy;
-        public double UnifyBiggerTolerance => bsz;
-        public double UnifySmallerTolerance => bta;
-        public double filigreeGap => btb;
-        public Constants.SlabRightAnglesShape slabShape => btc;
-        public double angleForShape => btd;
-        public Constants.SlabDefinition SlabDefinition1 => bte;
-        public Constants.SlabDefinition SlabDefinition2 => btf;
-        public Constants.SlabDefinition SlabDefinition3 => btg;
-        public Constants.SlabDefinition SlabDefinition4 => bth;
-        public Constants.SlabDefinition SlabDefinition5 => bti;
-        public Constants.SlabDefinition SlabAlteration1 => bte;
-        public Constants.SlabDefinition SlabAlteration2 => btf;
-        public Constants.SlabDefinition SlabAlteration3 => btg;
-        public Constants.SlabDefinition SlabAlteration4 => bth;
-        public Constants.SlabDefinition SlabAlteration5 => bti;
-        public int createLeftBeam => btp;
-        public int createRightBeam => bua;
+        public double aSecFmin => leftLeftDist;
+        public double aSecInFmin => leftRightDist;
+        public double aMainFmin => mainLeftDist;
+        public double dMainFplus => mainRightDist;
+        public double dSecInFplus => rightLeftDist;
+        public double dSecFplus => rightRightDist;
+        public double Filler_Side__Keep_Mid_Left1_Contour => leftRightDist;
+        public double Filler_Side__Keep_Main_Left_Contour => mainLeftDist;
+        public double Filler_Side__Keep_Main_Right_Contour => mainRightDist;
+        public double Filler_Side__Keep_Mid_Right1_Contour => rightLeftDist;
+        public int useMiddleLeftSlabInput => MainLeftSlab;
+        public int useMiddleRightSlabInput => MainRightSlab;
+        public int userMainUpperLineType => LeftMainObjects;
+        public int userMainLowerLineType => RightMainObjects;
+        public double Spacing => playBetweenSlabs;
+        public double Main_Column__spacer_between_slabs => playBetweenSlabs;
+        public int filigreeType => slabType;
+        public int beamSide => slabType;
+        public int groupSameShapes => UnifySlabs;
+        public int shapeRefreshing => UnifySlabs;
+        public double filigreeGap => unifyAngleTolerance;
+        public Constants.SlabRightAnglesShape slabShape => rightAnglesStart;
+        public double angleForShape => rightAnglesShapeStartValue;
+        public Constants.SlabDefinition SlabAlteration1 => SlabDefinition1;
+        public Constants.SlabDefinition SlabAlteration2 => SlabDefinition2;
+        public Constants.SlabDefinition SlabAlteration3 => SlabDefinition3;
+        public Constants.SlabDefinition SlabAlteration4 => SlabDefinition4;
+        public Constants.SlabDefinition SlabAlteration5 => SlabDefinition5;
+        public int createLeftBeam => LeftBorder;
+        public int createRightBeam => RightBorder;
         //border beam along the middle slab when there is one, else along the main slab
-        public int leftBeamPosition => brm == 1 ? 1 : 0;
-        public int rightBeamPosition => brn == 1 ? 1 : 0;
+        public int leftBeamPosition => MainLeftSlab == 1 ? 1 : 0;
+        public int rightBeamPosition => MainRightSlab == 1 ? 1 : 0;
         //border beams lie on the slab top when the border position is front
-        public double beamOffset => bse;
-        public int beamOffsetType => bul;
-        public List<Part> userMainUpperLine => buq;
-        public List<Part> userMainLowerLine => bur;
+        public double beamOffset => SlabProfileThickness;
+        public int beamOffsetType => BorderPosition;
 
         #endregion
 
         public PluginSettings(ObnoLiaPlugin plugin, StructuresData data)
         {
-            brc = data.LeftLeftDist; brd = data.LeftRightDist; bre = data.MainLeftDist;
-            brf = data.MainRightDist; brg = data.RightLeftDist; brh = data.RightRightDist;
-            bri = data.LeftSlabAngle; brj = data.LeftSlabAngleType;
-            brk = data.RightSlabAngle; brl = data.RightSlabAngleType;
-            brm = data.MainLeftSlab; brn = data.MainRightSlab;
-            bro = data.LeftSecondaryObjects; brp = data.LeftSecondaryClasses; brq = data.LeftSecondaryNames; brr = data.LeftSecondaryFilter;
-            brs = data.LeftMainObjects; brt = data.LeftMainClasses; bru = data.LeftMainNames; brv = data.LeftMainFilter;
-            brw = data.RightMainObjects; brx = data.RightMainClasses; bry = data.RightMainNames; brz = data.RightMainFilter;
-            bsa = data.RightSecondaryObjects; bsb = data.RightSecondaryClasses; bsc = data.RightSecondaryNames; bsd = data.RightSecondaryFilter;
-            bse = data.SlabProfileThickness; bsf = data.SlabProfileWidth;
-            bsg = data.SlabPrefix; bsh = data.SlabPrefix2; bsi = data.SlabStartNum; bsj = data.SlabStartNum2;
-            bsk = data.SlabMaterial; bsl = data.SlabName; bsm = data.SlabClass;
-            bsn = data.SlabComment; bso = data.SlabComment2; bsp = data.SlabFinish;
-            bsq = data.SlabUserField1; bsr = data.SlabUserField2; bss = data.SlabUserField3; bst = data.SlabUserField4;
-            bsu = data.PlayBetweenSlabs; bsv = data.SlabType; bsw = data.SlabBeamPrefix; bsx = data.SlabJoin;
-            bsy = data.UnifySlabs; bsz = data.UnifyBiggerTolerance; bta = data.UnifySmallerTolerance; btb = data.UnifyAngleTolerance;
-            btc = Constants.GetSlabRightAnglesType(data.RightAnglesStart, Constants.SlabRightAnglesShape.PerpendicularHalfPosition);
-            btd = data.RightAnglesShapeStartValue;
+            leftLeftDist = data.LeftLeftDist; leftRightDist = data.LeftRightDist; mainLeftDist = data.MainLeftDist;
+            mainRightDist = data.MainRightDist; rightLeftDist = data.RightLeftDist; rightRightDist = data.RightRightDist;
+            LeftSlabAngle = data.LeftSlabAngle; LeftSlabAngleType = data.LeftSlabAngleType;
+            RightSlabAngle = data.RightSlabAngle; RightSlabAngleType = data.RightSlabAngleType;
+            MainLeftSlab = data.MainLeftSlab; MainRightSlab = data.MainRightSlab;
+            LeftSecondaryObjects = data.LeftSecondaryObjects; LeftSecondaryClasses = data.LeftSecondaryClasses; LeftSecondaryNames = data.LeftSecondaryNames; LeftSecondaryFilter = data.LeftSecondaryFilter;
+            LeftMainObjects = data.LeftMainObjects; LeftMainClasses = data.LeftMainClasses; LeftMainNames = data.LeftMainNames; LeftMainFilter = data.LeftMainFilter;
+            RightMainObjects = data.RightMainObjects; RightMainClasses = data.RightMainClasses; RightMainNames = data.RightMainNames; RightMainFilter = data.RightMainFilter;
+            RightSecondaryObjects = data.RightSecondaryObjects; RightSecondaryClasses = data.RightSecondaryClasses; RightSecondaryNames = data.RightSecondaryNames; RightSecondaryFilter = data.RightSecondaryFilter;
+            SlabProfileThickness = data.SlabProfileThickness; SlabProfileWidth = data.SlabProfileWidth;
+            SlabPrefix = data.SlabPrefix; SlabPrefix2 = data.SlabPrefix2; SlabStartNum = data.SlabStartNum; SlabStartNum2 = data.SlabStartNum2;
+            SlabMaterial = data.SlabMaterial; SlabName = data.SlabName; SlabClass = data.SlabClass;
+            SlabComment = data.SlabComment; SlabComment2 = data.SlabComment2; SlabFinish = data.SlabFinish;
+            SlabUserField1 = data.SlabUserField1; SlabUserField2 = data.SlabUserField2; SlabUserField3 = data.SlabUserField3; SlabUserField4 = data.SlabUserField4;
+            playBetweenSlabs = data.PlayBetweenSlabs; slabType = data.SlabType; SlabBeamPrefix = data.SlabBeamPrefix; SlabJoin = data.SlabJoin;
+            UnifySlabs = data.UnifySlabs; UnifyBiggerTolerance = data.UnifyBiggerTolerance; UnifySmallerTolerance = data.UnifySmallerTolerance; unifyAngleTolerance = data.UnifyAngleTolerance;
+            rightAnglesStart = Constants.GetSlabRightAnglesType(data.RightAnglesStart, Constants.SlabRightAnglesShape.PerpendicularHalfPosition);
+            rightAnglesShapeStartValue = data.RightAnglesShapeStartValue;
 
             //only the first rest slab row counts
             bool wasAdjustRest = false;
-            bte = GetSlabDefinition(data.SlabDirection1, data.SlabColumnNumberList1, data.SlabAdjustmentType1, data.SlabProfile1, data.SlabProfileWidth1, data.SlabPosition1, data.SlabClass1, ref wasAdjustRest);
-            btf = GetSlabDefinition(data.SlabDirection2, data.SlabColumnNumberList2, data.SlabAdjustmentType2, data.SlabProfile2, data.SlabProfileWidth2, data.SlabPosition2, data.SlabClass2, ref wasAdjustRest);
-            btg = GetSlabDefinition(data.SlabDirection3, data.SlabColumnNumberList3, data.SlabAdjustmentType3, data.SlabProfile3, data.SlabProfileWidth3, data.SlabPosition3, data.SlabClass3, ref wasAdjustRest);
-            bth = GetSlabDefinition(data.SlabDirection4, data.SlabColumnNumberList4, data.SlabAdjustmentType4, data.SlabProfile4, data.SlabProfileWidth4, data.SlabPosition4, data.SlabClass4, ref wasAdjustRest);
-            bti = GetSlabDefinition(data.SlabDirection5, data.SlabColumnNumberList5, data.SlabAdjustmentType5, data.SlabProfile5, data.SlabProfileWidth5, data.SlabPosition5, data.SlabClass5, ref wasAdjustRest);
+            SlabDefinition1 = GetSlabDefinition(data.SlabDirection1, data.SlabColumnNumberList1, data.SlabAdjustmentType1, data.SlabProfile1, data.SlabProfileWidth1, data.SlabPosition1, data.SlabClass1, ref wasAdjustRest);
+            SlabDefinition2 = GetSlabDefinition(data.SlabDirection2, data.SlabColumnNumberList2, data.SlabAdjustmentType2, data.SlabProfile2, data.SlabProfileWidth2, data.SlabPosition2, data.SlabClass2, ref wasAdjustRest);
+            SlabDefinition3 = GetSlabDefinition(data.SlabDirection3, data.SlabColumnNumberList3, data.SlabAdjustmentType3, data.SlabProfile3, data.SlabProfileWidth3, data.SlabPosition3, data.SlabClass3, ref wasAdjustRest);
+            SlabDefinition4 = GetSlabDefinition(data.SlabDirection4, data.SlabColumnNumberList4, data.SlabAdjustmentType4, data.SlabProfile4, data.SlabProfileWidth4, data.SlabPosition4, data.SlabClass4, ref wasAdjustRest);
+            SlabDefinition5 = GetSlabDefinition(data.SlabDirection5, data.SlabColumnNumberList5, data.SlabAdjustmentType5, data.SlabProfile5, data.SlabProfileWidth5, data.SlabPosition5, data.SlabClass5, ref wasAdjustRest);
 
-            btj = FiligreeGeometry.ParseStrings(data.cutoutClass1);
-            btk = FiligreeGeometry.ParseDoubles(data.cutoutOffset1);
-            btl = FiligreeGeometry.ParseStrings(data.cutoutClass2);
-            btm = FiligreeGeometry.ParseDoubles(data.cutoutOffset2);
-            btn = FiligreeGeometry.ParseStrings(data.cutoutClass3);
-            bto = FiligreeGeometry.ParseDoubles(data.cutoutOffset3);
+            CutoutClasses1 = FiligreeGeometry.ParseStrings(data.cutoutClass1);
+            CutoutOffsets1 = FiligreeGeometry.ParseDoubles(data.cutoutOffset1);
+            CutoutClasses2 = FiligreeGeometry.ParseStrings(data.cutoutClass2);
+            CutoutOffsets2 = FiligreeGeometry.ParseDoubles(data.cutoutOffset2);
+            CutoutClasses3 = FiligreeGeometry.ParseStrings(data.cutoutClass3);
+            CutoutOffsets3 = FiligreeGeometry.ParseDoubles(data.cutoutOffset3);
 
-            btp = data.LeftBorder; btq = data.LeftBorderProfile; btr = data.LeftBorderPrefix; bts = data.LeftBorderPrefix2;
-            btt = data.LeftBorderStartNum; btu = data.LeftBorderStartNum2; btv = data.LeftBorderName; btw = data.LeftBorderClass;
-            btx = data.LeftBorderComment; bty = data.LeftBorderFinish; btz = data.LeftBorderRotation;
-            bua = data.RightBorder; bub = data.RightBorderProfile; buc = data.RightBorderPrefix; bud = data.RightBorderPrefix2;
-            bue = data.RightBorderStartNum; buf = data.RightBorderStartNum2; bug = data.RightBorderName; buh = data.RightBorderClass;
-            bui = data.RightBorderComment; buj = data.RightBorderFinish; buk = data.RightBorderRotation;
-            bul = data.BorderPosition;
+            LeftBorder = data.LeftBorder; LeftBorderProfile = data.LeftBorderProfile; LeftBorderPrefix = data.LeftBorderPrefix; LeftBorderPrefix2 = data.LeftBorderPrefix2;
+            LeftBorderStartNum = data.LeftBorderStartNum; LeftBorderStartNum2 = data.LeftBorderStartNum2; LeftBorderName = data.LeftBorderName; LeftBorderClass = data.LeftBorderClass;
+            LeftBorderComment = data.LeftBorderComment; LeftBorderFinish = data.LeftBorderFinish; LeftBorderRotation = data.LeftBorderRotation;
+            RightBorder = data.RightBorder; RightBorderProfile = data.RightBorderProfile; RightBorderPrefix = data.RightBorderPrefix; RightBorderPrefix2 = data.RightBorderPrefix2;
+            RightBorderStartNum = data.RightBorderStartNum; RightBorderStartNum2 = data.RightBorderStartNum2; RightBorderName = data.RightBorderName; RightBorderClass = data.RightBorderClass;
+            RightBorderComment = data.RightBorderComment; RightBorderFinish = data.RightBorderFinish; RightBorderRotation = data.RightBorderRotation;
+            BorderPosition = data.BorderPosition;
         }
 
         //Slab direction 0 = end direction (true), 1 = start direction
@@ -193,11 +169,11 @@ namespace ObnoLia
         /// <summary>
         /// Writes the picked input (4 object groups, boundary start, boundary end, reference seam) to the settings
         /// </summary>
-        public void amd(List<InputDefinition> input)
+        public void SetInput(List<InputDefinition> input)
         {
-            bup.Clear(); buq.Clear(); bur.Clear(); bus.Clear(); but.Clear(); buu.Clear();
+            LeftMainObjectList.Clear(); userMainUpperLine.Clear(); userMainLowerLine.Clear(); RightMainObjectList.Clear(); LeftSecondaryObjectList.Clear(); RightSecondaryObjectList.Clear();
             ModelObject[] single = new ModelObject[3];
-            List<ModelObject>[] groups = { bup, bus, but, buu };
+            List<ModelObject>[] groups = { LeftMainObjectList, RightMainObjectList, LeftSecondaryObjectList, RightSecondaryObjectList };
             Model model = new Model();
 
             for (int i = 0; input != null && i < input.Count && i < 7; i++)
@@ -210,21 +186,21 @@ namespace ObnoLia
                         continue;
                     if (i >= 4)
                         single[i - 4] = mo;
-                    else if (i < 2 && (i == 0 ? brs : brw) == 6)
+                    else if (i < 2 && (i == 0 ? LeftMainObjects : RightMainObjects) == 6)
                     {
                         if (mo is Part)
-                            (i == 0 ? buq : bur).Add((Part)mo);
+                            (i == 0 ? userMainUpperLine : userMainLowerLine).Add((Part)mo);
                     }
                     else
                         groups[i].Add(mo);
                 }
             }
 
-            buv = single[0];
-            buw = single[1];
-            bux = single[2];
-            bum = input != null && input.Count == 7 && bup.Count + buq.Count > 0 && bus.Count + bur.Count > 0 &&
-                  buv != null && buw != null && bux != null && (brm != 1 || but.Count > 0) && (brn != 1 || buu.Count > 0);
+            BoundaryStart = single[0];
+            BoundaryEnd = single[1];
+            ReferenceSeam = single[2];
+            IsInputComplete = input != null && input.Count == 7 && LeftMainObjectList.Count + userMainUpperLine.Count > 0 && RightMainObjectList.Count + userMainLowerLine.Count > 0 &&
+                  BoundaryStart != null && BoundaryEnd != null && ReferenceSeam != null && (MainLeftSlab != 1 || LeftSecondaryObjectList.Count > 0) && (MainRightSlab != 1 || RightSecondaryObjectList.Count > 0);
         }
     }
 }

@@ -3,7 +3,7 @@ namespace ObnoLia
     //String table of the plug-in: texts, translation keys and names by number
     public static class ReportCodes
     {
-        public static string bnn(int code)
+        public static string GetString(int code)
         {
             switch (code)
             {

@@ -30,10 +30,10 @@ namespace ObnoLia.Tests
 		{
 			TestHost host = new TestHost();
 			Assert.Equal(new[] { "1", "2", "3 4", "5 6", "7", "8", "9" }, host.Pick().Select(d => Lines(host, d.GetInput())));
-			Assert.Equal(new[] { "1", "2", "3 4", "5 6", "7", "8", "9" }, new[] { "bup", "bus", "but", "buu", "buv", "buw", "bux" }
+			Assert.Equal(new[] { "1", "2", "3 4", "5 6", "7", "8", "9" }, new[] { "LeftMainObjectList", "RightMainObjectList", "LeftSecondaryObjectList", "RightSecondaryObjectList", "BoundaryStart", "BoundaryEnd", "ReferenceSeam" }
 				.Select(name => TestHost.Field(host.Settings, name)).Select(v => string.Join(" ",
 				(v as IEnumerable<ModelObject> ?? new[] { (ModelObject)v }).Select(o => Lines(host, o.Identifier)))));
-			Assert.True((bool)TestHost.Field(host.Settings, "bum"));
+			Assert.True((bool)TestHost.Field(host.Settings, "IsInputComplete"));
 			string[] printed = host.Printed.ToString().Split('\n');
 			Assert.Equal("Pick the left main objects - middle mouse button ends the selection", printed[0]);
 			Assert.Equal("Pick the reference seam object (control line, contour plate or beam)", printed[6]);
@@ -70,7 +70,7 @@ namespace ObnoLia.Tests
 			Assert.Equal(title, shown);
 			Assert.Equal(message, TestHost.Field(host.Plugin, title.EndsWith("Error") ? "errorMessages" : "warningMessages"));
 			Assert.Equal(title.EndsWith("Error"), host.Input == null);
-			Assert.Equal(title.EndsWith("Error"), !(bool)TestHost.Field(host.Settings, "bum"));
+			Assert.Equal(title.EndsWith("Error"), !(bool)TestHost.Field(host.Settings, "IsInputComplete"));
 			if (host.Input != null)
 				Assert.Equal(95, ((ArrayList)host.Input[0].GetInput()).Count);
 		}
@@ -94,7 +94,7 @@ namespace ObnoLia.Tests
 			string[] kept = host.Pick("1 7 10 11 12/1 7 10 11 12/1 7 10 11 12/1 7 10 11 12/7/8/9").Take(4).Select(d => Lines(host, d.GetInput())).ToArray();
 			Assert.Equal(Enumerable.Range(0, 4).Select(g => g == group ? expected : "1 7 10 12"), kept);
 			bool plates = group < 2 && attributes.Contains("Objects=6");
-			object settingsList = TestHost.Field(host.Settings, plates ? new[] { "buq", "bur" }[group] : new[] { "bup", "bus", "but", "buu" }[group]);
+			object settingsList = TestHost.Field(host.Settings, plates ? new[] { "userMainUpperLine", "userMainLowerLine" }[group] : new[] { "LeftMainObjectList", "RightMainObjectList", "LeftSecondaryObjectList", "RightSecondaryObjectList" }[group]);
 			Assert.Equal(expected, string.Join(" ", ((IEnumerable<ModelObject>)settingsList).Select(o => Lines(host, o.Identifier))));
 		}
 	}

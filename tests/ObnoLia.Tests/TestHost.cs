@@ -1,5 +1,5 @@
 // Test host: loads a model and attributes as the example does, feeds the picks on standard input,
-// and tries Run's work behind the licence check (amd, LoadMainAndSecondaryPoints, RunMain), as Run does.
+// and tries Run's work behind the licence check (SetInput, LoadMainAndSecondaryPoints, RunMain), as Run does.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -85,8 +85,8 @@ namespace ObnoLia.Tests
 		public List<Part> Run(string picks = "1/2/3 4/5 6/7/8/9")
 		{
 			Pick(picks);
-			Call(Settings, "amd", Input);
-			Assert.True((bool)Field(Settings, "bum"));
+			Call(Settings, "SetInput", Input);
+			Assert.True((bool)Field(Settings, "IsInputComplete"));
 			int lastId = Loaded.Max(o => o.Identifier.ID);
 			Call(Plugin, "LoadMainAndSecondaryPoints");
 			Call(Plugin, "RunMain");
