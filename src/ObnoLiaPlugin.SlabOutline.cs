@@ -16,14 +16,14 @@ namespace ObnoLia
         void BuildSlabOutline(Point point,
             bool Backgroud,
             ref GeometricPlane planeFromUserPoint_1,
-            Point pErectionEndMarker,
+            Point endPoint,
             int limitCount,
             int limitCountBG,
             bool useAdditionalSlab,
-            bool SkipTheOneForestWall = false, Point PointStop = null)
+            bool isDiagonal = false, Point PointStop = null)
         {
             bool bLastSlab = false;
-            bool use0 = !useDefaultProcedure && (Backgroud || pErectionEndMarker == null || SkipTheOneForestWall);
+            bool use0 = !useDefaultProcedure && (Backgroud || endPoint == null || isDiagonal);
 
             Constants.SlabDefinition slabAdjustmentType;
 
@@ -174,7 +174,7 @@ namespace ObnoLia
 
                 bool saveUse0 = use0;
                 use0 = false;
-                if (pErectionEndMarker != null && !Backgroud)
+                if (endPoint != null && !Backgroud)
                 {
                     if (useDefaultProcedure)
                     {
@@ -366,26 +366,26 @@ namespace ObnoLia
                 Line lineP4P5_1 = Intersection.PlaneToPlane(plane_1, planeFromUserPoint_1);
 
                 point = p01234;
-                if (!useDefaultProcedure && pErectionEndMarker == null && !Backgroud)
+                if (!useDefaultProcedure && endPoint == null && !Backgroud)
                 {
                     if (PointStop != null)
                     {
                         if (cs_net_lib.Compare.GT(point.X, PointStop.X))
-                            pErectionEndMarker = PointStop;
+                            endPoint = PointStop;
                     }
                 }
 
-                if (pErectionEndMarker != null)
+                if (endPoint != null)
                 {
-                    if (Backgroud && cs_net_lib.Compare.LT(point.X, pErectionEndMarker.X) && !useAdditionalSlab)
+                    if (Backgroud && cs_net_lib.Compare.LT(point.X, endPoint.X) && !useAdditionalSlab)
                     {
                         planeFromUserPoint_1.Origin -= (uv123 * (slabAdjustmentType.slabProfileWidth / 2));
                         return;
                     }
                     else
                     {
-                        if ((!Backgroud && cs_net_lib.Compare.GT(point.X, pErectionEndMarker.X)) ||
-                            (Backgroud && cs_net_lib.Compare.LT(point.X, pErectionEndMarker.X)))
+                        if ((!Backgroud && cs_net_lib.Compare.GT(point.X, endPoint.X)) ||
+                            (Backgroud && cs_net_lib.Compare.LT(point.X, endPoint.X)))
                         {
                             if (generatedSlabDefinition.slabAdjustmentType != 0 &&
                                 (!useAdditionalSlab || (useAdditionalSlab && (generatedSlabDefinition.slabColumnNumberList.Count == 0 || generatedSlabDefinition.slabColumnNumberList.Contains(iLoopForBoard)))))
@@ -393,10 +393,10 @@ namespace ObnoLia
                                 point -= (uv123 * slabAdjustmentType.slabProfileWidth);
                                 slabAdjustmentType = generatedSlabDefinition;
 
-                                double ds = Distance.PointToPoint(new Point(pErectionEndMarker.X, 0), new Point(point.X, 0));
+                                double ds = Distance.PointToPoint(new Point(endPoint.X, 0), new Point(point.X, 0));
 
                                 double slabAdjustment = FiligreeGeometry.GetProfileReportValue(slabAdjustmentType.slabProfile, defaultSlabDefinition.slabProfileWidth);
-                                var pSave = new Point(pErectionEndMarker);
+                                var pSave = new Point(endPoint);
                                 if (cs_net_lib.Compare.GT(ds, slabAdjustmentType.slabProfileWidth))
                                 {
                                     ds = slabAdjustmentType.slabProfileWidth;
