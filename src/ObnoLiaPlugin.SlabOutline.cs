@@ -131,7 +131,7 @@ namespace ObnoLia
                     }
                     else
                     {
-                        var ret123 = BuildCutPoints(
+                        var fillerCutPoints = BuildCutPoints(
                             FiligreeGeometry.GetFillerParts(LeftMainFillerObjectList, numberOfMainFillerInLeft[0]),
                             LeftSecInObjList,
                             LeftSecObjList,
@@ -141,7 +141,7 @@ namespace ObnoLia
                             settings.Filler_Side__Keep_Mid_Left1_Contour, ref tempPointList, true, ref BolHasSomethingInMain, ref nLinS, use0, ref cutOnLeftSec, true);
 
                         leftPointListSec.AddRange(ClipContourByPlane(LeftSecObjList, planeFromUserPoint_1, Backgroud, LeftSecInObjList, ref nLS, ref tempLeftSec, use0, ref cutOnLeftSec, false));
-                        leftPointListSec.AddRange(ret123);
+                        leftPointListSec.AddRange(fillerCutPoints);
                     }
                 }
 
@@ -154,7 +154,7 @@ namespace ObnoLia
                     }
                     else
                     {
-                        var ret123 = BuildCutPoints(
+                        var fillerCutPoints = BuildCutPoints(
                             FiligreeGeometry.GetFillerParts(RightMainFillerObjectList, numberOfMainFillerInRight[0]),
                             RightSecInObjList,
                             RightSecObjList,
@@ -167,7 +167,7 @@ namespace ObnoLia
                             ref BolHasSomethingInMain, ref nRinS, use0, ref cutOnRightSec, true);
 
                         rightPointListSec.AddRange(ClipContourByPlane(RightSecObjList, planeFromUserPoint_1, Backgroud, RightSecInObjList, ref nRS, ref tempRightSec, use0, ref cutOnRightSec, false));
-                        rightPointListSec.AddRange(ret123);
+                        rightPointListSec.AddRange(fillerCutPoints);
                     }
                 }
                 #endregion
@@ -266,14 +266,13 @@ namespace ObnoLia
                         }
                         else
                         {
-                            var mySlab = BuildCutPoints(FiligreeGeometry.GetFillerParts(LeftMainFillerObjectList, numberOfMainFillerInLeft[1]),
+                            var fillerCutPoints = BuildCutPoints(FiligreeGeometry.GetFillerParts(LeftMainFillerObjectList, numberOfMainFillerInLeft[1]),
                                 LeftSecInObjList, LeftSecObjList, FiligreeGeometry.SelectPolygons(LeftMainFillerContourList, numberOfMainFillerInLeft[1]),
                                 planeFromUserPoint_1, Backgroud, settings.Filler_Side__Keep_Mid_Left1_Contour, ref tempPointList, true, ref BolHasSomethingInMain, ref nSaveRM, 
                                 use0, ref cutOnLeftMain_Save, false);
-                            contourPointList_Save.AddRange(mySlab);
-                            mySlab = LeftSecInObjList;
+                            contourPointList_Save.AddRange(fillerCutPoints);
                             contourPointList_Save.AddRange(
-                            ClipContourByPlane(LeftSecObjList, planeFromUserPoint_1, Backgroud, mySlab, ref nSaveLM, ref tempPointList, use0, ref cutOnLeftMain_Save, true));
+                            ClipContourByPlane(LeftSecObjList, planeFromUserPoint_1, Backgroud, LeftSecInObjList, ref nSaveLM, ref tempPointList, use0, ref cutOnLeftMain_Save, true));
                         }
                     }
                     else if (settings.useMiddleRightSlabInput == 1)
@@ -290,14 +289,13 @@ namespace ObnoLia
                         }
                         else
                         {
-                            var mySlab = BuildCutPoints(FiligreeGeometry.GetFillerParts(RightMainFillerObjectList, numberOfMainFillerInRight[1]),
+                            var fillerCutPoints = BuildCutPoints(FiligreeGeometry.GetFillerParts(RightMainFillerObjectList, numberOfMainFillerInRight[1]),
                                 RightSecInObjList, RightSecObjList, FiligreeGeometry.SelectPolygons(RightMainFillerContourList, numberOfMainFillerInRight[1]),
                                 planeFromUserPoint_1, Backgroud, settings.Filler_Side__Keep_Mid_Right1_Contour, ref tempPointList, false, ref BolHasSomethingInMain, ref nSaveRM, 
                                 use0, ref cutOnLeftMain_Save, false);
-                            contourPointList_Save.AddRange(mySlab);
-                            mySlab = RightSecInObjList;
+                            contourPointList_Save.AddRange(fillerCutPoints);
                             contourPointList_Save.AddRange(
-                                ClipContourByPlane(RightSecObjList, planeFromUserPoint_1, Backgroud, mySlab, ref nSaveLM, ref tempPointList, use0, ref cutOnLeftMain_Save, true));
+                                ClipContourByPlane(RightSecObjList, planeFromUserPoint_1, Backgroud, RightSecInObjList, ref nSaveLM, ref tempPointList, use0, ref cutOnLeftMain_Save, true));
                         }
                     }
                     #endregion
@@ -471,15 +469,14 @@ namespace ObnoLia
                     }
                     else
                     {
-                        var ret123 = BuildCutPoints(FiligreeGeometry.GetFillerParts(LeftMainFillerObjectList, numberOfMainFillerInLeft[1]),
+                        var fillerCutPoints = BuildCutPoints(FiligreeGeometry.GetFillerParts(LeftMainFillerObjectList, numberOfMainFillerInLeft[1]),
                             LeftSecInObjList, LeftSecObjList, FiligreeGeometry.SelectPolygons(LeftMainFillerContourList, numberOfMainFillerInLeft[1]), 
                             planeFromUserPoint_1, Backgroud, settings.Filler_Side__Keep_Mid_Left1_Contour, ref tempPointList, true, ref BolHasSomethingInMain,
                             ref nLinS, use0, ref cutOnLeftSec, false);
                         tempPointList.Clear();
 
-                        leftPointListSec.AddRange(ret123);
-                        ret123 = LeftSecInObjList;
-                        leftPointListSec.AddRange(ClipContourByPlane(LeftSecObjList, planeFromUserPoint_1, Backgroud, ret123, ref nLS, ref tempPointList, use0, ref cutOnLeftSec, true));
+                        leftPointListSec.AddRange(fillerCutPoints);
+                        leftPointListSec.AddRange(ClipContourByPlane(LeftSecObjList, planeFromUserPoint_1, Backgroud, LeftSecInObjList, ref nLS, ref tempPointList, use0, ref cutOnLeftSec, true));
                         tempLeftSec.AddRange(tempPointList);
                     }
                 }
@@ -497,14 +494,13 @@ namespace ObnoLia
                     }
                     else
                     {
-                        var ret123 = BuildCutPoints(FiligreeGeometry.GetFillerParts(RightMainFillerObjectList, numberOfMainFillerInRight[1]),
+                        var fillerCutPoints = BuildCutPoints(FiligreeGeometry.GetFillerParts(RightMainFillerObjectList, numberOfMainFillerInRight[1]),
                             RightSecInObjList, RightSecObjList, FiligreeGeometry.SelectPolygons(RightMainFillerContourList, numberOfMainFillerInRight[1])
                             , planeFromUserPoint_1, Backgroud, settings.Filler_Side__Keep_Mid_Right1_Contour, ref tempPointList, false, ref BolHasSomethingInMain, 
                             ref nRinS, use0, ref cutOnRightSec, false);
                         tempPointList.Clear();
-                        rightPointListSec.AddRange(ret123);
-                        ret123 = RightSecInObjList;
-                        rightPointListSec.AddRange(ClipContourByPlane(RightSecObjList, planeFromUserPoint_1, Backgroud, ret123, ref nRS, ref tempPointList, use0, ref cutOnRightSec, true));
+                        rightPointListSec.AddRange(fillerCutPoints);
+                        rightPointListSec.AddRange(ClipContourByPlane(RightSecObjList, planeFromUserPoint_1, Backgroud, RightSecInObjList, ref nRS, ref tempPointList, use0, ref cutOnRightSec, true));
                         tempRightSec.AddRange(tempPointList);
                     }
                 }
