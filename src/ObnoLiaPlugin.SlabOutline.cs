@@ -327,11 +327,11 @@ namespace ObnoLia
                     lineP5P4 = Intersection.PlaneToPlane(plane_1, planeFromUserPoint_1);
                 }
 
-                Vector uv123 = VecCsX;
-                uv123.Normalize();
+                Vector layingDirection = VecCsX;
+                layingDirection.Normalize();
                 double d2 = slabAdjustmentType.slabProfileWidth / 2;
 
-                Point p01234 = new Point(point + uv123 * slabAdjustmentType.slabProfileWidth);
+                Point nextSlabStart = new Point(point + layingDirection * slabAdjustmentType.slabProfileWidth);
 
                 if (slabAdjustmentType.slabAdjustmentType != 0 &&
                     slabAdjustmentType.slabAdjustmentType != Constants.SlabAdjustmentType.Slab)
@@ -341,29 +341,29 @@ namespace ObnoLia
                     if (slabAdjustmentType.slabAdjustmentType == Constants.SlabAdjustmentType.CutLeftSide)
                     {
                         d2 = slabAdjustment / 2;
-                        point += (uv123 * (slabAdjustmentType.slabProfileWidth - d2));
+                        point += (layingDirection * (slabAdjustmentType.slabProfileWidth - d2));
                     }
                     else
                         if (slabAdjustmentType.slabAdjustmentType == Constants.SlabAdjustmentType.CutRightSide)
                     {
-                        var ox = uv123 * (slabAdjustment / 2);
+                        var ox = layingDirection * (slabAdjustment / 2);
                         point += ox;
                         d2 = slabAdjustmentType.slabProfileWidth - slabAdjustment / 2;
                     }
                     else
                     {
-                        point += (uv123 * (slabAdjustmentType.slabProfileWidth / 2));
+                        point += (layingDirection * (slabAdjustmentType.slabProfileWidth / 2));
                     }
                 }
                 else
                 {
-                    point += (uv123 * (slabAdjustmentType.slabProfileWidth / 2));
+                    point += (layingDirection * (slabAdjustmentType.slabProfileWidth / 2));
                 }
 
                 planeFromUserPoint_1.Origin = point;
                 Line lineP4P5_1 = Intersection.PlaneToPlane(plane_1, planeFromUserPoint_1);
 
-                point = p01234;
+                point = nextSlabStart;
                 if (!useDefaultProcedure && endPoint == null && !Backgroud)
                 {
                     if (PointStop != null)
@@ -377,7 +377,7 @@ namespace ObnoLia
                 {
                     if (Backgroud && cs_net_lib.Compare.LT(point.X, endPoint.X) && !useAdditionalSlab)
                     {
-                        planeFromUserPoint_1.Origin -= (uv123 * (slabAdjustmentType.slabProfileWidth / 2));
+                        planeFromUserPoint_1.Origin -= (layingDirection * (slabAdjustmentType.slabProfileWidth / 2));
                         return;
                     }
                     else
@@ -388,7 +388,7 @@ namespace ObnoLia
                             if (generatedSlabDefinition.slabAdjustmentType != 0 &&
                                 (!useAdditionalSlab || (useAdditionalSlab && (generatedSlabDefinition.slabColumnNumberList.Count == 0 || generatedSlabDefinition.slabColumnNumberList.Contains(iLoopForBoard)))))
                             {
-                                point -= (uv123 * slabAdjustmentType.slabProfileWidth);
+                                point -= (layingDirection * slabAdjustmentType.slabProfileWidth);
                                 slabAdjustmentType = generatedSlabDefinition;
 
                                 double ds = Distance.PointToPoint(new Point(endPoint.X, 0), new Point(point.X, 0));
@@ -398,22 +398,22 @@ namespace ObnoLia
                                 if (cs_net_lib.Compare.GT(ds, slabAdjustmentType.slabProfileWidth))
                                 {
                                     ds = slabAdjustmentType.slabProfileWidth;
-                                    pSave = new Point(point + (uv123 * (slabAdjustmentType.slabProfileWidth)));
+                                    pSave = new Point(point + (layingDirection * (slabAdjustmentType.slabProfileWidth)));
                                 }
 
                                 if (generatedSlabDefinition.slabAdjustmentType == Constants.SlabAdjustmentType.RestSlabCutBothSides)
                                 {
                                     ds /= 2;
-                                    point += (uv123 * (ds));
+                                    point += (layingDirection * (ds));
                                 }
                                 else
                                     if (generatedSlabDefinition.slabAdjustmentType == Constants.SlabAdjustmentType.RestSlabCutLeftSide)
                                 {
-                                    point += (uv123 * (ds - slabAdjustment / 2));
+                                    point += (layingDirection * (ds - slabAdjustment / 2));
                                 }
                                 else
                                 {
-                                    point += (uv123 * (slabAdjustment / 2));
+                                    point += (layingDirection * (slabAdjustment / 2));
                                 }
 
                                 planeFromUserPoint_1.Origin = point;
