@@ -139,7 +139,7 @@ namespace ObnoLia
           }
         }
 
-        private void BuildPlaneFiligree(List<Point> points, out GeometricPlane plane, Line interectLine, Line offsetMiddleLine, Line currentMiddleLine, ref List<Part> _LocalPart, GeometricPlane currentGeometryPlane, ref CoordinateSystem slopedCoordination, out Vector loftTopVector, Boolean startDir, List<Point> w_rightBorder, List<Point> w_leftBorder, Constants.SlabDefinition currentSlabDefinition, List<List<Int32>> leftOpeningsList, List<List<Int32>> rightOpeningsList)
+        private void BuildPlaneFiligree(List<Point> points, out GeometricPlane plane, Line intersectLine, Line endLine, Line currentMiddleLine, ref List<Part> _LocalPart, GeometricPlane currentGeometryPlane, ref CoordinateSystem slopedCoordination, out Vector loftTopVector, Boolean startDir, List<Point> leftBorderPoints, List<Point> rightBorderPoints, Constants.SlabDefinition currentSlabDefinition, List<List<Int32>> rightFillerIndices, List<List<Int32>> leftFillerIndices)
         {
           plane = new GeometricPlane();
           loftTopVector = new Vector(0.0, 1.0, 0.0);
@@ -156,11 +156,11 @@ namespace ObnoLia
             if (currentGeometryPlane != null)
             {
               plane = currentGeometryPlane;
-              points = this.ProjectPointsToPlane(points, currentGeometryPlane, interectLine, offsetMiddleLine);
-              if (w_rightBorder.Count > 1)
-                w_rightBorder = this.ProjectPointsToPlane(w_rightBorder, currentGeometryPlane, interectLine, offsetMiddleLine);
-              if (w_leftBorder.Count > 1)
-                w_leftBorder = this.ProjectPointsToPlane(w_leftBorder, currentGeometryPlane, interectLine, offsetMiddleLine);
+              points = this.ProjectPointsToPlane(points, currentGeometryPlane, intersectLine, endLine);
+              if (leftBorderPoints.Count > 1)
+                leftBorderPoints = this.ProjectPointsToPlane(leftBorderPoints, currentGeometryPlane, intersectLine, endLine);
+              if (rightBorderPoints.Count > 1)
+                rightBorderPoints = this.ProjectPointsToPlane(rightBorderPoints, currentGeometryPlane, intersectLine, endLine);
             }
             if (points.Count == 3 && Compare.LE(Distance.PointToPoint(points[0], points[1]), 15.0) && Compare.LE(Distance.PointToPoint(points[2], points[1]), 15.0))
               return;
@@ -208,7 +208,7 @@ namespace ObnoLia
                 List<Point> list;
                 if (this.CreateBeamWithOutline(point3, point4, out beam, out list, currentSlabDefinition, Position.PlaneEnum.MIDDLE))
                 {
-                  FiligreeObject filigreeObject = new FiligreeObject(points, coordinateSystem, beam, list, interectLine, currentMiddleLine, w_rightBorder, w_leftBorder, startDir, settings.filigreeGap, currentSlabDefinition.slabProfileWidth, leftOpeningsList, rightOpeningsList);
+                  FiligreeObject filigreeObject = new FiligreeObject(points, coordinateSystem, beam, list, intersectLine, currentMiddleLine, leftBorderPoints, rightBorderPoints, startDir, settings.filigreeGap, currentSlabDefinition.slabProfileWidth, rightFillerIndices, leftFillerIndices);
                   this.RegisterShapeGroup(points, ref filigreeObject);
                   filigreeObjects.Add(filigreeObject);
                 }
@@ -223,7 +223,7 @@ namespace ObnoLia
                 setPlane1.Add(new ModelObject[1] { (ModelObject) baseContourPlate });
                 setPlane1.Begin(slopedCoordination.Origin, slopedCoordination.AxisX, loftTopVector);
                 CoordinateSystem coordinateSystem = new CoordinateSystem(slopedCoordination.Origin, slopedCoordination.AxisX, loftTopVector);
-                FiligreeObject filigreeObject = new FiligreeObject(points, coordinateSystem, baseContourPlate, new List<Point>(), interectLine, currentMiddleLine, w_rightBorder, w_leftBorder, startDir, settings.filigreeGap, currentSlabDefinition.slabProfileWidth, leftOpeningsList, rightOpeningsList);
+                FiligreeObject filigreeObject = new FiligreeObject(points, coordinateSystem, baseContourPlate, new List<Point>(), intersectLine, currentMiddleLine, leftBorderPoints, rightBorderPoints, startDir, settings.filigreeGap, currentSlabDefinition.slabProfileWidth, rightFillerIndices, leftFillerIndices);
                 this.RegisterShapeGroup(points, ref filigreeObject);
                 filigreeObjects.Add(filigreeObject);
               }
