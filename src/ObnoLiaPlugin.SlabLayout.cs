@@ -324,7 +324,7 @@ namespace ObnoLia
           }
         }
 
-        private void BuildSlabLayout(List<Point> points, GeometricPlane plane, Line baseLine, Line interectLine, Line offsetMiddleLine, ref List<Part> _LocalPart, CoordinateSystem slopedCoordination, Vector loftTopVector, Boolean isLeftSide, Boolean startDir, List<Point> mainBorder, Constants.SlabDefinition currentSlabDefinition, List<List<Int32>> leftOpeningsList, List<List<Int32>> rightOpeningsList)
+        private void BuildSlabLayout(List<Point> points, GeometricPlane plane, Line intersectLine, Line endLine, Line currentMiddleLine, ref List<Part> _LocalPart, CoordinateSystem slopedCoordination, Vector loftTopVector, Boolean isLeftSide, Boolean startDir, List<Point> mainBorder, Constants.SlabDefinition currentSlabDefinition, List<List<Int32>> rightFillerIndices, List<List<Int32>> leftFillerIndices)
         {
           if (points.Count <= 2)
           {
@@ -337,18 +337,18 @@ namespace ObnoLia
           PolygonGeometry.RemoveDuplicatePoints(ref points);
           PolygonGeometry.RemoveRedundantPoints(ref points);
           PolygonGeometry.RemoveDuplicatePoints(ref points);
-          points = this.ProjectPointsToPlane(points, plane, baseLine, interectLine);
+          points = this.ProjectPointsToPlane(points, plane, intersectLine, endLine);
           CoordinateSystem filigreeCoordiante = new CoordinateSystem(new Point(slopedCoordination.Origin), new Vector(slopedCoordination.AxisX), new Vector(slopedCoordination.AxisY));
           GeometricPlane geometricPlane = new GeometricPlane(new Point(plane.Origin), new Vector(plane.Normal));
           Line line1 = null;
           Line line2 = null;
           Line line3 = null;
-          if (baseLine != null)
-            line1 = new Line(new Point(baseLine.Origin), new Vector(baseLine.Direction));
-          if (interectLine != null)
-            line2 = new Line(new Point(interectLine.Origin), new Vector(interectLine.Direction));
-          if (offsetMiddleLine != null)
-            line3 = new Line(new Point(offsetMiddleLine.Origin), new Vector(offsetMiddleLine.Direction));
+          if (intersectLine != null)
+            line1 = new Line(new Point(intersectLine.Origin), new Vector(intersectLine.Direction));
+          if (endLine != null)
+            line2 = new Line(new Point(endLine.Origin), new Vector(endLine.Direction));
+          if (currentMiddleLine != null)
+            line3 = new Line(new Point(currentMiddleLine.Origin), new Vector(currentMiddleLine.Direction));
           Part _Part = LeftMainFillerObjectList.Count <= 0 ? (Part) null : LeftMainFillerObjectList[0].Part;
           Part _Part1 = RightMainFillerObjectList.Count <= 0 ? (Part) null : RightMainFillerObjectList[0].Part;
           Double offsetHeight;
@@ -420,13 +420,13 @@ namespace ObnoLia
             {
               if (isLeftSide)
               {
-                FiligreeObject filigreeObject = new FiligreeObject(points, coordinateSystem, beam, list, line1, line3, mainBorder, new List<Point>(), startDir, settings.filigreeGap, currentSlabDefinition.slabProfileWidth, leftOpeningsList, rightOpeningsList);
+                FiligreeObject filigreeObject = new FiligreeObject(points, coordinateSystem, beam, list, line1, line3, mainBorder, new List<Point>(), startDir, settings.filigreeGap, currentSlabDefinition.slabProfileWidth, rightFillerIndices, leftFillerIndices);
                 this.AssignShapeGroup(points, startDir, isLeftSide, ref filigreeObject);
                 rightFiligreeObjects.Add(filigreeObject);
               }
               else
               {
-                FiligreeObject filigreeObject = new FiligreeObject(points, coordinateSystem, beam, list, line1, line3, new List<Point>(), mainBorder, startDir, settings.filigreeGap, currentSlabDefinition.slabProfileWidth, leftOpeningsList, rightOpeningsList);
+                FiligreeObject filigreeObject = new FiligreeObject(points, coordinateSystem, beam, list, line1, line3, new List<Point>(), mainBorder, startDir, settings.filigreeGap, currentSlabDefinition.slabProfileWidth, rightFillerIndices, leftFillerIndices);
                 this.AssignShapeGroup(points, startDir, isLeftSide, ref filigreeObject);
                 endFiligrees.Add(filigreeObject);
               }
@@ -451,7 +451,7 @@ namespace ObnoLia
               {
                 point3,
                 point4
-              }, line1, line3, mainBorder, new List<Point>(), startDir, settings.filigreeGap, currentSlabDefinition.slabProfileWidth, leftOpeningsList, rightOpeningsList);
+              }, line1, line3, mainBorder, new List<Point>(), startDir, settings.filigreeGap, currentSlabDefinition.slabProfileWidth, rightFillerIndices, leftFillerIndices);
               this.AssignShapeGroup(points, startDir, isLeftSide, ref filigreeObject);
               rightFiligreeObjects.Add(filigreeObject);
             }
@@ -461,7 +461,7 @@ namespace ObnoLia
               {
                 point3,
                 point4
-              }, line1, line3, new List<Point>(), mainBorder, startDir, settings.filigreeGap, currentSlabDefinition.slabProfileWidth, leftOpeningsList, rightOpeningsList);
+              }, line1, line3, new List<Point>(), mainBorder, startDir, settings.filigreeGap, currentSlabDefinition.slabProfileWidth, rightFillerIndices, leftFillerIndices);
               this.AssignShapeGroup(points, startDir, isLeftSide, ref filigreeObject);
               endFiligrees.Add(filigreeObject);
             }
