@@ -14,7 +14,7 @@ namespace ObnoLia
     public static class BasePolygonCreator
     {
         #region Constants
-        private const double ct = 1000000;
+        private const double Scale = 1000000;
         #endregion
 
         #region Public Methods
@@ -47,7 +47,7 @@ namespace ObnoLia
 
             foreach (var el in listPolygons)
             {
-                RemoveParasiticWererVerty(el.Contour);
+                RemoveRedundantVertices(el.Contour);
                 if (el.Contour.Any())
                 {
                     var te = new ClipperPolygon();
@@ -55,7 +55,7 @@ namespace ObnoLia
 
                     foreach (var hole in el.Holes)
                     {
-                        RemoveParasiticWererVerty(hole);
+                        RemoveRedundantVertices(hole);
                         if (hole.Count > 0) te.Holes.Add(hole);
                     }
                     polygonsToReturn.Add(te);
@@ -67,7 +67,7 @@ namespace ObnoLia
 
         public static IntPoint FromPoint(Point point)
         {
-            return new IntPoint(Math.Round(point.X * ct), Math.Round(point.Y * ct));
+            return new IntPoint(Math.Round(point.X * Scale), Math.Round(point.Y * Scale));
         }
 
         public static bool Intersects(List<ClipperPolygon> first, List<ClipperPolygon> second)
@@ -93,13 +93,13 @@ namespace ObnoLia
 
         public static Point ToPoint(IntPoint point)
         {
-            return new Point(point.X / ct, point.Y / ct);
+            return new Point(point.X / Scale, point.Y / Scale);
         }
         #endregion Public Methods
 
         #region Private Methods
 
-        private static void RemoveParasiticWererVerty(List<IntPoint> contour)
+        private static void RemoveRedundantVertices(List<IntPoint> contour)
         {
             var deleteFlag = false;
 
@@ -323,7 +323,7 @@ namespace ObnoLia
                     {
                         var doli = new List<ClipperPolygon>();
                         if (!IsIntersect(polygon[i].Contour, polygonsOld[j].Contour))
-                            doli = GetDolya(polygon[i], polygonsOld[j]);
+                            doli = JoinAlongCommonEdge(polygon[i], polygonsOld[j]);
                         if (doli.Count > 1 || (doli.Count == 0))
                         {
                             i++;
@@ -382,7 +382,7 @@ namespace ObnoLia
             return res;
         }
 
-        private static List<ClipperPolygon> GetDolya(ClipperPolygon subject, ClipperPolygon clip)
+        private static List<ClipperPolygon> JoinAlongCommonEdge(ClipperPolygon subject, ClipperPolygon clip)
         {
             var res = new List<ClipperPolygon>();
             var pointers = -1;
@@ -419,7 +419,7 @@ namespace ObnoLia
                 union.Contour.AddRange(tmp2);
                 union.Holes.AddRange(subject.Holes);
                 union.Holes.AddRange(clip.Holes);
-                RemoveParasiticWererVerty(union.Contour);
+                RemoveRedundantVertices(union.Contour);
 
                 res.Add(union);
             }
