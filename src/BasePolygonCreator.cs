@@ -50,15 +50,15 @@ namespace ObnoLia
                 RemoveRedundantVertices(el.Contour);
                 if (el.Contour.Any())
                 {
-                    var te = new ClipperPolygon();
-                    te.Contour.AddRange(el.Contour);
+                    var cleaned = new ClipperPolygon();
+                    cleaned.Contour.AddRange(el.Contour);
 
                     foreach (var hole in el.Holes)
                     {
                         RemoveRedundantVertices(hole);
-                        if (hole.Count > 0) te.Holes.Add(hole);
+                        if (hole.Count > 0) cleaned.Holes.Add(hole);
                     }
-                    polygonsToReturn.Add(te);
+                    polygonsToReturn.Add(cleaned);
                 }
             }
 
@@ -110,14 +110,14 @@ namespace ObnoLia
                 var i = 0;
                 while (i < contour.Count)
                 {
-                    int prew;
+                    int previous;
                     if (i - 1 < 0)
                     {
-                        prew = contour.Count - 1;
+                        previous = contour.Count - 1;
                     }
                     else
                     {
-                        prew = i - 1;
+                        previous = i - 1;
                     }
 
                     int next;
@@ -131,11 +131,11 @@ namespace ObnoLia
                         next = i + 1;
                     }
 
-                    var prewPoint = contour[prew];
+                    var previousPoint = contour[previous];
                     var curPoint = contour[i];
                     var nextPoint = contour[next];
 
-                    if (Compare.EQ(Area(new List<IntPoint>() { prewPoint, curPoint, nextPoint }), 0) || IsEqualNear(prewPoint, nextPoint))
+                    if (Compare.EQ(Area(new List<IntPoint>() { previousPoint, curPoint, nextPoint }), 0) || IsEqualNear(previousPoint, nextPoint))
                     {
                         contour.RemoveAt(i);
                         deleteFlag = false;
@@ -149,10 +149,10 @@ namespace ObnoLia
 
         }
 
-        private static bool IsEqualNear(IntPoint firstIntPoint, IntPoint secondIntponit)
+        private static bool IsEqualNear(IntPoint firstIntPoint, IntPoint secondIntPoint)
         {
             var point1 = ToPoint(firstIntPoint);
-            var point2 = ToPoint(secondIntponit);
+            var point2 = ToPoint(secondIntPoint);
             if (Compare.EQ(point1.X, point2.X))
             {
                 if (Compare.EQ(point1.Y, point2.Y))
@@ -175,13 +175,13 @@ namespace ObnoLia
                 var currentFace = faceEnumerator.Current;
                 if (currentFace == null) continue;
 
-                var cntEnumerator = currentFace.GetLoopEnumerator();
-                var connectorVerty = new List<List<Point>>();
-                while (cntEnumerator.MoveNext())
+                var loopEnumerator = currentFace.GetLoopEnumerator();
+                var loops = new List<List<Point>>();
+                while (loopEnumerator.MoveNext())
                 {
-                    if (cntEnumerator.Current is Loop cnt)
+                    if (loopEnumerator.Current is Loop loop)
                     {
-                        var vertEnumerator2 = cnt.GetVertexEnumerator();
+                        var vertEnumerator2 = loop.GetVertexEnumerator();
                         var listVertex2 = new List<Point>();
                         while (vertEnumerator2.MoveNext())
                         {
@@ -190,17 +190,17 @@ namespace ObnoLia
                                 listVertex2.Add(point);
                             }
                         }
-                        connectorVerty.Add(listVertex2);
+                        loops.Add(listVertex2);
                     }
                 }
 
-                if (Compare.NE(0, PolygonOperation.SummaryPolygonArea2D(connectorVerty.First())))
+                if (Compare.NE(0, PolygonOperation.SummaryPolygonArea2D(loops.First())))
                 {
                     var tmp = new ClipperPolygon();
-                    tmp.Contour.AddRange(connectorVerty.First().Select(p => FromPoint(p)));
-                    connectorVerty.RemoveAt(0);
+                    tmp.Contour.AddRange(loops.First().Select(p => FromPoint(p)));
+                    loops.RemoveAt(0);
 
-                    connectorVerty.ForEach(p => tmp.Holes.Add(p.Select(c => FromPoint(c)).ToList()));
+                    loops.ForEach(p => tmp.Holes.Add(p.Select(c => FromPoint(c)).ToList()));
 
                     polygons.Add(tmp);
                 }
@@ -257,16 +257,16 @@ namespace ObnoLia
             return Math.Abs(s / 2);
         }
 
-        private static void PolyNodeToPolygons(List<ClipperPolygon> result, PolyNode node, int PreiousInHoleId)
+        private static void PolyNodeToPolygons(List<ClipperPolygon> result, PolyNode node, int outerIndex)
         {
-            var lastcaId = PreiousInHoleId;
+            var childOuterIndex = outerIndex;
             if (node.IsHole && node.Contour.Count > 0)
             {
                 if (PolygonOperation.GetPolygonOrientation(node.Contour.Select(p => new Point(p.X, p.Y)).ToList()))
                 {
                     node.Contour.Reverse();
                 }
-                result[PreiousInHoleId].Holes.Add(node.Contour);
+                result[outerIndex].Holes.Add(node.Contour);
             }
             else if (node.Contour.Count > 0)
             {
@@ -277,12 +277,12 @@ namespace ObnoLia
                 result.Add(new ClipperPolygon());
                 result.Last().Contour.AddRange(node.Contour);
 
-                lastcaId = result.Count - 1;
+                childOuterIndex = result.Count - 1;
             }
 
-            foreach (var caNode in node.Childs)
+            foreach (var child in node.Childs)
             {
-                PolyNodeToPolygons(result, caNode, lastcaId);
+                PolyNodeToPolygons(result, child, childOuterIndex);
             }
         }
 
@@ -300,9 +300,9 @@ namespace ObnoLia
         /// Делает клипинг полигона
         /// </summary>
         /// <param name="polygons">Полигон</param>
-        /// <param name="isSubtract">Вид клипинга: объединение или разность</param>
+        /// <param name="joinTouching">Соединять касающиеся по общему ребру полигоны, а не объединять пересекающиеся</param>
         /// <returns></returns>
-        private static List<ClipperPolygon> Clip(List<ClipperPolygon> polygons, bool isSubtract = false)
+        private static List<ClipperPolygon> Clip(List<ClipperPolygon> polygons, bool joinTouching = false)
         {
             var polygonsOld = new List<ClipperPolygon>();
             polygonsOld.Add(polygons[0]);
@@ -314,35 +314,35 @@ namespace ObnoLia
 
             while (polygons.Count > 0)
             {
-                var flagOldDown = false;
+                var merged = false;
 
                 var i = 0;
                 while (i < polygon.Count)
                 {
-                    if (isSubtract)
+                    if (joinTouching)
                     {
-                        var doli = new List<ClipperPolygon>();
+                        var joined = new List<ClipperPolygon>();
                         if (!IsIntersect(polygon[i].Contour, polygonsOld[j].Contour))
-                            doli = JoinAlongCommonEdge(polygon[i], polygonsOld[j]);
-                        if (doli.Count > 1 || (doli.Count == 0))
+                            joined = JoinAlongCommonEdge(polygon[i], polygonsOld[j]);
+                        if (joined.Count > 1 || (joined.Count == 0))
                         {
                             i++;
                             continue;
                         }
-                        polygonsOld[j] = doli[0];
+                        polygonsOld[j] = joined[0];
                         polygon.RemoveAt(i);
-                        flagOldDown = true;
+                        merged = true;
                     }
                     else
                     {
                         if (IsIntersect(polygon[i].Contour, polygonsOld[j].Contour))
                         {
-                            var tmpKonturFromUnion = UnionPolygon(polygon[i], polygonsOld[j]);
-                            polygonsOld[j] = tmpKonturFromUnion.First();
+                            var unionParts = UnionPolygon(polygon[i], polygonsOld[j]);
+                            polygonsOld[j] = unionParts.First();
                             polygon.RemoveAt(i);
-                            tmpKonturFromUnion.RemoveAt(0);
-                            polygon.AddRange(tmpKonturFromUnion);
-                            flagOldDown = true;
+                            unionParts.RemoveAt(0);
+                            polygon.AddRange(unionParts);
+                            merged = true;
                         }
                         else
                         {
@@ -351,7 +351,7 @@ namespace ObnoLia
                     }
                 }
 
-                if (flagOldDown) continue;
+                if (merged) continue;
 
                 polygonsOld.Add(polygon[0]);
                 polygon.RemoveAt(0);
@@ -367,7 +367,7 @@ namespace ObnoLia
 
             var solution = new PolyTree();
             var c = new Clipper();
-            var addSubj = c.AddPath(clip.Contour, PolyType.ptSubject, true);
+            c.AddPath(clip.Contour, PolyType.ptSubject, true);
             if (clip.Holes.Count > 0)
                 c.AddPaths(clip.Holes, PolyType.ptSubject, true);
             c.AddPath(subject.Contour, PolyType.ptClip, true);
