@@ -7,7 +7,7 @@ using Tekla.Structures.Model;
 using Tekla.Structures.Plugins;
 using TS = Tekla.Structures.Model.Position;
 
-using Cnect = cs_net_lib.Connection;
+using Connection = cs_net_lib.Connection;
 using cs_net_lib;
 
 namespace ObnoLia
@@ -260,7 +260,7 @@ namespace ObnoLia
                 {
                     if (i != j && (settings.SlabJoin == 0 || (settings.SlabJoin == 1 && !skippedIndexes.Contains(i))))
                     {
-                        Cnect.ConnectPartToPart(parts[i], parts[j], cs_net_lib.Constants.ConnectionType.CREATE_NO_CONNECTION, null);
+                        Connection.ConnectPartToPart(parts[i], parts[j], cs_net_lib.Constants.ConnectionType.CREATE_NO_CONNECTION, null);
                     }
                 }
             }
@@ -273,7 +273,7 @@ namespace ObnoLia
                     if (parts != null && parts.Count > 1)
                         for (int j = 1; j < parts.Count; j++)
                         {
-                            Cnect.ConnectPartToPart(parts[0], parts[j], cs_net_lib.Constants.ConnectionType.CAST_UNIT, null);
+                            Connection.ConnectPartToPart(parts[0], parts[j], cs_net_lib.Constants.ConnectionType.CAST_UNIT, null);
                         }
                 }
             }
@@ -422,7 +422,7 @@ namespace ObnoLia
             beam.PartNumber.Prefix = settings.SlabBeamPrefix;
             beam.Position.Plane = plane;
 
-            if (slab.slabAdjustmentType != 0)
+            if (slab.slabAdjustmentType != Constants.SlabAdjustmentType.DefaultSlab)
             {
                 beam.Class = slab.slabClass;
                 beam.Profile.ProfileString = slab.slabProfile;
