@@ -15,18 +15,18 @@ namespace ObnoLia
     public partial class ObnoLiaPlugin : PluginBase
     {
         //≈≈≈≈≈≈≈≈≈SlabPlate Adjustment≈≈≈≈≈≈≈≈≈≈
-        private void AssignShapeGroup(List<Point> points, bool isFirst, bool isPrimary, ref FiligreeObject filigree)
+        private void AssignShapeGroup(List<Point> points, bool isFirst, bool isLeftSide, ref FiligreeObject filigree)
         {
             FiligreeObject.ListType listType;
 
-            if (isPrimary)
+            if (isLeftSide)
                 listType = FiligreeObject.ListType.Left;
             else
                 listType = FiligreeObject.ListType.Right;
 
             if (settings.UnifySlabs == 1 && points.Count == 4)
             {
-                bool useEndShapes = (isPrimary && isFirst) || (!isPrimary && !isFirst);
+                bool useEndShapes = (isLeftSide && isFirst) || (!isLeftSide && !isFirst);
                 List<Constants.ShapeStruct> shapes;
                 if (useEndShapes)
                     shapes = endShapes;
