@@ -12,17 +12,17 @@ internal static class PolygonGeometry
     /// <summary>
     /// Checks if the angle of three points is neither a zero angle nor a straight angle.
     /// </summary>
-    /// <param name="a">First point</param>
-    /// <param name="c">Second point</param>
-    /// <param name="d">Third point</param>
+    /// <param name="first">First point</param>
+    /// <param name="vertex">Second point</param>
+    /// <param name="third">Third point</param>
     /// <returns>If angle is inside the criteria -> true, otherwise -> false</returns>
-    public static bool IsNonStraightAngle(T3D.Point a, T3D.Point c, T3D.Point d)
+    public static bool IsNonStraightAngle(T3D.Point first, T3D.Point vertex, T3D.Point third)
     {
         bool answer = false;
 
-        double angle = GetAngleDegrees(a, c, d);
+        double angle = GetAngleDegrees(first, vertex, third);
 
-        if (!IsWithinTolerance(angle, 180, 2.5) && !IsWithinTolerance(angle, 0, 2.5))
+        if (!IsWithinTolerance(angle, 180, Constants.lineAngleTolerance) && !IsWithinTolerance(angle, 0, Constants.lineAngleTolerance))
         {
             answer = true;
         }
@@ -121,13 +121,13 @@ internal static class PolygonGeometry
     /// <summary>
     /// Check if the two given doubles are on the given range.
     /// </summary>
-    /// <param name="a">First double</param>
-    /// <param name="c">Second double</param>
+    /// <param name="value">First double</param>
+    /// <param name="target">Second double</param>
     /// <param name="tolerance">Tolerance</param>
     /// <returns>If the two given doubles are on the given range -> true, otherwise -> false</returns>
-    public static bool IsWithinTolerance(double a, double c, double tolerance)
+    public static bool IsWithinTolerance(double value, double target, double tolerance)
     {
-        return Compare.LE(a, c + tolerance) && Compare.GE(a, c - tolerance);
+        return Compare.LE(value, target + tolerance) && Compare.GE(value, target - tolerance);
     }
 
     /// <summary>
@@ -370,33 +370,33 @@ internal static class PolygonGeometry
     /// <summary>
     /// Get the highest coordinates of the given points
     /// </summary>
-    /// <param name="a">Points</param>
-    /// <param name="c">Lower Y</param>
-    /// <param name="d">Min Z</param>
-    /// <param name="m">Max Z</param>
-    /// <param name="o">Min X</param>
-    public static void GetBoundingBox(List<T3D.Point> a, ref double c, ref double d, ref double m, ref double o)
+    /// <param name="points">Points</param>
+    /// <param name="minY">Lower Y</param>
+    /// <param name="minZ">Min Z</param>
+    /// <param name="maxZ">Max Z</param>
+    /// <param name="minX">Min X</param>
+    public static void GetBoundingBox(List<T3D.Point> points, ref double minY, ref double minZ, ref double maxZ, ref double minX)
     {
-        for (int i = 0; i < a.Count; i++)
+        for (int i = 0; i < points.Count; i++)
         {
-            if (Compare.LT(a[i].Y, c))
+            if (Compare.LT(points[i].Y, minY))
             {
-                c = a[i].Y;
+                minY = points[i].Y;
             }
 
-            if (Compare.LT(a[i].Z, d))
+            if (Compare.LT(points[i].Z, minZ))
             {
-                d = a[i].Z;
+                minZ = points[i].Z;
             }
 
-            if (Compare.GT(a[i].Z, m))
+            if (Compare.GT(points[i].Z, maxZ))
             {
-                m = a[i].Z;
+                maxZ = points[i].Z;
             }
 
-            if (Compare.LT(a[i].X, o))
+            if (Compare.LT(points[i].X, minX))
             {
-                o = a[i].X;
+                minX = points[i].X;
             }
         }
     }
@@ -406,19 +406,18 @@ internal static class PolygonGeometry
     /// <summary>
     /// Gets the angle of three points
     /// </summary>
-    /// <param name="a">First point</param>
-    /// <param name="c">Second point</param>
-    /// <param name="d">Third point</param>
+    /// <param name="first">First point</param>
+    /// <param name="vertex">Second point</param>
+    /// <param name="third">Third point</param>
     /// <returns>Angle</returns>
-    public static double GetAngleDegrees(T3D.Point a, T3D.Point c, T3D.Point d)
+    public static double GetAngleDegrees(T3D.Point first, T3D.Point vertex, T3D.Point third)
     {
-        T3D.Vector firstPoint = new T3D.Vector(a - c);          // firstPoint - secondPoint
-        T3D.Vector secondPoint = new T3D.Vector(d - c);
-        firstPoint.Normalize();
-        secondPoint.Normalize();
-        double angle = 0;
-        angle = firstPoint.GetAngleBetween(secondPoint) * (180 / System.Math.PI);
-        if (Compare.GT(firstPoint.GetNormal().Cross(secondPoint.GetNormal()).GetNormal().X, 0))
+        T3D.Vector toFirst = new T3D.Vector(first - vertex);
+        T3D.Vector toThird = new T3D.Vector(third - vertex);
+        toFirst.Normalize();
+        toThird.Normalize();
+        double angle = toFirst.GetAngleBetween(toThird) * (180 / System.Math.PI);
+        if (Compare.GT(toFirst.GetNormal().Cross(toThird.GetNormal()).GetNormal().X, 0))
         {
             angle = 360 - angle;
         }
