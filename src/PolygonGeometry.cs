@@ -43,27 +43,27 @@ internal static class PolygonGeometry
     public static bool IsValidBottomProfile(List<T3D.Point> points, bool initial)
     {
         bool answer = true;
-        bool setAnswer = false;
+        bool hasPointAtZeroX = false;
         int i = 0;
 
         while (i < points.Count && answer)
         {
-            bool arePointsOnTop = Compare.NZ(points[i].Z);
+            bool isPointAboveGround = Compare.NZ(points[i].Z);
 
-            if (arePointsOnTop)
+            if (isPointAboveGround)
             {
                 answer = false;
             }
 
             if (initial && Compare.ZR(points[i].X))
             {
-                setAnswer = true;
+                hasPointAtZeroX = true;
             }
 
             i++;
         }
 
-        if (initial && answer && !setAnswer)
+        if (initial && answer && !hasPointAtZeroX)
         {
             answer = false;
         }
@@ -77,13 +77,13 @@ internal static class PolygonGeometry
     /// <param name="points">Polygon points</param>
     public static void RotatePointsByTwo(ref List<T3D.Point> points)
     {
-        List<T3D.Point> s = new List<T3D.Point>();
+        List<T3D.Point> rotated = new List<T3D.Point>();
 
-        s.Add(new T3D.Point(points[2]));
-        s.Add(new T3D.Point(points[3]));
-        s.Add(new T3D.Point(points[0]));
-        s.Add(new T3D.Point(points[1]));
-        points = s;
+        rotated.Add(new T3D.Point(points[2]));
+        rotated.Add(new T3D.Point(points[3]));
+        rotated.Add(new T3D.Point(points[0]));
+        rotated.Add(new T3D.Point(points[1]));
+        points = rotated;
     }
 
     /// <summary>
@@ -174,9 +174,9 @@ internal static class PolygonGeometry
     public static bool ArePolygonsMatching(List<T3D.Point> oldPoints, List<T3D.Point> newPoints, double tolerance, List<int> notHaveToSameIndex)
     {
         bool answer = false;
-        int numberOfPolygon = oldPoints.Count;
+        int pointCount = oldPoints.Count;
 
-        if (numberOfPolygon == newPoints.Count)
+        if (pointCount == newPoints.Count)
         {
             if (AreTwoPointsInTheSameLine(oldPoints[0], oldPoints[1], newPoints[0], newPoints[1]))
             {
@@ -243,9 +243,9 @@ internal static class PolygonGeometry
     public static bool ArePolygonsMatchingWithTolerance(List<T3D.Point> oldPoints, List<T3D.Point> newPoints, List<Constants.PointTolerance> pointTolerances, List<double> sideTolances)
     {
         bool answer = false;
-        int numberOfPolygon = oldPoints.Count;
+        int pointCount = oldPoints.Count;
         
-        if (numberOfPolygon == newPoints.Count)
+        if (pointCount == newPoints.Count)
         {
             if (AreTwoPointsInTheSameLine(oldPoints[0], oldPoints[1], newPoints[0], newPoints[1]))
             {
@@ -767,34 +767,34 @@ internal static class PolygonGeometry
         T3D.Line shoeLine = new T3D.Line(firstPoint, secondPoint);
         bool updated = false;
 
-        Constants.PolygonProperties points2 = GetPolygonBounds(points);
+        Constants.PolygonProperties bounds = GetPolygonBounds(points);
         
         // Calibrate Y
         if (Compare.LT(firstPoint.Y, secondPoint.Y))
         {
-            if (Compare.NE(points2.minY, firstPoint.Y))
+            if (Compare.NE(bounds.minY, firstPoint.Y))
             {
-                firstPoint.Y = points2.minY;
+                firstPoint.Y = bounds.minY;
                 updated = true;
             }
 
-            if (Compare.NE(points2.maxY, secondPoint.Y))
+            if (Compare.NE(bounds.maxY, secondPoint.Y))
             {
-                secondPoint.Y = points2.maxY;
+                secondPoint.Y = bounds.maxY;
                 updated = true;
             }
         }
         else
         {
-            if (Compare.NE(points2.minY, secondPoint.Y))
+            if (Compare.NE(bounds.minY, secondPoint.Y))
             {
-                secondPoint.Y = points2.minY;
+                secondPoint.Y = bounds.minY;
                 updated = true;
             }
 
-            if (Compare.NE(points2.maxY, firstPoint.Y))
+            if (Compare.NE(bounds.maxY, firstPoint.Y))
             {
-                firstPoint.Y = points2.maxY;
+                firstPoint.Y = bounds.maxY;
                 updated = true;
             }
         }
@@ -1333,12 +1333,10 @@ internal static class PolygonGeometry
         Constants.PolygonProperties polygon = GetPolygonBounds(points);
 
         T3D.Point bottomLeftPoint = new T3D.Point(polygon.minX, polygon.minY);
-        T3D.Point onShortLine = new T3D.Point(points[0]);
-        T3D.Point lowerPoint = bottomLeftPoint;
-        double zHeight = onShortLine.Z;
+        T3D.Point closestPoint = new T3D.Point(points[0]);
 
-        lowerPoint.Z = zHeight;
-        double shortestDistance = T3D.Distance.PointToPoint(bottomLeftPoint, onShortLine);
+        bottomLeftPoint.Z = closestPoint.Z;
+        double shortestDistance = T3D.Distance.PointToPoint(bottomLeftPoint, closestPoint);
         int indexNumber = 0;
         
         for (int i = 1; i < points.Count; i++)
@@ -1346,7 +1344,7 @@ internal static class PolygonGeometry
             double distance = T3D.Distance.PointToPoint(bottomLeftPoint, new T3D.Point(points[i]));
             if (Compare.LT(distance * 100, shortestDistance * 100))
             {
-                onShortLine = points[i];
+                closestPoint = points[i];
                 shortestDistance = distance;
                 indexNumber = i;
             }
@@ -1398,12 +1396,12 @@ internal static class PolygonGeometry
         
         if (updatedList.Count > 1)
         {
-            T3D.Point updatedListOne = updatedList[1]; 
-            T3D.Point updatedListTwo = updatedList[updatedList.Count - 1];
+            T3D.Point secondPoint = updatedList[1]; 
+            T3D.Point lastPoint = updatedList[updatedList.Count - 1];
             points = updatedList;
 
-            if (Compare.LE(updatedListTwo.X, updatedListOne.X) || 
-                Compare.GE(updatedListTwo.Y, updatedListOne.Y))
+            if (Compare.LE(lastPoint.X, secondPoint.X) || 
+                Compare.GE(lastPoint.Y, secondPoint.Y))
             {
                 updatedList = new List<T3D.Point>();
                 updatedList.Add(points[0]);
