@@ -238,9 +238,9 @@ internal static class PolygonGeometry
     /// <param name="oldPoints">First polygon points</param>
     /// <param name="newPoints">Second polyon points</param>
     /// <param name="pointTolerances">Point number with their tolerances</param>
-    /// <param name="sideTolances">Side tolerances</param>
+    /// <param name="sideTolerances">Side tolerances</param>
     /// <returns>If the two given polygons are on the same range -> true, otherwise -> false</returns>
-    public static bool ArePolygonsMatchingWithTolerance(List<T3D.Point> oldPoints, List<T3D.Point> newPoints, List<Constants.PointTolerance> pointTolerances, List<double> sideTolances)
+    public static bool ArePolygonsMatchingWithTolerance(List<T3D.Point> oldPoints, List<T3D.Point> newPoints, List<Constants.PointTolerance> pointTolerances, List<double> sideTolerances)
     {
         bool answer = false;
         int pointCount = oldPoints.Count;
@@ -255,9 +255,9 @@ internal static class PolygonGeometry
 
                     for (int i = 0; i < oldPoints.Count && answer; i++)
                     {
-                        double maxDistance = sideTolances[i];
+                        double maxDistance = sideTolerances[i];
 
-                        if (Compare.GT(sideTolances[i], pointTolerances[i].maxBiggerTolerance))
+                        if (Compare.GT(sideTolerances[i], pointTolerances[i].maxBiggerTolerance))
                         {
                             maxDistance = pointTolerances[i].maxBiggerTolerance;
                         }
@@ -818,18 +818,18 @@ internal static class PolygonGeometry
     /// <summary>
     /// Calibrate intersected points from the soil
     /// </summary>
-    /// <param name="arrayList">Concrete face points</param>
+    /// <param name="contourPoints">Concrete face points</param>
     /// <param name="points">Soil points</param>
     /// <returns>True, if it has been calibrated otherwise, false</returns>
-    public static bool UpdateContourPoints(ref ArrayList arrayList, List<T3D.Point> points)
+    public static bool UpdateContourPoints(ref ArrayList contourPoints, List<T3D.Point> points)
     {
         bool updated = false;
 
         for (int i = 0; i < points.Count; i++)
         {
-            if (!T3D.Point.AreEqual(points[i], arrayList[i] as T3D.Point))
+            if (!T3D.Point.AreEqual(points[i], contourPoints[i] as T3D.Point))
             {
-                arrayList[i] = new TSM.ContourPoint(points[i], null);
+                contourPoints[i] = new TSM.ContourPoint(points[i], null);
                 updated = true;
             }
         }
@@ -1016,16 +1016,16 @@ internal static class PolygonGeometry
     /// Filter the points by their X coordinate
     /// </summary>
     /// <param name="points">Points</param>
-    /// <param name="adjustments">X limit</param>
+    /// <param name="limitX">X limit</param>
     /// <param name="getCloser">If true, points at or above the limit are kept, otherwise points at or below it</param>
     /// <returns>Filtered points</returns>
-    public static List<T3D.Point> FilterPointsByThreshold(List<T3D.Point> points, double adjustments, bool getCloser)
+    public static List<T3D.Point> FilterPointsByThreshold(List<T3D.Point> points, double limitX, bool getCloser)
     {
         List<T3D.Point> answer = new List<T3D.Point>();
 
         points.ForEach(delegate(T3D.Point a)
         {
-            if ((getCloser && Compare.GE(a.X, adjustments)) || (!getCloser && Compare.LE(a.X, adjustments)))
+            if ((getCloser && Compare.GE(a.X, limitX)) || (!getCloser && Compare.LE(a.X, limitX)))
             {
                 answer.Add(a);
             }
