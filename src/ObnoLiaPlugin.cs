@@ -231,10 +231,10 @@ namespace ObnoLia
         /// <param name="data">Plugin data from Tekla Structures</param>
         public ObnoLiaPlugin(StructuresData data)
         {
-            //0.0 Set variables
+            //Set variables
             settings = new PluginSettings(this, data);
 
-            //1.1 initialize varables
+            //initialize variables
             localization = new CSLocalization(ReportCodes.GetString(10060));
 
             model = new Model();   //Tekla model loading class
@@ -260,10 +260,10 @@ namespace ObnoLia
             endFiligrees = new List<FiligreeObject>();
             endShapes = new List<Constants.ShapeStruct>();
 
-            //1.2 Initialize tolerances
+            //Initialize tolerances
             InitializeTolerances();
 
-            //1.3 Set default procedure slab start values
+            //Set default procedure slab start values
             leftOffset = 0;
             height = 0;
 
@@ -272,7 +272,7 @@ namespace ObnoLia
 
             SlabLayoutDefinition = new List<Constants.SlabDefinition>();
 
-            //0.2 Define default procedure slab
+            //Define default procedure slab
             defaultSlabDefinition = new Constants.SlabDefinition
             {
                 slabDirection = true,
@@ -284,7 +284,7 @@ namespace ObnoLia
                 slabProfileWidth = settings.SlabProfileWidth,
             };
 
-            //0.3 Default procedure slab
+            //Default procedure slab
             generatedSlabDefinition = FiligreeGeometry.SelectSlabDefinition(settings.SlabDefinition1, settings.SlabDefinition2, settings.SlabDefinition3, settings.SlabDefinition4, settings.SlabDefinition5, defaultSlabDefinition);
         }
 
