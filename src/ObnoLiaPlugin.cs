@@ -27,8 +27,8 @@ namespace ObnoLia
         private const int SelectControlPoints = 1;
         private const int SelectBeams = 2;
         private const int SelectControlLines = 3;
-        private const int SelectFilterFunctions = 4;
-        private const int SelectNameAndPosition = 5;
+        private const int SelectNameAndClass = 4;
+        private const int SelectNamedFilter = 5;
         private const int SelectPlates = 6;
 
         //cs_net_lib Localization
@@ -488,12 +488,12 @@ namespace ObnoLia
 
         #region Get object string from ModelObjectEnumerator
 
-        private ArrayList SelectObjects(ModelObjectEnumerator modelObjectEnumerator, int radioButtonSelction, string mainPartName, string mainClass, string referencePosition)
+        private ArrayList SelectObjects(ModelObjectEnumerator modelObjectEnumerator, int selectionType, string mainPartName, string mainClass, string filterName)
         {
             ArrayList arrayList = new ArrayList();
             int arrayCount = 0;
 
-            switch (radioButtonSelction)
+            switch (selectionType)
             {
                 case SelectBeamsAndControlLines:
                     while (modelObjectEnumerator.MoveNext())
@@ -585,9 +585,9 @@ namespace ObnoLia
                         }
                     }
                     break;
-                case SelectNameAndPosition:
+                case SelectNamedFilter:
 
-                    foreach (ModelObject mo in new Model().GetModelObjectSelector().GetObjectsByFilterName(referencePosition))
+                    foreach (ModelObject mo in new Model().GetModelObjectSelector().GetObjectsByFilterName(filterName))
                     {
                         if (mo is Beam)
                         {
@@ -602,7 +602,7 @@ namespace ObnoLia
                         }
                     }
                     break;
-                case SelectFilterFunctions:
+                case SelectNameAndClass:
                     {
                         if (mainPartName == string.Empty && mainClass == string.Empty)
                         {
@@ -614,7 +614,7 @@ namespace ObnoLia
 
                         if (mainPartName != string.Empty )
                         {
-                            Tekla.Structures.Filtering.Categories.PartFilterExpressions.Name p = new Tekla.Structures.Filtering.Categories.PartFilterExpressions.Name();            //Expression
+                            Tekla.Structures.Filtering.Categories.PartFilterExpressions.Name nameExpression = new Tekla.Structures.Filtering.Categories.PartFilterExpressions.Name();            //Expression
                             Tekla.Structures.Filtering.BinaryFilterExpressionCollection binaryFilterExpressionCollection = new Tekla.Structures.Filtering.BinaryFilterExpressionCollection();  //Expression item collection
 
                             //Split string by spaces
@@ -625,7 +625,7 @@ namespace ObnoLia
                                 for (int i = 0; i < mainName.Length; ++i)
                                 {
                                     Tekla.Structures.Filtering.StringConstantFilterExpression stringConstantFilterExpression = new Tekla.Structures.Filtering.StringConstantFilterExpression(mainName[i]); //String
-                                    Tekla.Structures.Filtering.BinaryFilterExpression binaryFilterExpression1 = new Tekla.Structures.Filtering.BinaryFilterExpression(p, Tekla.Structures.Filtering.StringOperatorType.IS_EQUAL, stringConstantFilterExpression);
+                                    Tekla.Structures.Filtering.BinaryFilterExpression binaryFilterExpression1 = new Tekla.Structures.Filtering.BinaryFilterExpression(nameExpression, Tekla.Structures.Filtering.StringOperatorType.IS_EQUAL, stringConstantFilterExpression);
                                     binaryFilterExpressionCollection.Add(new Tekla.Structures.Filtering.BinaryFilterExpressionItem(binaryFilterExpression1, Tekla.Structures.Filtering.BinaryFilterOperatorType.BOOLEAN_OR));
                                 }
 
@@ -635,7 +635,7 @@ namespace ObnoLia
 
                         if (mainClass != string.Empty)
                         {
-                            Tekla.Structures.Filtering.Categories.PartFilterExpressions.Class cl = new Tekla.Structures.Filtering.Categories.PartFilterExpressions.Class();            //Expression
+                            Tekla.Structures.Filtering.Categories.PartFilterExpressions.Class classExpression = new Tekla.Structures.Filtering.Categories.PartFilterExpressions.Class();            //Expression
                             Tekla.Structures.Filtering.BinaryFilterExpressionCollection binaryFilterExpressionCollection = new Tekla.Structures.Filtering.BinaryFilterExpressionCollection();  //Expression item collection
 
                             //Split string by spaces
@@ -645,8 +645,8 @@ namespace ObnoLia
                             {
                                 for (int i = 0; i < mainClassArray.Length; ++i)
                                 {
-                                    Tekla.Structures.Filtering.NumericConstantFilterExpression stringConstantFilterExpression = new Tekla.Structures.Filtering.NumericConstantFilterExpression(int.Parse(mainClassArray[i])); //Number
-                                    Tekla.Structures.Filtering.BinaryFilterExpression binaryFilterExpression1 = new Tekla.Structures.Filtering.BinaryFilterExpression(cl, Tekla.Structures.Filtering.NumericOperatorType.IS_EQUAL, stringConstantFilterExpression);
+                                    Tekla.Structures.Filtering.NumericConstantFilterExpression numericConstantFilterExpression = new Tekla.Structures.Filtering.NumericConstantFilterExpression(int.Parse(mainClassArray[i])); //Number
+                                    Tekla.Structures.Filtering.BinaryFilterExpression binaryFilterExpression1 = new Tekla.Structures.Filtering.BinaryFilterExpression(classExpression, Tekla.Structures.Filtering.NumericOperatorType.IS_EQUAL, numericConstantFilterExpression);
                                     binaryFilterExpressionCollection.Add(new Tekla.Structures.Filtering.BinaryFilterExpressionItem(binaryFilterExpression1, Tekla.Structures.Filtering.BinaryFilterOperatorType.BOOLEAN_OR));
                                 }
 
