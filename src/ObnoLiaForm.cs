@@ -507,7 +507,7 @@ public partial class ObnoLiaForm : PluginFormBase {
 		comboBox10.Items.Add("none");
 		comboBox9.Items.Add("none");
 		comboBox8.Items.Add("none");
-		List<string> names = GetUniqueProfileNames(folders);
+		List<string> names = GetUniqueFileNames(folders);
 		names.Remove("none");
 		comboBox7.Items.AddRange(names.ToArray());
 		comboBox10.Items.AddRange(names.ToArray());
@@ -532,7 +532,7 @@ public partial class ObnoLiaForm : PluginFormBase {
 	/// <summary>
 	/// Get unique file names
 	/// </summary>
-	private List<string> GetUniqueProfileNames(List<string> folders) {
+	private List<string> GetUniqueFileNames(List<string> folders) {
 		List<string> names = new List<string>();
 		// remove duplicates
 		folders.Sort();
