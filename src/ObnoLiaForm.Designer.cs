@@ -12,8 +12,7 @@ namespace ObnoLia
 		private void OnMainTypeChanged(object sender, EventArgs e)
 		{
 			bool flag = false;
-			int num = this.imageListComboBox3.SelectedIndex;
-			if (num == 1)
+			if (this.imageListComboBox3.SelectedIndex == 1)
 			{
 				flag = true;
 			}
@@ -52,8 +51,7 @@ namespace ObnoLia
 		private void OnThirdTypeChanged(object sender, EventArgs e)
 		{
 			bool enabled = true;
-			int num = this.imageListComboBox5.SelectedIndex;
-			if (num == 0)
+			if (this.imageListComboBox5.SelectedIndex == 0)
 			{
 				enabled = false;
 			}
@@ -93,26 +91,26 @@ namespace ObnoLia
 			this.fifthProfileText.Text = this.fifthProfileCatalog.SelectedProfile;
 			base.SetAttributeValue(this.fifthProfileText, this.fifthProfileCatalog.SelectedProfile);
 		}
-		private void SetGroupEnabled(int checkBoxIndex, CheckBox checkBox1, TextBox tBprofile1Ref, CheckBox checkBox2, TextBox tBprofile2Ref)
+		private void SetGroupEnabled(int adjustmentType, CheckBox profileCheckBox, TextBox profileText, CheckBox widthCheckBox, TextBox widthText)
 		{
-			if (checkBoxIndex == 0)
+			if (adjustmentType == 0)
 			{
-				checkBox1.Enabled = false;
-				tBprofile1Ref.Enabled = false;
-				checkBox2.Enabled = false;
-				tBprofile2Ref.Enabled = false;
+				profileCheckBox.Enabled = false;
+				profileText.Enabled = false;
+				widthCheckBox.Enabled = false;
+				widthText.Enabled = false;
 				return;
 			}
-			checkBox1.Enabled = true;
-			tBprofile1Ref.Enabled = true;
-			if (checkBoxIndex == 1)
+			profileCheckBox.Enabled = true;
+			profileText.Enabled = true;
+			if (adjustmentType == 1)
 			{
-				checkBox2.Enabled = false;
-				tBprofile2Ref.Enabled = false;
+				widthCheckBox.Enabled = false;
+				widthText.Enabled = false;
 				return;
 			}
-			checkBox2.Enabled = true;
-			tBprofile2Ref.Enabled = true;
+			widthCheckBox.Enabled = true;
+			widthText.Enabled = true;
 		}
 		private void OnFourthTypeChanged(object sender, EventArgs e)
 		{
