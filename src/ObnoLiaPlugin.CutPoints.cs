@@ -618,40 +618,39 @@ namespace ObnoLia
 		#region SetupSlabPlanes
 		private void SetupSlabPlanes(double x,
 		                             double y)  {
-			Vector point = new Vector(-1, 0, 0);
+			Vector shift = new Vector(-1, 0, 0);
 			Point origin = new Point();
-			ObnoLiaPlugin mthis = this;
 			
 			#region determine need of using default procedure
-			bool argh = FiligreeGeometry.HasAnySlabAdjustment(settings.SlabDefinition1,
-			                                                  settings.SlabDefinition2,
-			                                                  settings.SlabDefinition3,
-			                                                  settings.SlabDefinition4,
-			                                                  settings.SlabDefinition5);
-			mthis.useDefaultProcedure = !argh;
+			bool hasSlabAdjustment = FiligreeGeometry.HasAnySlabAdjustment(settings.SlabDefinition1,
+			                                                               settings.SlabDefinition2,
+			                                                               settings.SlabDefinition3,
+			                                                               settings.SlabDefinition4,
+			                                                               settings.SlabDefinition5);
+			useDefaultProcedure = !hasSlabAdjustment;
 			#endregion
 
-			int opcr;
-			int sysadmin = FiligreeGeometry.GetMaxColumnNumber(settings.SlabDefinition1,
-			                                                   settings.SlabDefinition2,
-			                                                   settings.SlabDefinition3,
-			                                                   settings.SlabDefinition4,
-			                                                   settings.SlabDefinition5,
-			                                                   generatedSlabDefinition, out opcr);
+			int otherMaxColumnNumber;
+			int maxColumnNumber = FiligreeGeometry.GetMaxColumnNumber(settings.SlabDefinition1,
+			                                                          settings.SlabDefinition2,
+			                                                          settings.SlabDefinition3,
+			                                                          settings.SlabDefinition4,
+			                                                          settings.SlabDefinition5,
+			                                                          generatedSlabDefinition, out otherMaxColumnNumber);
 			
-			Constants.SlabDirection eins = Constants.SlabDirection.Default;
+			Constants.SlabDirection slabDirection = Constants.SlabDirection.Default;
 			bool diag = false;
 			if(!useDefaultProcedure)
-				eins = FiligreeGeometry.GetSlabDirection(settings.SlabDefinition1,
-				                                         settings.SlabDefinition2,
-				                                         settings.SlabDefinition3,
-				                                         settings.SlabDefinition4,
-				                                         settings.SlabDefinition5, ref diag);
+				slabDirection = FiligreeGeometry.GetSlabDirection(settings.SlabDefinition1,
+				                                                  settings.SlabDefinition2,
+				                                                  settings.SlabDefinition3,
+				                                                  settings.SlabDefinition4,
+				                                                  settings.SlabDefinition5, ref diag);
 			
 			if (useDefaultProcedure == true && settings.Spacing > 0.0)
 			{
-				point *= settings.Spacing / 2.0;
-				origin += point;
+				shift *= settings.Spacing / 2.0;
+				origin += shift;
 			}
 			
 			GeometricPlane pl = new GeometricPlane(origin, new Vector(0,0,1), new Vector(0,1,0));
@@ -660,22 +659,22 @@ namespace ObnoLia
 			if (useDefaultProcedure == true)
 			{
 				// No custom beam define side #1
-				mthis.BuildSlabOutline(origin, true, ref pl, null, sysadmin, opcr, true, false, null);
+				BuildSlabOutline(origin, true, ref pl, null, maxColumnNumber, otherMaxColumnNumber, true, false, null);
 				
 				#region Default port #1
-				point = new Vector(1, 0, 0);
+				shift = new Vector(1, 0, 0);
 				origin = new Point();
 				
 				if (Compare.GT(settings.Spacing, 0.0))
 				{
-					point *= settings.Spacing / 2.0;
-					origin += point;
+					shift *= settings.Spacing / 2.0;
+					origin += shift;
 				}
 				pl.Origin = origin;
 				#endregion
 				
 				// No custom beam define side #2
-				mthis.BuildSlabOutline(origin, false, ref pl, null, sysadmin, opcr, true, false, null);
+				BuildSlabOutline(origin, false, ref pl, null, maxColumnNumber, otherMaxColumnNumber, true, false, null);
 				return;
 			}
 			#endregion
@@ -684,21 +683,21 @@ namespace ObnoLia
 			Point pt1 = null;
 			
 			#region Default case 1
-			if (eins != Constants.SlabDirection.StartDirection && !(diag && eins == Constants.SlabDirection.BothDirections))
+			if (slabDirection != Constants.SlabDirection.StartDirection && !(diag && slabDirection == Constants.SlabDirection.BothDirections))
 			{
 				origin.X = x;
 				pl.Origin = origin;
-				mthis.BuildSlabOutline(origin, false, ref pl, pt1, sysadmin, opcr, eins == Constants.SlabDirection.EndDirection,
-				                       false, new Point(y, 0.0, 0.0));
+				BuildSlabOutline(origin, false, ref pl, pt1, maxColumnNumber, otherMaxColumnNumber, slabDirection == Constants.SlabDirection.EndDirection,
+				                 false, new Point(y, 0.0, 0.0));
 			}
 			#endregion
 
 			pt1 = new Point(pl.Origin);
 			
 			#region Default case 2
-			if (eins != Constants.SlabDirection.EndDirection)
+			if (slabDirection != Constants.SlabDirection.EndDirection)
 			{
-				if (eins == Constants.SlabDirection.StartDirection)
+				if (slabDirection == Constants.SlabDirection.StartDirection)
 				{
 					pt1 = new Point(x, pl.Origin.Y, pl.Origin.Z);
 				}
@@ -706,8 +705,8 @@ namespace ObnoLia
 				origin = new Point();
 				origin.X = y;
 				pl.Origin = origin;
-				mthis.BuildSlabOutline(origin, true, ref pl, pt1, sysadmin, opcr, eins == Constants.SlabDirection.StartDirection,
-				                       false, null);
+				BuildSlabOutline(origin, true, ref pl, pt1, maxColumnNumber, otherMaxColumnNumber, slabDirection == Constants.SlabDirection.StartDirection,
+				                 false, null);
 			}
 			#endregion
 			
@@ -717,12 +716,12 @@ namespace ObnoLia
 			}
 			
 			#region Diagonal case
-			if (eins == Constants.SlabDirection.BothDirections)
+			if (slabDirection == Constants.SlabDirection.BothDirections)
 			{
 				origin = new Point(pt1);
 				pt1 = new Point(pl.Origin);
 				pl.Origin = origin;
-				mthis.BuildSlabOutline(origin, false, ref pl, pt1, sysadmin, opcr, false, diag, null);
+				BuildSlabOutline(origin, false, ref pl, pt1, maxColumnNumber, otherMaxColumnNumber, false, diag, null);
 			}
 			#endregion
 			#endregion
