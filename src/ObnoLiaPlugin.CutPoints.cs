@@ -9,7 +9,6 @@ using Tekla.Structures.Geometry3d;
 using Tekla.Structures.Filtering;
 using Tekla.Structures.Filtering.Categories;
 using cs_net_lib;
-using Canvas = ClipperLib.Clipper;
 using Path = System.Collections.Generic.List<ClipperLib.IntPoint>;
 using Tekla.Structures.Model.Operations;
 
@@ -44,7 +43,7 @@ namespace ObnoLia
 			cs_net_lib.Intersect.PlaneSolidIntersect intsCal = new cs_net_lib.Intersect.PlaneSolidIntersect(model);
 			#endregion
 			
-			#region BAMBOZZLING ALL BEAM SURFACES
+			#region Intersecting the beam faces with the plane
 			if (point0 != null)
 			{
 				List<Point> interPoints = FiligreeGeometry.GetPlaneIntersectionPoints(point0, pl);
@@ -102,7 +101,7 @@ namespace ObnoLia
 			}
 			#endregion
 			
-			#region BAMBOZZLING BEAMS, PART 2
+			#region Intersecting the beam solids when the faces gave nothing
 			Point Pt1 = null;
 			Point Pt2 = null;
 			if ((interBeam == null) || interBeam.Count <= 0)
@@ -111,36 +110,36 @@ namespace ObnoLia
 				{
 					interBeam = new List<List<Point>>();
 				}
-				ArrayList bammboozled_faces = PolygonGeometry.IntersectSolidFaces(partList[0].GetSolid(),
-				                                                                  pl.Origin,
-				                                                                  new Point(pl.Origin + new Vector(0, 0, 100)),
-				                                                                  new Point(pl.Origin + new Vector(0, 100, 0)));
-				if (bammboozled_faces.Count > 0)
+				ArrayList sections = PolygonGeometry.IntersectSolidFaces(partList[0].GetSolid(),
+				                                                         pl.Origin,
+				                                                         new Point(pl.Origin + new Vector(0, 0, 100)),
+				                                                         new Point(pl.Origin + new Vector(0, 100, 0)));
+				if (sections.Count > 0)
 				{
-					ArrayList FacePoint_bam = bammboozled_faces[0] as ArrayList;
-					List<Point> FacePoints_bam = new List<Point>();
-					for (int k = 0; k < FacePoint_bam.Count; k++)
+					ArrayList section = sections[0] as ArrayList;
+					List<Point> sectionPoints = new List<Point>();
+					for (int k = 0; k < section.Count; k++)
 					{
-						FacePoints_bam.Add(FacePoint_bam[k] as Point);
+						sectionPoints.Add(section[k] as Point);
 					}
-					interBeam.Add(FacePoints_bam);
+					interBeam.Add(sectionPoints);
 				}
 				if (partList.Count > 1)
 				{
 					current0 = partList[1];
-					bammboozled_faces = PolygonGeometry.IntersectSolidFaces(current0.GetSolid(),
-					                                                        pl.Origin,
-					                                                        new Point(pl.Origin + new Vector(0, 0, 100)),
-					                                                        new Point(pl.Origin + new Vector(0, 100, 0)));
-					if (bammboozled_faces.Count > 0)
+					sections = PolygonGeometry.IntersectSolidFaces(current0.GetSolid(),
+					                                               pl.Origin,
+					                                               new Point(pl.Origin + new Vector(0, 0, 100)),
+					                                               new Point(pl.Origin + new Vector(0, 100, 0)));
+					if (sections.Count > 0)
 					{
-						ArrayList FacePoint_bam = bammboozled_faces[0] as ArrayList;
-						List<Point> FacePoints_bam = new List<Point>();
-						for (int k = 0; k < FacePoint_bam.Count; k++)
+						ArrayList section = sections[0] as ArrayList;
+						List<Point> sectionPoints = new List<Point>();
+						for (int k = 0; k < section.Count; k++)
 						{
-							FacePoints_bam.Add(FacePoint_bam[k] as Point);
+							sectionPoints.Add(section[k] as Point);
 						}
-						interBeam.Add(FacePoints_bam);
+						interBeam.Add(sectionPoints);
 					}
 				}
 			}
