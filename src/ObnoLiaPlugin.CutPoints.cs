@@ -19,7 +19,7 @@ namespace ObnoLia
 		#region BuildCutPoints
 		private List<Point> BuildCutPoints(List<Part> partList,
 		                                   List<Point> Origins,
-		                                   List<Point> Directions,
+		                                   List<Point> otherContour,
 		                                   List<List<Point>> intersections,
 		                                   GeometricPlane pl,
 		                                   bool plus,
@@ -174,7 +174,7 @@ namespace ObnoLia
 					#endregion
 					if (isDiagonalElement || planeCut != Constants.CutWithPlane.NoCut)
 					{
-						Point pointz = null;
+						Point recessPoint = null;
 						if (min_max0.Count == 2 && current0 is ContourPlate)
 						{
 							useOrigins = true;
@@ -209,9 +209,9 @@ namespace ObnoLia
 									pointY = Pt2.Y;
 									if (forceCutPlateInRecess) //not calculation Y yet.
 									{
-										pointz = new Point(Pt2.X,
-										                   pointY,
-										                   pointZ);
+										recessPoint = new Point(Pt2.X,
+										                        pointY,
+										                        pointZ);
 									}
 									else
 									{
@@ -230,9 +230,9 @@ namespace ObnoLia
 								{
 									if (forceCutPlateInRecess) //not calculation Y yet.
 									{
-										pointz = new Point(Pt1.X,
-										                   pointY,
-										                   pointZ);
+										recessPoint = new Point(Pt1.X,
+										                        pointY,
+										                        pointZ);
 									}
 									else
 									{
@@ -261,15 +261,15 @@ namespace ObnoLia
 									}
 								}
 							}
-							Point TT = null;
+							Point endPoint = null;
 							if (planeCut == Constants.CutWithPlane.CutStartPlane
 							    || (planeCut == Constants.CutWithPlane.NoCut
 							        && ((plus && !isDiagonalElement) || (isDiagonalElement && !plus))))
 							{
-								TT = FiligreeGeometry.GetSegmentPlaneIntersection(Origins[0],
-								                                                  Directions[0],
-								                                                  pl,
-								                                                  plus);
+								endPoint = FiligreeGeometry.GetSegmentPlaneIntersection(Origins[0],
+								                                                        otherContour[0],
+								                                                        pl,
+								                                                        plus);
 								if (!isDiagonalElement && inside)
 								{
 									idstart = -1;
@@ -277,22 +277,22 @@ namespace ObnoLia
 							}
 							else
 							{
-								TT = FiligreeGeometry.GetSegmentPlaneIntersection(Origins[Origins.Count - 1],
-								                                                  Directions[Directions.Count - 1],
-								                                                  pl,
-								                                                  plus);
+								endPoint = FiligreeGeometry.GetSegmentPlaneIntersection(Origins[Origins.Count - 1],
+								                                                        otherContour[otherContour.Count - 1],
+								                                                        pl,
+								                                                        plus);
 								if (!isDiagonalElement && inside)
 								{
 									idstart = Origins.Count;
 								}
 							}
-							if (TT != null)
+							if (endPoint != null)
 							{
-								result.Add(TT);
+								result.Add(endPoint);
 							}
-							if (forceCutPlateInRecess && pointz != null)
+							if (forceCutPlateInRecess && recessPoint != null)
 							{
-								result.Add(pointz);
+								result.Add(recessPoint);
 							}
 						}
 					}
@@ -364,7 +364,7 @@ namespace ObnoLia
 			}
 			Point PPL = new Point(Pt1);
 			Point PL = new Point(Pt2);
-			bool offset8 = false;
+			bool useSecondPair = false;
 			#region Diagonals with many contourpoints taken into account
 			if (Origins.Count > 4)
 			{
@@ -376,7 +376,7 @@ namespace ObnoLia
 					{
 						PPL = new Point(Origins[2]);
 						PL = new Point(Origins[3]);
-						offset8 = true;
+						useSecondPair = true;
 					}
 				}
 				else
@@ -387,7 +387,7 @@ namespace ObnoLia
 					{
 						PPL = new Point(Origins[Origins.Count - 3]);
 						PL = new Point(Origins[Origins.Count - 4]);
-						offset8 = true;
+						useSecondPair = true;
 					}
 				}
 			}
@@ -412,7 +412,7 @@ namespace ObnoLia
 			}
 			#endregion
 			#region Cutting 2nd point-pair in plane
-			if (offset8)
+			if (useSecondPair)
 			{
 				planePoint = FiligreeGeometry.GetSegmentPlaneIntersection(PPL, PL, pl, plus);
 				if (planePoint != null)
@@ -479,12 +479,12 @@ namespace ObnoLia
 				planePoint = null;
 				if (plus)
 				{
-					planePoint = FiligreeGeometry.GetSegmentPlaneIntersection(Origins[0], Directions[0], pl, plus);
+					planePoint = FiligreeGeometry.GetSegmentPlaneIntersection(Origins[0], otherContour[0], pl, plus);
 					idstart = -1;
 				}
 				else
 				{
-					planePoint = FiligreeGeometry.GetSegmentPlaneIntersection(Origins[Origins.Count - 1], Directions[Directions.Count - 1], pl, plus);
+					planePoint = FiligreeGeometry.GetSegmentPlaneIntersection(Origins[Origins.Count - 1], otherContour[otherContour.Count - 1], pl, plus);
 					idstart = Origins.Count;
 				}
 				if (planePoint != null)
@@ -495,7 +495,7 @@ namespace ObnoLia
 			}
 			#endregion
 			
-			Point PTw = null;
+			Point recessCorner = null;
 			planeCut = FiligreeGeometry.GetCutWithPlane(Pt1, Origins, true); // cutplane decider on triangular parts too
 			#region Taking cutplane into account
 			if (planeCut != Constants.CutWithPlane.NoCut)
@@ -531,7 +531,7 @@ namespace ObnoLia
 							splitBeamY1 = P1A.Y;
 							if (forceCutPlateInRecess)
 							{
-								PTw = new Point(P1A.X, splitBeamY1, splitBeamZ1);
+								recessCorner = new Point(P1A.X, splitBeamY1, splitBeamZ1);
 							}
 							else
 							{
@@ -546,7 +546,7 @@ namespace ObnoLia
 						{
 							if (forceCutPlateInRecess)
 							{
-								PTw = new Point(P2A.X, splitBeamY1, splitBeamZ1);
+								recessCorner = new Point(P2A.X, splitBeamY1, splitBeamZ1);
 							}
 							else
 							{
@@ -577,7 +577,7 @@ namespace ObnoLia
 				planePoint = null;
 				if (planeCut == Constants.CutWithPlane.CutStartPlane)
 				{
-					planePoint = FiligreeGeometry.GetSegmentPlaneIntersection(Origins[0], Directions[0], pl, plus);
+					planePoint = FiligreeGeometry.GetSegmentPlaneIntersection(Origins[0], otherContour[0], pl, plus);
 					if (plus)
 					{
 						idstart = -1;
@@ -585,7 +585,7 @@ namespace ObnoLia
 				}
 				else
 				{
-					planePoint = FiligreeGeometry.GetSegmentPlaneIntersection(Origins[Origins.Count - 1], Directions[Directions.Count - 1], pl, plus);
+					planePoint = FiligreeGeometry.GetSegmentPlaneIntersection(Origins[Origins.Count - 1], otherContour[otherContour.Count - 1], pl, plus);
 					if (!plus)
 					{
 						idstart = Origins.Count;
@@ -596,9 +596,9 @@ namespace ObnoLia
 					result.Add(planePoint);
 				}
 			}
-			if (forceCutPlateInRecess && PTw != null)
+			if (forceCutPlateInRecess && recessCorner != null)
 			{
-				result.Add(PTw);
+				result.Add(recessCorner);
 			}
 			#endregion
 			
