@@ -24,7 +24,7 @@ namespace ObnoLia
 		                                   GeometricPlane pl,
 		                                   bool plus,
 		                                   double offsetLength,
-		                                   ref List<Point> XYZ,
+		                                   ref List<Point> cutPoints,
 		                                   bool isDiagonalBeam,
 		                                   ref bool degenerated,
 		                                   ref int idstart,
@@ -219,11 +219,11 @@ namespace ObnoLia
 										                     pointY,
 										                     pointZ));
 									}
-									if (XYZ != null)
+									if (cutPoints != null)
 									{
-										XYZ.Add(new Point(Pt2.X,
-										                  pointY,
-										                  pointZ));
+										cutPoints.Add(new Point(Pt2.X,
+										                        pointY,
+										                        pointZ));
 									}
 								}
 								else
@@ -240,11 +240,11 @@ namespace ObnoLia
 										                     pointY,
 										                     pointZ));
 									}
-									if (XYZ != null)
+									if (cutPoints != null)
 									{
-										XYZ.Add(new Point(Pt1.X,
-										                  pointY,
-										                  pointZ));
+										cutPoints.Add(new Point(Pt1.X,
+										                        pointY,
+										                        pointZ));
 									}
 								}
 								if (!isDiagonalElement)
@@ -321,9 +321,9 @@ namespace ObnoLia
 							                     pointZ));
 						}
 						degenerated = false;
-						if (XYZ != null)
+						if (cutPoints != null)
 						{
-							XYZ.Add(result[0]);
+							cutPoints.Add(result[0]);
 						}
 					}
 				}
@@ -470,9 +470,9 @@ namespace ObnoLia
 						}
 						result.Add(new Point(splitBeamX1, splitBeamY1, splitBeamZ1));
 					}
-					if (result.Count > 0 && XYZ != null)
+					if (result.Count > 0 && cutPoints != null)
 					{
-						XYZ.Add(result[0]);
+						cutPoints.Add(result[0]);
 					}
 					return result;
 				}
@@ -537,9 +537,9 @@ namespace ObnoLia
 							{
 								result.Add(new Point(P1A.X, splitBeamY1, splitBeamZ1));
 							}
-							if (XYZ != null)
+							if (cutPoints != null)
 							{
-								XYZ.Add(new Point(P1A.X, splitBeamY1, splitBeamZ1));
+								cutPoints.Add(new Point(P1A.X, splitBeamY1, splitBeamZ1));
 							}
 						}
 						else
@@ -552,9 +552,9 @@ namespace ObnoLia
 							{
 								result.Add(new Point(P2A.X, splitBeamY1, splitBeamZ1));
 							}
-							if (XYZ != null)
+							if (cutPoints != null)
 							{
-								XYZ.Add(new Point(P2A.X, splitBeamY1, splitBeamZ1));
+								cutPoints.Add(new Point(P2A.X, splitBeamY1, splitBeamZ1));
 							}
 						}
 						if (useDefaultProcedure ||
