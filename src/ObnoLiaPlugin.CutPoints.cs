@@ -78,10 +78,10 @@ namespace ObnoLia
 					if (partList.Count > 1)
 					{
 						current0 = partList[1];
-						List<Point> helpVar = new List<Point>();
+						List<Point> firstPartPoints = new List<Point>();
 						if (interBeam.Count > 0)
 						{
-							helpVar.AddRange(interBeam[0]);
+							firstPartPoints.AddRange(interBeam[0]);
 						}
 						interBeam = intsCal.PlaneIntersectList(cs_net_lib.Intersect.GetPartFacesPoints(current0,
 						                                                                               Solid.SolidCreationTypeEnum.HIGH_ACCURACY),
@@ -90,11 +90,11 @@ namespace ObnoLia
 						                                       new Point(pl.Origin + new Vector(0, 100, 0)));
 						if (interBeam.Count > 0)
 						{
-							interBeam[0].AddRange(helpVar);
+							interBeam[0].AddRange(firstPartPoints);
 						}
-						else if (helpVar.Count > 0)
+						else if (firstPartPoints.Count > 0)
 						{
-							interBeam.Add(helpVar);
+							interBeam.Add(firstPartPoints);
 						}
 					}
 				}
