@@ -342,7 +342,7 @@ namespace ObnoLia
 
             CoordinateSystem seamCoordSyst = ComputeReferenceCoordinateSystem();
 
-            List<Part> beamForExample = new List<Part>();
+            List<Part> insertedParts = new List<Part>();
 
             try
             {
@@ -373,15 +373,15 @@ namespace ObnoLia
 
                 BuildCutPlanes();
 
-                bool changePosition = false;
-                bool changeDirection = false;
+                bool leftPlateCorners = false;
+                bool rightPlateCorners = false;
 
                 Constants.PolygonProperties userMainInLineProperties = PolygonGeometry.GetZBounds(LeftMainObjList);
                 FiligreeGeometry.UpdateBounds(RightMainObjList, ref userMainInLineProperties, true);
 
-                CollectFillerContours(ref exampleSetPlane, out beamForExample, out changePosition, out changeDirection);
+                CollectFillerContours(ref exampleSetPlane, out insertedParts, out leftPlateCorners, out rightPlateCorners);
 
-                SortObjectLists(changePosition, changeDirection);
+                SortObjectLists(leftPlateCorners, rightPlateCorners);
 
                 Constants.PolygonProperties slabBoundPoints = GetMainPolygonProperties();
 
@@ -440,11 +440,11 @@ namespace ObnoLia
             {
                 workPlaneHandle.SetCurrentTransformationPlane(currTransformationPlane);
 
-                if (beamForExample.Count > 0)
+                if (insertedParts.Count > 0)
                 {
-                    for (int i = beamForExample.Count - 1; i >= 0; i--)
+                    for (int i = insertedParts.Count - 1; i >= 0; i--)
                     {
-                        beamForExample[i].Delete();
+                        insertedParts[i].Delete();
                     }
                 }
             }
@@ -749,7 +749,7 @@ namespace ObnoLia
             return coordinateSystem;
         }
 
-        void SortObjectLists(bool a, bool c)
+        void SortObjectLists(bool leftPlateCorners, bool rightPlateCorners)
         {
             Constants.PolygonProperties slabBoundPoints = PolygonGeometry.GetPolygonBounds(new List<Tekla.Structures.Geometry3d.Point>() { baseLine.Point1, baseLine.Point2, endBoundaryLine.Point1, endBoundaryLine.Point2 });
 
@@ -765,7 +765,7 @@ namespace ObnoLia
 
             LeftSecInObjList.Sort(PolygonGeometry.CompareByX);
 
-            List<Tekla.Structures.Geometry3d.Point> a1 = FiligreeGeometry.TrimPolygonToBounds(LeftMainObjList, settings.aMainFmin, baseLinePlane, rightSeamPlane, a, slabBoundPoints);
+            List<Tekla.Structures.Geometry3d.Point> a1 = FiligreeGeometry.TrimPolygonToBounds(LeftMainObjList, settings.aMainFmin, baseLinePlane, rightSeamPlane, leftPlateCorners, slabBoundPoints);
 
             LeftMainObjList = a1;
 
@@ -781,19 +781,19 @@ namespace ObnoLia
 
             RightSecInObjList.Sort(PolygonGeometry.CompareByX);
 
-            RightMainObjList = FiligreeGeometry.TrimPolygonToBounds(RightMainObjList, -settings.dMainFplus, baseLinePlane, rightSeamPlane, c, slabBoundPoints);
+            RightMainObjList = FiligreeGeometry.TrimPolygonToBounds(RightMainObjList, -settings.dMainFplus, baseLinePlane, rightSeamPlane, rightPlateCorners, slabBoundPoints);
 
             LeftSecObjList.Sort(PolygonGeometry.CompareByX);
 
             LeftSecObjList = FiligreeGeometry.TrimPolygonToBounds(LeftSecObjList, -settings.aSecFmin, baseLinePlane, rightSeamPlane, false, slabBoundPoints);
 
-            LeftSecInObjList = FiligreeGeometry.TrimPolygonToBounds(LeftSecInObjList, -settings.aSecInFmin, baseLinePlane, rightSeamPlane, a, slabBoundPoints);
+            LeftSecInObjList = FiligreeGeometry.TrimPolygonToBounds(LeftSecInObjList, -settings.aSecInFmin, baseLinePlane, rightSeamPlane, leftPlateCorners, slabBoundPoints);
 
             RightSecObjList.Sort(PolygonGeometry.CompareByX);
 
             RightSecObjList = FiligreeGeometry.TrimPolygonToBounds(RightSecObjList, settings.dSecFplus, baseLinePlane, rightSeamPlane, false, slabBoundPoints);
 
-            RightSecInObjList = FiligreeGeometry.TrimPolygonToBounds(RightSecInObjList, settings.dSecInFplus, baseLinePlane, rightSeamPlane, c, slabBoundPoints);
+            RightSecInObjList = FiligreeGeometry.TrimPolygonToBounds(RightSecInObjList, settings.dSecInFplus, baseLinePlane, rightSeamPlane, rightPlateCorners, slabBoundPoints);
         }
 
         Constants.PolygonProperties GetMainPolygonProperties()
