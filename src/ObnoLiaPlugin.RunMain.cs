@@ -17,9 +17,7 @@ namespace ObnoLia
         /// <param name="refresh">A flag indicating the need to update the shape structure. Default = false.</param>
         void ModifyShapes(ref List<Constants.ShapeStruct> shapes, bool refresh = false)
         {
-            double angleForShape = 0;
-
-            angleForShape = settings.angleForShape * cs_net_lib.Constants.DEG_TO_RAD;
+            double angleForShape = settings.angleForShape * cs_net_lib.Constants.DEG_TO_RAD;
 
             Constants.SlabRightAnglesShape shapeSlab = settings.slabShape;
 
@@ -755,9 +753,7 @@ namespace ObnoLia
 
             LeftMainObjList.Sort(PolygonGeometry.CompareByX);
 
-            List<Tekla.Structures.Geometry3d.Point> leftMainObjList = PolygonGeometry.RemoveConsecutiveDuplicates(LeftMainObjList);
-
-            LeftMainObjList = leftMainObjList;
+            LeftMainObjList = PolygonGeometry.RemoveConsecutiveDuplicates(LeftMainObjList);
 
             LeftSecInObjList = new List<Tekla.Structures.Geometry3d.Point>();
 
@@ -765,15 +761,11 @@ namespace ObnoLia
 
             LeftSecInObjList.Sort(PolygonGeometry.CompareByX);
 
-            List<Tekla.Structures.Geometry3d.Point> a1 = FiligreeGeometry.TrimPolygonToBounds(LeftMainObjList, settings.aMainFmin, baseLinePlane, rightSeamPlane, leftPlateCorners, slabBoundPoints);
-
-            LeftMainObjList = a1;
+            LeftMainObjList = FiligreeGeometry.TrimPolygonToBounds(LeftMainObjList, settings.aMainFmin, baseLinePlane, rightSeamPlane, leftPlateCorners, slabBoundPoints);
 
             RightMainObjList.Sort(PolygonGeometry.CompareByX);
 
-            List<Tekla.Structures.Geometry3d.Point> sortedRightMainObjList = PolygonGeometry.RemoveConsecutiveDuplicates(RightMainObjList);
-
-            RightMainObjList = sortedRightMainObjList;
+            RightMainObjList = PolygonGeometry.RemoveConsecutiveDuplicates(RightMainObjList);
 
             RightSecInObjList = new List<Tekla.Structures.Geometry3d.Point>();
 
@@ -800,13 +792,9 @@ namespace ObnoLia
         {
             Constants.PolygonProperties slabBoundPoints = PolygonGeometry.GetPolygonBounds(LeftMainObjList);
 
-            List<Tekla.Structures.Geometry3d.Point> rightMainObjList = RightMainObjList;
+            FiligreeGeometry.UpdateBounds(RightMainObjList, ref slabBoundPoints, false);
 
-            FiligreeGeometry.UpdateBounds(rightMainObjList, ref slabBoundPoints, false);
-
-            List<Tekla.Structures.Geometry3d.Point> leftSecInObjList = LeftSecInObjList;
-
-            FiligreeGeometry.UpdateBounds(leftSecInObjList, ref slabBoundPoints, false);
+            FiligreeGeometry.UpdateBounds(LeftSecInObjList, ref slabBoundPoints, false);
 
             FiligreeGeometry.UpdateBounds(LeftSecObjList, ref slabBoundPoints, false);
 
