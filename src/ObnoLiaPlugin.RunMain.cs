@@ -591,12 +591,12 @@ namespace ObnoLia
                 endBoundaryLine.Point2 = (BoundaryEndObject as Beam).EndPoint;
             }
 
-            bool x = false;
-            bool y = false;
+            bool boundariesReversed = false;
+            bool leftBelowRight = false;
 
             List<Tekla.Structures.Geometry3d.Point> leftList;
             List<Tekla.Structures.Geometry3d.Point> rightList;
-            if (settings.userMainUpperLineType != 6)
+            if (settings.userMainUpperLineType != SelectPlates)
             {
                 leftList = LeftMainObjList;
             }
@@ -605,7 +605,7 @@ namespace ObnoLia
                 leftList = FiligreeGeometry.GetObjectPoints(settings.userMainUpperLine[0]);
             }
 
-            if (settings.userMainLowerLineType != 6)
+            if (settings.userMainLowerLineType != SelectPlates)
             {
                 rightList = RightMainObjList;
             }
@@ -627,19 +627,19 @@ namespace ObnoLia
 
             if (Compare.GT(baseLine.Point1.X, 0) || Compare.LT(endBoundaryLine.Point1.X, 0))
             {
-                x = true;
+                boundariesReversed = true;
             }
 
             if (Compare.LT(leftList[0].Y, rightList[0].Y))
             {
-                y = true;
+                leftBelowRight = true;
             }
 
             testPlane.End();
 
-            if (x)
+            if (boundariesReversed)
             {
-                if (!y)
+                if (!leftBelowRight)
                 {
                     LineSegment temp = new LineSegment(baseLine.Point1, baseLine.Point2);
 
@@ -653,11 +653,11 @@ namespace ObnoLia
                 }
             }
 
-            if (y)
+            if (leftBelowRight)
             {
                 coordinateSystem.AxisY *= -1;
 
-                if (!x)
+                if (!boundariesReversed)
                 {
                     LineSegment temp = new LineSegment(baseLine.Point1, baseLine.Point2);
 
@@ -674,7 +674,7 @@ namespace ObnoLia
                 LeftSecObjList.Count > 0 ||
                 RightSecObjList.Count > 0)
             {
-                x = false;
+                boundariesReversed = false;
 
                 testPlane.Add(LeftMainObjList);
                 testPlane.Add(RightMainObjList);
@@ -691,7 +691,7 @@ namespace ObnoLia
 
                     if (Compare.GT(Tekla.Structures.Geometry3d.Distance.PointToPoint(LeftMainObjList[0], LeftMainObjList[LeftMainObjList.Count - 1]), 1000))
                     {
-                        x = true;
+                        boundariesReversed = true;
 
                         Vector dir = new Vector(LeftMainObjList[LeftMainObjList.Count - 1] - LeftMainObjList[0]);
 
