@@ -151,7 +151,7 @@ namespace ObnoLia
                         if (refresh)
                         {
                             List<Tekla.Structures.Geometry3d.Point> leftIntersectionPoints = null;
-                            List<Tekla.Structures.Geometry3d.Point> lincIntersectionPoints = null;
+                            List<Tekla.Structures.Geometry3d.Point> linkIntersectionPoints = null;
 
                             if (filigreeObjects.Count > i && filigreeObjects[i] != null)
                             {
@@ -162,12 +162,12 @@ namespace ObnoLia
                                 }
                                 else
                                 {
-                                    lincIntersectionPoints = filigreeObjects[i].intersectionPoints;
+                                    linkIntersectionPoints = filigreeObjects[i].intersectionPoints;
                                     intersectionPointsStartIndexes = new List<int>() { 0, 3 };
                                 }
                             }
 
-                            element.RefreshShapes(model, ref Shapes, lincIntersectionPoints, leftIntersectionPoints,
+                            element.RefreshShapes(model, ref Shapes, linkIntersectionPoints, leftIntersectionPoints,
                                 pointTolerance, dimensions, useDefaultProcedure);
 
                             if (element.startDir)
@@ -345,27 +345,27 @@ namespace ObnoLia
             try
             {
                 #region Transformtion plane settings
-                SetPlane exampleSetPlane = new SetPlane(model);
+                SetPlane setPlane = new SetPlane(model);
 
-                exampleSetPlane.Add(LeftMainObjList);
-                exampleSetPlane.Add(RightMainObjList);
+                setPlane.Add(LeftMainObjList);
+                setPlane.Add(RightMainObjList);
 
-                exampleSetPlane.Add(LeftSecObjList);
-                exampleSetPlane.Add(RightSecObjList);
+                setPlane.Add(LeftSecObjList);
+                setPlane.Add(RightSecObjList);
 
-                exampleSetPlane.Add(baseLine.Point1, baseLine.Point2, endBoundaryLine.Point1, endBoundaryLine.Point2);
+                setPlane.Add(baseLine.Point1, baseLine.Point2, endBoundaryLine.Point1, endBoundaryLine.Point2);
 
                 if (settings.userMainUpperLine.Count > 0)
                 {
-                    exampleSetPlane.Add(settings.userMainUpperLine);
+                    setPlane.Add(settings.userMainUpperLine);
                 }
 
                 if (settings.userMainLowerLine.Count > 0)
                 {
-                    exampleSetPlane.Add(settings.userMainLowerLine);
+                    setPlane.Add(settings.userMainLowerLine);
                 }
 
-                exampleSetPlane.Begin(seamCoordSyst);
+                setPlane.Begin(seamCoordSyst);
 
                 LoadFillerObjects();
 
@@ -374,10 +374,10 @@ namespace ObnoLia
                 bool leftPlateCorners = false;
                 bool rightPlateCorners = false;
 
-                Constants.PolygonProperties userMainInLineProperties = PolygonGeometry.GetZBounds(LeftMainObjList);
-                FiligreeGeometry.UpdateBounds(RightMainObjList, ref userMainInLineProperties, true);
+                Constants.PolygonProperties mainLineHeights = PolygonGeometry.GetZBounds(LeftMainObjList);
+                FiligreeGeometry.UpdateBounds(RightMainObjList, ref mainLineHeights, true);
 
-                CollectFillerContours(ref exampleSetPlane, out insertedParts, out leftPlateCorners, out rightPlateCorners);
+                CollectFillerContours(ref setPlane, out insertedParts, out leftPlateCorners, out rightPlateCorners);
 
                 SortObjectLists(leftPlateCorners, rightPlateCorners);
 
@@ -385,7 +385,7 @@ namespace ObnoLia
 
                 double minBeamLineX = slabBoundPoints.minX;
                 double maxBeamLineX = slabBoundPoints.maxX;
-                List<Part> filigreeBeamList = GetPartsInBox(slabBoundPoints, userMainInLineProperties);
+                List<Part> filigreeBeamList = GetPartsInBox(slabBoundPoints, mainLineHeights);
 
                 BuildPointLists();
 
@@ -411,23 +411,23 @@ namespace ObnoLia
                 }
 
                 // Combining into a list of lists with the result of processing plates and their components.
-                List<Part> listEx = new List<Part>();
+                List<Part> allParts = new List<Part>();
                 List<int> unionStartIndex = new List<int>();
                 List<int> partIds = new List<int>();
 
                 for (int i = 0; i < partGroups.Count; i++)
                 {
-                    unionStartIndex.Add(listEx.Count);
-                    listEx.AddRange(partGroups[i]);
+                    unionStartIndex.Add(allParts.Count);
+                    allParts.AddRange(partGroups[i]);
                     partGroups[i].ForEach(x => partIds.Add(x.Identifier.ID));
                 }
 
-                ConnectParts(listEx, unionStartIndex);
+                ConnectParts(allParts, unionStartIndex);
 
-                CreateOffsetSlabs(filigreeBeamList, partIds, userMainInLineProperties);
+                CreateOffsetSlabs(filigreeBeamList, partIds, mainLineHeights);
                 #endregion
 
-                exampleSetPlane.End();
+                setPlane.End();
             }
             catch (Exception Exc)
             {
