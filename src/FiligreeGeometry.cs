@@ -210,7 +210,7 @@ internal static class FiligreeGeometry
         return index;
     }
 
-    public static GeometricPlane ComputeSlabPlane(GeometricPlane firstPlane, GeometricPlane secondPlane, List<Point> points, out CoordinateSystem coordinateSystem, out Vector direction, Part firstPart, Part secondPart, Model model, bool reversed)
+    public static GeometricPlane ComputeSlabPlane(GeometricPlane firstPlane, GeometricPlane secondPlane, List<Point> points, out CoordinateSystem coordinateSystem, out Vector direction, Part rightPart, Part leftPart, Model model, bool reversed)
     {
         GeometricPlane geometricPlane = new GeometricPlane();
         coordinateSystem = new CoordinateSystem();
@@ -256,7 +256,7 @@ internal static class FiligreeGeometry
             {
                 ReduceToFourPoints(ref points, edgeSystem, model);
             }
-            if (points.Count == 4 && AdjustEndHeights(ref points, firstPart, secondPart, model, reversed, geometricPlane, edgeSystem))
+            if (points.Count == 4 && AdjustEndHeights(ref points, rightPart, leftPart, model, reversed, geometricPlane, edgeSystem))
             {
                 int belowIndex2 = FindFirstPointBelow(points, edgeSystem, model);
                 if (lowestIndex != belowIndex2 && belowIndex2 >= 0)
@@ -928,79 +928,79 @@ internal static class FiligreeGeometry
         return list;
     }
 
-    private static bool AdjustEndHeights(ref List<Point> polygon, Part secondPart, Part firstPart, Model model, bool reversed, GeometricPlane plane, CoordinateSystem coordinateSystem)
+    private static bool AdjustEndHeights(ref List<Point> polygon, Part rightPart, Part leftPart, Model model, bool reversed, GeometricPlane plane, CoordinateSystem coordinateSystem)
     {
         PlaneSolidIntersect planeSolidIntersect = new PlaneSolidIntersect(model);
-        List<Point> firstHits = new List<Point>();
-        List<Point> secondHits = new List<Point>();
+        List<Point> leftHits = new List<Point>();
+        List<Point> rightHits = new List<Point>();
         bool adjusted = false;
-        if (firstPart != null)
+        if (leftPart != null)
         {
-            AddHitLists(planeSolidIntersect.PlaneIntersectList(firstPart, polygon[0], polygon[1], polygon[0] + 100.0 * plane.Normal, Solid.SolidCreationTypeEnum.NORMAL), firstHits);
-            AddHitLists(planeSolidIntersect.PlaneIntersectList(firstPart, polygon[2], polygon[3], polygon[2] + plane.Normal * 100.0, Solid.SolidCreationTypeEnum.NORMAL), firstHits);
+            AddHitLists(planeSolidIntersect.PlaneIntersectList(leftPart, polygon[0], polygon[1], polygon[0] + 100.0 * plane.Normal, Solid.SolidCreationTypeEnum.NORMAL), leftHits);
+            AddHitLists(planeSolidIntersect.PlaneIntersectList(leftPart, polygon[2], polygon[3], polygon[2] + plane.Normal * 100.0, Solid.SolidCreationTypeEnum.NORMAL), leftHits);
         }
-        if (secondPart != null)
+        if (rightPart != null)
         {
-            AddHitLists(planeSolidIntersect.PlaneIntersectList(secondPart, polygon[2], polygon[3], polygon[2] + plane.Normal * 100.0, Solid.SolidCreationTypeEnum.NORMAL), secondHits);
-            AddHitLists(planeSolidIntersect.PlaneIntersectList(secondPart, polygon[0], polygon[1], polygon[0] + 100.0 * plane.Normal, Solid.SolidCreationTypeEnum.NORMAL), secondHits);
+            AddHitLists(planeSolidIntersect.PlaneIntersectList(rightPart, polygon[2], polygon[3], polygon[2] + plane.Normal * 100.0, Solid.SolidCreationTypeEnum.NORMAL), rightHits);
+            AddHitLists(planeSolidIntersect.PlaneIntersectList(rightPart, polygon[0], polygon[1], polygon[0] + 100.0 * plane.Normal, Solid.SolidCreationTypeEnum.NORMAL), rightHits);
         }
-        if (firstHits.Count < 2 && secondHits.Count < 2)
+        if (leftHits.Count < 2 && rightHits.Count < 2)
         {
             return adjusted;
         }
         SetPlane setPlane = new SetPlane(model);
-        setPlane.Add(firstHits);
-        setPlane.Add(secondHits);
+        setPlane.Add(leftHits);
+        setPlane.Add(rightHits);
         setPlane.Add(polygon);
         setPlane.Begin(coordinateSystem);
         Constants.PolygonProperties bounds = PolygonGeometry.GetPolygonBounds(polygon);
-        double firstZ = 0.0;
-        double secondZ = 0.0;
-        for (int i = 0; i < firstHits.Count; i++)
+        double leftZ = 0.0;
+        double rightZ = 0.0;
+        for (int i = 0; i < leftHits.Count; i++)
         {
-            if (Compare.GT(firstHits[i].Z, firstZ))
+            if (Compare.GT(leftHits[i].Z, leftZ))
             {
                 if (reversed)
                 {
-                    if (Compare.GT(firstHits[i].Y, bounds.minY))
+                    if (Compare.GT(leftHits[i].Y, bounds.minY))
                     {
-                        firstZ = firstHits[i].Z;
+                        leftZ = leftHits[i].Z;
                     }
                 }
-                else if (Compare.LT(firstHits[i].Y, bounds.maxY))
+                else if (Compare.LT(leftHits[i].Y, bounds.maxY))
                 {
-                    firstZ = firstHits[i].Z;
+                    leftZ = leftHits[i].Z;
                 }
             }
         }
-        for (int j = 0; j < secondHits.Count; j++)
+        for (int j = 0; j < rightHits.Count; j++)
         {
-            if (Compare.GT(secondHits[j].Z, secondZ))
+            if (Compare.GT(rightHits[j].Z, rightZ))
             {
                 if (reversed)
                 {
-                    if (Compare.LT(secondHits[j].Y, bounds.maxY))
+                    if (Compare.LT(rightHits[j].Y, bounds.maxY))
                     {
-                        secondZ = secondHits[j].Z;
+                        rightZ = rightHits[j].Z;
                     }
                 }
-                else if (Compare.GT(secondHits[j].Y, bounds.minY))
+                else if (Compare.GT(rightHits[j].Y, bounds.minY))
                 {
-                    secondZ = secondHits[j].Z;
+                    rightZ = rightHits[j].Z;
                 }
             }
         }
-        if (Compare.NZ(firstZ))
+        if (Compare.NZ(leftZ))
         {
             adjusted = true;
-            polygon[0].Z = firstZ;
-            polygon[3].Z = firstZ;
+            polygon[0].Z = leftZ;
+            polygon[3].Z = leftZ;
         }
-        if (Compare.NZ(secondZ))
+        if (Compare.NZ(rightZ))
         {
             adjusted = true;
-            polygon[1].Z = secondZ;
-            polygon[2].Z = secondZ;
+            polygon[1].Z = rightZ;
+            polygon[2].Z = rightZ;
         }
         setPlane.End();
         return adjusted;
