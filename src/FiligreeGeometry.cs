@@ -279,23 +279,23 @@ internal static class FiligreeGeometry
             Vector secondAxis = new Vector(points[2] - points[1]);
             firstAxis.Normalize();
             secondAxis.Normalize();
-            int newIndex;
+            int referenceIndex;
             if (Compare.GT(Math.Abs(firstAxis.X * 100.0), Math.Abs(secondAxis.X * 100.0)))
             {
-                newIndex = 0;
+                referenceIndex = 0;
             }
             else
             {
-                newIndex = 2;
+                referenceIndex = 2;
             }
             geometricPlane = new GeometricPlane(new Point(points[1]), firstAxis, secondAxis);
             firstAxis = new Vector(Intersection.PlaneToPlane(geometricPlane, firstPlane).Direction);
             direction = new Vector(firstAxis);
             Line line = Intersection.PlaneToPlane(geometricPlane, secondPlane);
             secondAxis = new Vector(line.Direction);
-            double distance = secondAxis.Dot(new Vector(points[newIndex] - line.Origin));
+            double distance = secondAxis.Dot(new Vector(points[referenceIndex] - line.Origin));
             Point point = new Point(line.Origin + distance * secondAxis);
-            firstAxis = new Vector(points[newIndex] - point);
+            firstAxis = new Vector(points[referenceIndex] - point);
             firstAxis.Normalize();
             secondAxis.Normalize();
             if (firstAxis.Equals(new Vector()) || firstAxis.Equals(secondAxis) || firstAxis.Equals(secondAxis * -1.0))
