@@ -388,7 +388,7 @@ internal static class FiligreeGeometry
             CutPlane cutPlane = new CutPlane();
             plane.Origin = polygon[i];
             plane.AxisX = new Vector(polygon[index] - polygon[i]);
-            plane.AxisY = new Vector(0.0, 0.0, (double)(axisSign * 100));
+            plane.AxisY = new Vector(0.0, 0.0, axisSign * 100);
             plane.AxisX.Normalize(100.0);
             bool currentAligned = IsPointAligned(polygon[i], beam.StartPoint, beam.EndPoint);
             bool previousAligned = IsPointAligned(polygon[index], beam.StartPoint, beam.EndPoint);
@@ -406,7 +406,7 @@ internal static class FiligreeGeometry
             {
                 continue;
             }
-            plane.AxisY = new Vector(0.0, 0.0, (double)(orientation * 100));
+            plane.AxisY = new Vector(0.0, 0.0, orientation * 100);
             cutPlane.Plane = plane;
             cutPlane.Father = beam;
             cutPlane.Insert();
