@@ -1114,9 +1114,8 @@ internal static class FiligreeGeometry
         for (int i = 0; i < contourPlate.Contour.ContourPoints.Count; i++)
         {
             ContourPoint contourPoint = contourPlate.Contour.ContourPoints[i] as ContourPoint;
-            Point point = contourPoint;
-            point.Z += offset + contourPoint.Chamfer.DZ1;
-            list.Add(point);
+            contourPoint.Z += offset + contourPoint.Chamfer.DZ1;
+            list.Add(contourPoint);
         }
         return list;
     }
@@ -1318,8 +1317,7 @@ internal static class FiligreeGeometry
 
     private static bool IsCutSlab(Constants.SlabDefinition slab)
     {
-        Constants.SlabAdjustmentType slabAdjustmentType = slab.slabAdjustmentType;
-        if (slabAdjustmentType == Constants.SlabAdjustmentType.RestSlabCutBothSides || slabAdjustmentType == Constants.SlabAdjustmentType.RestSlabCutLeftSide)
+        if (slab.slabAdjustmentType == Constants.SlabAdjustmentType.RestSlabCutBothSides || slab.slabAdjustmentType == Constants.SlabAdjustmentType.RestSlabCutLeftSide)
         {
             return true;
         }
