@@ -512,8 +512,8 @@ internal static class FiligreeGeometry
             bool near = false;
             if (!inside)
             {
-                near = PolygonGeometry.IsWithinTolerance(leftHits[i].Y, polygonProperties.minY, 20.0);
-                near |= PolygonGeometry.IsWithinTolerance(leftHits[i].Y, polygonProperties.maxY, 20.0);
+                near = PolygonGeometry.IsWithinTolerance(leftHits[i].Y, polygonProperties.minY, Constants.MaxIntersectDistance);
+                near |= PolygonGeometry.IsWithinTolerance(leftHits[i].Y, polygonProperties.maxY, Constants.MaxIntersectDistance);
             }
             if (inside || near)
             {
@@ -567,8 +567,8 @@ internal static class FiligreeGeometry
             bool near = false;
             if (!inside)
             {
-                near = PolygonGeometry.IsWithinTolerance(rightHits[j].Y, polygonProperties.minY, 20.0);
-                near |= PolygonGeometry.IsWithinTolerance(rightHits[j].Y, polygonProperties.maxY, 20.0);
+                near = PolygonGeometry.IsWithinTolerance(rightHits[j].Y, polygonProperties.minY, Constants.MaxIntersectDistance);
+                near |= PolygonGeometry.IsWithinTolerance(rightHits[j].Y, polygonProperties.maxY, Constants.MaxIntersectDistance);
             }
             if (inside || near)
             {
