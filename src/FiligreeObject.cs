@@ -586,7 +586,7 @@ namespace ObnoLia
         }
         #endregion
 
-        private static bool ChangeContourPlateFromAreaWithTolerances(List<Point> result, double xPoint, LineSegment actRightSegment, LineSegment actLeftSegment,
+        private static bool LimitTolerancesByShape(List<Point> result, double xPoint, LineSegment actRightSegment, LineSegment actLeftSegment,
                                                              LineSegment nextRightSegment, LineSegment nextLeftSegment, ref List<double> tolerances)
         {
             bool returnBool = false;
@@ -612,8 +612,8 @@ namespace ObnoLia
                 {
                     double firstPointTolerance = Distance.PointToLineSegment(nextRightSegment.Point1, tmpActRightSegment);
                     double secondPointTolerance = Distance.PointToLineSegment(nextRightSegment.Point2, tmpActRightSegment);
-                    SwapTolerance(ref tolerances, 2, firstPointTolerance);
-                    SwapTolerance(ref tolerances, 3, secondPointTolerance);
+                    LowerTolerance(ref tolerances, 2, firstPointTolerance);
+                    LowerTolerance(ref tolerances, 3, secondPointTolerance);
                 }
             }
             else if (Intersect.IntersectLineSegmentToLineSegment2D(actLeftSegment, tmpActLeftSegment, ref tmpPoints, false))
@@ -623,21 +623,21 @@ namespace ObnoLia
                 {
                     double firstPointTolerance = Distance.PointToLineSegment(nextLeftSegment.Point1, tmpActLeftSegment);
                     double secondPointTolerance = Distance.PointToLineSegment(nextLeftSegment.Point2, tmpActLeftSegment);
-                    SwapTolerance(ref tolerances, 0, firstPointTolerance);
-                    SwapTolerance(ref tolerances, 1, secondPointTolerance);
+                    LowerTolerance(ref tolerances, 0, firstPointTolerance);
+                    LowerTolerance(ref tolerances, 1, secondPointTolerance);
                 }
             }
 
             return returnBool;
         }
 
-        private static void SwapTolerance(ref List<double> tolerances, int index, double value)
+        private static void LowerTolerance(ref List<double> tolerances, int index, double value)
         {
             if (Compare.GT(tolerances[index], value))
                 tolerances[index] = value;
         }
 
-        private static List<Constants.PointTolerance> ChangeDoubleArray(List<double> tolerances, double earlierWidth, int count = 4)
+        private static List<Constants.PointTolerance> ToPointTolerances(List<double> tolerances, double earlierWidth, int count = 4)
         {
             List<Constants.PointTolerance> finalResult = new List<Constants.PointTolerance>();
 
@@ -677,12 +677,12 @@ namespace ObnoLia
 
             if (startShapePoints != null)
             {
-                returnBool = ChangeContourPlateFromAreaWithTolerances(startShapePoints, pointList[2].X, actRightSegment, actLeftSegment,
+                returnBool = LimitTolerancesByShape(startShapePoints, pointList[2].X, actRightSegment, actLeftSegment,
                                                                     nextRightSegment, nextLeftSegment, ref tolerances);
             }
             if (endShapePoints != null)
             {
-                returnBool |= ChangeContourPlateFromAreaWithTolerances(endShapePoints, pointList[2].X, actRightSegment, actLeftSegment,
+                returnBool |= LimitTolerancesByShape(endShapePoints, pointList[2].X, actRightSegment, actLeftSegment,
                                                                     nextRightSegment, nextLeftSegment, ref tolerances);
             }
 
@@ -785,7 +785,7 @@ namespace ObnoLia
                 {
                     mainShape = new List<Point>(pointList),
                     minShape = new List<Point>(pointList),
-                    pointTolerances = ChangeDoubleArray(tolerances, originTolerances.maxSmallerTolerance, 4),
+                    pointTolerances = ToPointTolerances(tolerances, originTolerances.maxSmallerTolerance, 4),
                     width = width
                 };
                 return foundIndex;
