@@ -637,19 +637,15 @@ namespace ObnoLia
                 tolerances[index] = value;
         }
 
-        private static List<Constants.PointTolerance> ToPointTolerances(List<double> tolerances, double earlierWidth, int count = 4)
+        private static List<Constants.PointTolerance> ToPointTolerances(List<double> tolerances, double maxSmallerTolerance, int count = 4)
         {
             List<Constants.PointTolerance> finalResult = new List<Constants.PointTolerance>();
 
             for (int i = 0; i < count; i++)
             {
-                Constants.PointTolerance pointTolerance;
-
-                double maxBiggerTolerance = tolerances[i];
-                double maxSmallerTolerance = earlierWidth;
-                finalResult.Add(pointTolerance = new Constants.PointTolerance()
+                finalResult.Add(new Constants.PointTolerance()
                 {
-                    maxBiggerTolerance = maxBiggerTolerance,
+                    maxBiggerTolerance = tolerances[i],
                     maxSmallerTolerance = maxSmallerTolerance
                 });
             }
