@@ -45,13 +45,13 @@ namespace ObnoLia
 
         #region Constructor
 
-        public FiligreeObject(List<Point> intersectPoints, CoordinateSystem coord, Part beamOrigin, List<Point> beamShapePoints, Line intersectLine,
+        public FiligreeObject(List<Point> intersectPoints, CoordinateSystem coord, Part part, List<Point> beamShapePoints, Line intersectLine,
                         Line middleLine, List<Point> leftBorderPt, List<Point> rightBorderPt, bool startDir, double angleTolerance, double width,
                             List<List<int>> rightIndexes, List<List<int>> leftIndexes)
         {
             this.intersectionPoints = intersectPoints;
             this.filigreeCoordinate = coord;
-            this.beam = beamOrigin;
+            this.beam = part;
             this.beamPoints = beamShapePoints;
             this.intersectLine = intersectLine;
             this.middleLine = middleLine;
@@ -80,7 +80,7 @@ namespace ObnoLia
         }
         #endregion
 
-        #region Private methods
+        #region Shape modification
 
         private List<Point> GetShapeWithMoveApply(List<Point> result, bool isSlope = false)
         {
@@ -161,7 +161,7 @@ namespace ObnoLia
                 }
                 assistantPlane.End();
 
-                bool disableAfterModifyForFiligreeBalance = false;
+                bool slopeApplied = false;
                 if (Compare.NZ(angle) && listType != ListType.Main)
                 {
                     cs_net_lib.SetPlane cnPlane = new cs_net_lib.SetPlane(model);
@@ -234,7 +234,7 @@ namespace ObnoLia
                     }
 
                     somethingChanged = true;
-                    disableAfterModifyForFiligreeBalance = true;
+                    slopeApplied = true;
                 }
                 else
                 {
@@ -253,7 +253,7 @@ namespace ObnoLia
                         CoordinateSystem usedCoordSystem = filigreeCoordinate;
                         Vector lookingDir = new Vector(filigreeCoordinate.AxisX);
 
-                        if (disableAfterModifyForFiligreeBalance)
+                        if (slopeApplied)
                         {
                             usedCoordSystem = slopedCoordination;
                             lookingDir = new Vector(slopedCoordination.AxisX);
@@ -374,7 +374,7 @@ namespace ObnoLia
                 }
                 assistantPlane.End();
 
-                bool disableAfterModifyForFiligreeBalance = false;
+                bool slopeApplied = false;
                 if (Compare.NZ(angle) &&
                     listType != ListType.Main &&
                     beamPoints.Count >= 2)
@@ -473,7 +473,7 @@ namespace ObnoLia
                     }
 
                     somethingChanged = true;
-                    disableAfterModifyForFiligreeBalance = true;
+                    slopeApplied = true;
                 }
 
                 if (intersectionPoints.Count == 4)
@@ -485,7 +485,7 @@ namespace ObnoLia
                         CoordinateSystem usedCoordSystem = filigreeCoordinate;
                         Vector lookingDir = new Vector(filigreeCoordinate.AxisX);
 
-                        if (disableAfterModifyForFiligreeBalance)
+                        if (slopeApplied)
                         {
                             usedCoordSystem = slopedCoordination;
                             lookingDir = new Vector(slopedCoordination.AxisX);
