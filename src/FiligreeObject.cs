@@ -586,16 +586,16 @@ namespace ObnoLia
         }
         #endregion
 
-        private static bool LimitTolerancesByShape(List<Point> result, double xPoint, LineSegment actRightSegment, LineSegment actLeftSegment,
+        private static bool LimitTolerancesByShape(List<Point> shapePoints, double referenceX, LineSegment actRightSegment, LineSegment actLeftSegment,
                                                              LineSegment nextRightSegment, LineSegment nextLeftSegment, ref List<double> tolerances)
         {
-            bool returnBool = false;
-            int lastIndex = result.Count >= 4 ? 3 : 2;
+            bool overlaps = false;
+            int lastIndex = shapePoints.Count >= 4 ? 3 : 2;
 
-            LineSegment tmpActRightSegment = new LineSegment(new Point(0.0, result[0].Y), new Point(0.0, result[1].Y));
-            LineSegment tmpActLeftSegment = new LineSegment(new Point(0.0, result[2].Y), new Point(0.0, result[lastIndex].Y));
+            LineSegment tmpActRightSegment = new LineSegment(new Point(0.0, shapePoints[0].Y), new Point(0.0, shapePoints[1].Y));
+            LineSegment tmpActLeftSegment = new LineSegment(new Point(0.0, shapePoints[2].Y), new Point(0.0, shapePoints[lastIndex].Y));
 
-            if (Compare.GT(Math.Abs(xPoint - result[0].X), Math.Abs(xPoint - result[2].X)))
+            if (Compare.GT(Math.Abs(referenceX - shapePoints[0].X), Math.Abs(referenceX - shapePoints[2].X)))
             {
                 LineSegment tmpSegment = tmpActRightSegment;
                 tmpActRightSegment = tmpActLeftSegment;
@@ -607,7 +607,7 @@ namespace ObnoLia
 
             if (Intersect.IntersectLineSegmentToLineSegment2D(actRightSegment, tmpActRightSegment, ref tmpPoints, false))
             {
-                returnBool = true;
+                overlaps = true;
                 if (tmpPoints.Count > 1)
                 {
                     double firstPointTolerance = Distance.PointToLineSegment(nextRightSegment.Point1, tmpActRightSegment);
@@ -618,7 +618,7 @@ namespace ObnoLia
             }
             else if (Intersect.IntersectLineSegmentToLineSegment2D(actLeftSegment, tmpActLeftSegment, ref tmpPoints, false))
             {
-                returnBool = true;
+                overlaps = true;
                 if (tmpPoints.Count > 1)
                 {
                     double firstPointTolerance = Distance.PointToLineSegment(nextLeftSegment.Point1, tmpActLeftSegment);
@@ -628,7 +628,7 @@ namespace ObnoLia
                 }
             }
 
-            return returnBool;
+            return overlaps;
         }
 
         private static void LowerTolerance(ref List<double> tolerances, int index, double value)
@@ -655,7 +655,7 @@ namespace ObnoLia
         private bool FindSimilarShapeInList(ref List<Constants.ShapeStruct> originList, List<Point> pointList, List<Point> startShapePoints, List<Point> endShapePoints,
                                             Constants.PointTolerance originTolerances, List<double> originBigTolerances)
         {
-            bool returnBool = false;
+            bool overlaps = false;
             Constants.ShapeStruct shapeStruct;
             List<double> tolerances = originBigTolerances;
 
@@ -673,17 +673,17 @@ namespace ObnoLia
 
             if (startShapePoints != null)
             {
-                returnBool = LimitTolerancesByShape(startShapePoints, pointList[2].X, actRightSegment, actLeftSegment,
+                overlaps = LimitTolerancesByShape(startShapePoints, pointList[2].X, actRightSegment, actLeftSegment,
                                                                     nextRightSegment, nextLeftSegment, ref tolerances);
             }
             if (endShapePoints != null)
             {
-                returnBool |= LimitTolerancesByShape(endShapePoints, pointList[2].X, actRightSegment, actLeftSegment,
+                overlaps |= LimitTolerancesByShape(endShapePoints, pointList[2].X, actRightSegment, actLeftSegment,
                                                                     nextRightSegment, nextLeftSegment, ref tolerances);
             }
 
-            if (!returnBool)
-                return returnBool;
+            if (!overlaps)
+                return overlaps;
 
             int foundIndex = FindSimilarShapeInList(originList, tolerances, originTolerances, out shapeStruct, foundIndexes);
             if (foundIndex < 0)
@@ -698,7 +698,7 @@ namespace ObnoLia
             shapeGroupIndex = foundIndex;
             foundIndexes.Add(foundIndex);
 
-            return returnBool;
+            return overlaps;
         }
 
         private void InsertCutPlanes(List<Point> shapePoints, List<Point> beamShapePoints)
