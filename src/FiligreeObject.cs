@@ -247,7 +247,6 @@ namespace ObnoLia
                 {
                     if (rightFillerList.Count > 0 || leftFillerList.Count > 0)
                     {
-                        Constants.MoveSide moveSide = Constants.MoveSide.Nothing;
                         bool modifyBeam = (beam as Beam != null);
                         
                         CoordinateSystem usedCoordSystem = filigreeCoordinate;
@@ -275,7 +274,7 @@ namespace ObnoLia
 
                         finalResult = intersectionPoints;
 
-                        moveSide = FiligreeGeometry.AdjustFillerHeights(ref finalResult, rightFillerList, leftFillerList,
+                        Constants.MoveSide moveSide = FiligreeGeometry.AdjustFillerHeights(ref finalResult, rightFillerList, leftFillerList,
                             model, startDir, new GeometricPlane(slopedCoordination), listType, useDefaultProcedure, rightIndexes, leftIndexes);
 
                         if (modifyBeam)
@@ -480,8 +479,6 @@ namespace ObnoLia
                 {
                     if (rightFillerList.Count > 0 || leftFillerList.Count > 0)
                     {
-                        Constants.MoveSide moveSide = Constants.MoveSide.Nothing;
-
                         CoordinateSystem usedCoordSystem = filigreeCoordinate;
                         Vector lookingDir = new Vector(filigreeCoordinate.AxisX);
 
@@ -507,7 +504,7 @@ namespace ObnoLia
 
                         finalResult = intersectionPoints;
 
-                        moveSide = FiligreeGeometry.AdjustFillerHeights(ref finalResult, rightFillerList, leftFillerList,
+                        Constants.MoveSide moveSide = FiligreeGeometry.AdjustFillerHeights(ref finalResult, rightFillerList, leftFillerList,
                             model, startDir, new GeometricPlane(slopedCoordination), listType, useDefaultProcedure, rightIndexes, leftIndexes);
 
                         if (beam as ContourPlate != null)
@@ -548,8 +545,6 @@ namespace ObnoLia
         public void RefreshShapes(Model model, ref List<Constants.ShapeStruct> shapeStructList, List<Point> startShapePoints, 
                                         List<Point> endShapePoints, Constants.PointTolerance originTolerances, List<double> originBigTolerances, bool useDefaultProcedure)
         {
-            List<Point> result;
-
             if (shapeStructList == null)
                 return;
 
@@ -563,7 +558,7 @@ namespace ObnoLia
                 setPlane.Add(endShapePoints);
 
             setPlane.Begin(filigreeCoordinate);
-            result = GetShapeFromShapeStructListByShapeGroupIndex(shapeStructList);
+            List<Point> result = GetShapeFromShapeStructListByShapeGroupIndex(shapeStructList);
             if (result != null)
             {
                 List<Point> finalResult = GetShapeWithMoveApply(result);
