@@ -112,7 +112,7 @@ namespace ObnoLia
 
 		public static SlabAdjustmentType GetSlabAdjustmentType(int index, ref bool wasAdjustRest)
 		{
-			if (wasAdjustRest && index >= 5)
+			if (wasAdjustRest && index >= (int)SlabAdjustmentType.RestSlabCutLeftSide)
 			{
 				return SlabAdjustmentType.DefaultSlab;
 			}
