@@ -587,37 +587,37 @@ namespace ObnoLia
             bool overlaps = false;
             int lastIndex = shapePoints.Count >= 4 ? 3 : 2;
 
-            LineSegment tmpActRightSegment = new LineSegment(new Point(0.0, shapePoints[0].Y), new Point(0.0, shapePoints[1].Y));
-            LineSegment tmpActLeftSegment = new LineSegment(new Point(0.0, shapePoints[2].Y), new Point(0.0, shapePoints[lastIndex].Y));
+            LineSegment shapeRightSegment = new LineSegment(new Point(0.0, shapePoints[0].Y), new Point(0.0, shapePoints[1].Y));
+            LineSegment shapeLeftSegment = new LineSegment(new Point(0.0, shapePoints[2].Y), new Point(0.0, shapePoints[lastIndex].Y));
 
             if (Compare.GT(Math.Abs(referenceX - shapePoints[0].X), Math.Abs(referenceX - shapePoints[2].X)))
             {
-                LineSegment tmpSegment = tmpActRightSegment;
-                tmpActRightSegment = tmpActLeftSegment;
-                tmpActLeftSegment = tmpSegment;
+                LineSegment tmpSegment = shapeRightSegment;
+                shapeRightSegment = shapeLeftSegment;
+                shapeLeftSegment = tmpSegment;
             }
 
 
             List<Point> tmpPoints = new List<Point>();
 
-            if (Intersect.IntersectLineSegmentToLineSegment2D(actRightSegment, tmpActRightSegment, ref tmpPoints, false))
+            if (Intersect.IntersectLineSegmentToLineSegment2D(actRightSegment, shapeRightSegment, ref tmpPoints, false))
             {
                 overlaps = true;
                 if (tmpPoints.Count > 1)
                 {
-                    double firstPointTolerance = Distance.PointToLineSegment(nextRightSegment.Point1, tmpActRightSegment);
-                    double secondPointTolerance = Distance.PointToLineSegment(nextRightSegment.Point2, tmpActRightSegment);
+                    double firstPointTolerance = Distance.PointToLineSegment(nextRightSegment.Point1, shapeRightSegment);
+                    double secondPointTolerance = Distance.PointToLineSegment(nextRightSegment.Point2, shapeRightSegment);
                     LowerTolerance(ref tolerances, 2, firstPointTolerance);
                     LowerTolerance(ref tolerances, 3, secondPointTolerance);
                 }
             }
-            else if (Intersect.IntersectLineSegmentToLineSegment2D(actLeftSegment, tmpActLeftSegment, ref tmpPoints, false))
+            else if (Intersect.IntersectLineSegmentToLineSegment2D(actLeftSegment, shapeLeftSegment, ref tmpPoints, false))
             {
                 overlaps = true;
                 if (tmpPoints.Count > 1)
                 {
-                    double firstPointTolerance = Distance.PointToLineSegment(nextLeftSegment.Point1, tmpActLeftSegment);
-                    double secondPointTolerance = Distance.PointToLineSegment(nextLeftSegment.Point2, tmpActLeftSegment);
+                    double firstPointTolerance = Distance.PointToLineSegment(nextLeftSegment.Point1, shapeLeftSegment);
+                    double secondPointTolerance = Distance.PointToLineSegment(nextLeftSegment.Point2, shapeLeftSegment);
                     LowerTolerance(ref tolerances, 0, firstPointTolerance);
                     LowerTolerance(ref tolerances, 1, secondPointTolerance);
                 }
