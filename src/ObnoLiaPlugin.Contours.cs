@@ -231,7 +231,7 @@ namespace ObnoLia
 			{
 				if (part is Tekla.Structures.Model.ContourPlate)
 				{
-					points.AddRange(GetPlateCorners(part as Tekla.Structures.Model.ContourPlate, false, rightSeamPlane));
+					points.AddRange(GetPlateCorners(part as Tekla.Structures.Model.ContourPlate, false, endBoundaryPlane));
 					usedPlateCorners = true;
 				}
 				else
@@ -241,7 +241,7 @@ namespace ObnoLia
 					inserted = true;
 					Tekla.Structures.Model.Plane plane = new Tekla.Structures.Model.Plane();
 					Tekla.Structures.Model.Fitting fitting = new Tekla.Structures.Model.Fitting();
-					plane.Origin = rightSeamPlane.Origin + new Tekla.Structures.Geometry3d.Vector(500, 0, 0);
+					plane.Origin = endBoundaryPlane.Origin + new Tekla.Structures.Geometry3d.Vector(500, 0, 0);
 					if (cs_net_lib.Compare.GT(endBoundaryLine.Point2.X, endBoundaryLine.Point1.X))
 					{
 						plane.Origin = endBoundaryLine.Point2 + new Tekla.Structures.Geometry3d.Vector(500, 0, 0);
@@ -331,21 +331,21 @@ namespace ObnoLia
 			{
 				if (settings.LeftSlabAngleType != 0)
 				{
-					angleX = cs_net_lib.Constants.DEG_TO_RAD * angleX;
+					leftSlabAngle = cs_net_lib.Constants.DEG_TO_RAD * leftSlabAngle;
 				}
 				else
 				{
-					angleX = System.Math.Atan(settings.LeftSlabAngle * 0.01 * leftOffset / leftOffset);
+					leftSlabAngle = System.Math.Atan(settings.LeftSlabAngle * 0.01 * leftMiddleSlabLength / leftMiddleSlabLength);
 				}
 			}
 			if (cs_net_lib.Compare.NZ(settings.RightSlabAngle))
 			{
 				if (settings.RightSlabAngleType == 0)
 				{
-					angleY = System.Math.Atan(settings.RightSlabAngle * 0.01 * height / height);
+					rightSlabAngle = System.Math.Atan(settings.RightSlabAngle * 0.01 * rightMiddleSlabLength / rightMiddleSlabLength);
 					return;
 				}
-				angleY = cs_net_lib.Constants.DEG_TO_RAD * angleY;
+				rightSlabAngle = cs_net_lib.Constants.DEG_TO_RAD * rightSlabAngle;
 			}
 		}
 		
@@ -433,7 +433,7 @@ namespace ObnoLia
 				}
 			}
 			direction.Z = 0;
-			rightSeamPlane = new Tekla.Structures.Geometry3d.GeometricPlane(endBoundaryLine.Point1, direction, axisY);
+			endBoundaryPlane = new Tekla.Structures.Geometry3d.GeometricPlane(endBoundaryLine.Point1, direction, axisY);
 		}
 		
 		private System.Collections.Generic.List<Tekla.Structures.Geometry3d.Point> ClipContourByPlane(System.Collections.Generic.List<Tekla.Structures.Geometry3d.Point> contour, Tekla.Structures.Geometry3d.GeometricPlane plane, bool isStart, System.Collections.Generic.List<Tekla.Structures.Geometry3d.Point> otherContour, ref int index, ref System.Collections.Generic.List<Tekla.Structures.Geometry3d.Point> cutPoints, bool isOpposite, ref Constants.CutWithPlane cutType, bool appendContourPointLast = false)

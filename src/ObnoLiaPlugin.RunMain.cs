@@ -23,7 +23,7 @@ namespace ObnoLia
 
             List<int> intersectionPointsStartIndexes = new List<int>();
 
-            if (shapeSlab != Constants.SlabRightAnglesShape.Default && filigreeObjects.Count > 0 && rightFiligreeObjects.Count > 0 && endFiligrees.Count > 0)
+            if (shapeSlab != Constants.SlabRightAnglesShape.Default && filigreeObjects.Count > 0 && leftMiddleFiligrees.Count > 0 && rightMiddleFiligrees.Count > 0)
             {
                 shapeSlab = Constants.SlabRightAnglesShape.PerpendicularHalfPosition;
             }
@@ -46,13 +46,13 @@ namespace ObnoLia
                             case Constants.SlabRightAnglesShape.PerpendicularHalfPosition:
                                 break;
                             default:
-                                if ((rightFiligreeObjects.Count > i && rightFiligreeObjects[i] != null && element.startDir) ||
-                                     (endFiligrees.Count > i && endFiligrees[i] != null && !element.startDir))
+                                if ((leftMiddleFiligrees.Count > i && leftMiddleFiligrees[i] != null && element.startDir) ||
+                                     (rightMiddleFiligrees.Count > i && rightMiddleFiligrees[i] != null && !element.startDir))
                                 {
                                     intersectionPointsStartIndexes = new List<int>() { 1, 2 };
                                 }
-                                else if ((rightFiligreeObjects.Count > i && rightFiligreeObjects[i] != null && !element.startDir) ||
-                                          (endFiligrees.Count > i && endFiligrees[i] != null && element.startDir))
+                                else if ((leftMiddleFiligrees.Count > i && leftMiddleFiligrees[i] != null && !element.startDir) ||
+                                          (rightMiddleFiligrees.Count > i && rightMiddleFiligrees[i] != null && element.startDir))
                                 {
                                     intersectionPointsStartIndexes = new List<int>() { 0, 3 } ;
                                 }
@@ -64,43 +64,43 @@ namespace ObnoLia
                             List<Tekla.Structures.Geometry3d.Point> rightIntersectionPoints = null;
                             List<Tekla.Structures.Geometry3d.Point> linkIntersectionPoints = null;
 
-                            if (rightFiligreeObjects.Count > i && rightFiligreeObjects[i] != null)
+                            if (leftMiddleFiligrees.Count > i && leftMiddleFiligrees[i] != null)
                             {
                                 if (element.startDir)
                                 {
-                                    linkIntersectionPoints = rightFiligreeObjects[i].intersectionPoints;
+                                    linkIntersectionPoints = leftMiddleFiligrees[i].intersectionPoints;
                                 }
                                 else
                                 {
-                                    rightIntersectionPoints = rightFiligreeObjects[i].intersectionPoints;
+                                    rightIntersectionPoints = leftMiddleFiligrees[i].intersectionPoints;
                                 }
                             }
 
-                            if (endFiligrees.Count > i && endFiligrees[i] != null)
+                            if (rightMiddleFiligrees.Count > i && rightMiddleFiligrees[i] != null)
                             {
                                 if (element.startDir)
                                 {
-                                    rightIntersectionPoints = endFiligrees[i].intersectionPoints;
+                                    rightIntersectionPoints = rightMiddleFiligrees[i].intersectionPoints;
                                 }
                                 else
                                 {
-                                    linkIntersectionPoints = endFiligrees[i].intersectionPoints;
+                                    linkIntersectionPoints = rightMiddleFiligrees[i].intersectionPoints;
                                 }
                             }
 
-                            element.RefreshShapes(model, ref leftShapeStructs, linkIntersectionPoints, rightIntersectionPoints,
+                            element.RefreshShapes(model, ref mainShapes, linkIntersectionPoints, rightIntersectionPoints,
                                 pointTolerance, dimensions, useDefaultProcedure);
                         }
                         else
                         {
                             if (settings.beamSide == 0 || element.beam is Beam)
                             {
-                                element.ModifyBeam(model, leftShapeStructs, shapeSlab, angleForShape, intersectionPointsStartIndexes,
+                                element.ModifyBeam(model, mainShapes, shapeSlab, angleForShape, intersectionPointsStartIndexes,
                                                   RightMainFillerObjectList, LeftMainFillerObjectList, useDefaultProcedure);
                             }
                             else
                             {
-                                element.ModifySlab(model, leftShapeStructs, shapeSlab, angleForShape, intersectionPointsStartIndexes,
+                                element.ModifySlab(model, mainShapes, shapeSlab, angleForShape, intersectionPointsStartIndexes,
                                                       RightMainFillerObjectList, LeftMainFillerObjectList, useDefaultProcedure);
                             }
                         }
@@ -131,11 +131,11 @@ namespace ObnoLia
             }
 
             // Processing of the right separable plates
-            for (int i = 0; i < rightFiligreeObjects.Count; i++)
+            for (int i = 0; i < leftMiddleFiligrees.Count; i++)
             {
-                if (rightFiligreeObjects[i] != null)
+                if (leftMiddleFiligrees[i] != null)
                 {
-                    FiligreeObject element = rightFiligreeObjects[i];
+                    FiligreeObject element = leftMiddleFiligrees[i];
 
                     if (settings.shapeRefreshing == 1 && element.shapeGroupIndex >= 0 && element.intersectionPoints.Count == 4)
                     {
@@ -198,12 +198,12 @@ namespace ObnoLia
                             if (settings.beamSide == 0 || element.beam is Beam)
                             {
                                 element.ModifyBeam(model, Shapes, settings.slabShape, angleForShape, intersectionPointsStartIndexes,
-                                                   RightMainFillerObjectList, LeftMainFillerObjectList, useDefaultProcedure, angleX);
+                                                   RightMainFillerObjectList, LeftMainFillerObjectList, useDefaultProcedure, leftSlabAngle);
                             }
                             else
                             {
                                 element.ModifySlab(model, Shapes, settings.slabShape, angleForShape, intersectionPointsStartIndexes,
-                                                       RightMainFillerObjectList, LeftMainFillerObjectList, useDefaultProcedure, angleX);
+                                                       RightMainFillerObjectList, LeftMainFillerObjectList, useDefaultProcedure, leftSlabAngle);
                             }
                         }
                     }
@@ -212,12 +212,12 @@ namespace ObnoLia
                         if (settings.beamSide == 0 || element.beam is Beam)
                         {
                             element.ModifyBeam(model, shapes, Constants.SlabRightAnglesShape.Default, 0, null,
-                                               RightMainFillerObjectList, LeftMainFillerObjectList, useDefaultProcedure, angleX);
+                                               RightMainFillerObjectList, LeftMainFillerObjectList, useDefaultProcedure, leftSlabAngle);
                         }
                         else
                         {
                             element.ModifySlab(model, null, Constants.SlabRightAnglesShape.Default, 0, null,
-                                               RightMainFillerObjectList, LeftMainFillerObjectList, useDefaultProcedure, angleX);
+                                               RightMainFillerObjectList, LeftMainFillerObjectList, useDefaultProcedure, leftSlabAngle);
                         }
                     }
 
@@ -232,11 +232,11 @@ namespace ObnoLia
             }
 
             // Processing of the center separable plates
-            for (int i = 0; i < endFiligrees.Count; i++)
+            for (int i = 0; i < rightMiddleFiligrees.Count; i++)
             {
-                if (endFiligrees[i] != null)
+                if (rightMiddleFiligrees[i] != null)
                 {
-                    FiligreeObject element = endFiligrees[i];
+                    FiligreeObject element = rightMiddleFiligrees[i];
 
                     if (settings.shapeRefreshing == 1 && element.shapeGroupIndex >= 0 && element.intersectionPoints.Count == 4)
                     {
@@ -299,12 +299,12 @@ namespace ObnoLia
                             if (settings.beamSide == 0 || element.beam is Beam)
                             {
                                 element.ModifyBeam(model, Shapes, settings.slabShape, angleForShape, intersectionPointsStartIndexes,
-                                                   RightMainFillerObjectList, LeftMainFillerObjectList, useDefaultProcedure, angleY);                                
+                                                   RightMainFillerObjectList, LeftMainFillerObjectList, useDefaultProcedure, rightSlabAngle);                                
                             }
                             else
                             {
                                 element.ModifySlab(model, Shapes, settings.slabShape, angleForShape, intersectionPointsStartIndexes,
-                                                       RightMainFillerObjectList, LeftMainFillerObjectList, useDefaultProcedure, angleY);                                
+                                                       RightMainFillerObjectList, LeftMainFillerObjectList, useDefaultProcedure, rightSlabAngle);                                
                             }
                         }
                     }
@@ -313,12 +313,12 @@ namespace ObnoLia
                         if (settings.beamSide == 0 || element.beam is Beam)
                         {
                             element.ModifyBeam(model, shapes, Constants.SlabRightAnglesShape.Default, 0, null,
-                                               RightMainFillerObjectList, LeftMainFillerObjectList, useDefaultProcedure, angleY);
+                                               RightMainFillerObjectList, LeftMainFillerObjectList, useDefaultProcedure, rightSlabAngle);
                         }
                         else
                         {
                             element.ModifySlab(model, null, Constants.SlabRightAnglesShape.Default, 0, null,
-                                               RightMainFillerObjectList, LeftMainFillerObjectList, useDefaultProcedure, angleY);
+                                               RightMainFillerObjectList, LeftMainFillerObjectList, useDefaultProcedure, rightSlabAngle);
                         }
                     }
 
@@ -761,7 +761,7 @@ namespace ObnoLia
 
             LeftSecInObjList.Sort(PolygonGeometry.CompareByX);
 
-            LeftMainObjList = FiligreeGeometry.TrimPolygonToBounds(LeftMainObjList, settings.aMainFmin, baseLinePlane, rightSeamPlane, leftPlateCorners, slabBoundPoints);
+            LeftMainObjList = FiligreeGeometry.TrimPolygonToBounds(LeftMainObjList, settings.aMainFmin, baseLinePlane, endBoundaryPlane, leftPlateCorners, slabBoundPoints);
 
             RightMainObjList.Sort(PolygonGeometry.CompareByX);
 
@@ -773,19 +773,19 @@ namespace ObnoLia
 
             RightSecInObjList.Sort(PolygonGeometry.CompareByX);
 
-            RightMainObjList = FiligreeGeometry.TrimPolygonToBounds(RightMainObjList, -settings.dMainFplus, baseLinePlane, rightSeamPlane, rightPlateCorners, slabBoundPoints);
+            RightMainObjList = FiligreeGeometry.TrimPolygonToBounds(RightMainObjList, -settings.dMainFplus, baseLinePlane, endBoundaryPlane, rightPlateCorners, slabBoundPoints);
 
             LeftSecObjList.Sort(PolygonGeometry.CompareByX);
 
-            LeftSecObjList = FiligreeGeometry.TrimPolygonToBounds(LeftSecObjList, -settings.aSecFmin, baseLinePlane, rightSeamPlane, false, slabBoundPoints);
+            LeftSecObjList = FiligreeGeometry.TrimPolygonToBounds(LeftSecObjList, -settings.aSecFmin, baseLinePlane, endBoundaryPlane, false, slabBoundPoints);
 
-            LeftSecInObjList = FiligreeGeometry.TrimPolygonToBounds(LeftSecInObjList, -settings.aSecInFmin, baseLinePlane, rightSeamPlane, leftPlateCorners, slabBoundPoints);
+            LeftSecInObjList = FiligreeGeometry.TrimPolygonToBounds(LeftSecInObjList, -settings.aSecInFmin, baseLinePlane, endBoundaryPlane, leftPlateCorners, slabBoundPoints);
 
             RightSecObjList.Sort(PolygonGeometry.CompareByX);
 
-            RightSecObjList = FiligreeGeometry.TrimPolygonToBounds(RightSecObjList, settings.dSecFplus, baseLinePlane, rightSeamPlane, false, slabBoundPoints);
+            RightSecObjList = FiligreeGeometry.TrimPolygonToBounds(RightSecObjList, settings.dSecFplus, baseLinePlane, endBoundaryPlane, false, slabBoundPoints);
 
-            RightSecInObjList = FiligreeGeometry.TrimPolygonToBounds(RightSecInObjList, settings.dSecInFplus, baseLinePlane, rightSeamPlane, rightPlateCorners, slabBoundPoints);
+            RightSecInObjList = FiligreeGeometry.TrimPolygonToBounds(RightSecInObjList, settings.dSecInFplus, baseLinePlane, endBoundaryPlane, rightPlateCorners, slabBoundPoints);
         }
 
         Constants.PolygonProperties GetMainPolygonProperties()

@@ -329,9 +329,9 @@ namespace ObnoLia
           if (points.Count <= 2)
           {
             if (isLeftSide)
-              rightFiligreeObjects.Add((FiligreeObject) null);
+              leftMiddleFiligrees.Add((FiligreeObject) null);
             else
-              endFiligrees.Add((FiligreeObject) null);
+              rightMiddleFiligrees.Add((FiligreeObject) null);
             return;
           }
           PolygonGeometry.RemoveDuplicatePoints(ref points);
@@ -376,9 +376,9 @@ namespace ObnoLia
           if (points.Count <= 2)
           {
             if (isLeftSide)
-              rightFiligreeObjects.Add((FiligreeObject) null);
+              leftMiddleFiligrees.Add((FiligreeObject) null);
             else
-              endFiligrees.Add((FiligreeObject) null);
+              rightMiddleFiligrees.Add((FiligreeObject) null);
             return;
           }
           SetPlane setPlane1 = new SetPlane(model);
@@ -406,10 +406,10 @@ namespace ObnoLia
           }
           setPlane1.Add(new Point[2] { point3, point4 });
           Double num3 = Distance.PointToPoint(point3, point4);
-          if (isLeftSide && Compare.GT(num3, leftOffset))
-            leftOffset = num3;
-          else if (!isLeftSide && Compare.GT(num3, height))
-            height = num3;
+          if (isLeftSide && Compare.GT(num3, leftMiddleSlabLength))
+            leftMiddleSlabLength = num3;
+          else if (!isLeftSide && Compare.GT(num3, rightMiddleSlabLength))
+            rightMiddleSlabLength = num3;
           if (settings.filigreeType == 0 || currentSlabDefinition.slabAdjustmentType != Constants.SlabAdjustmentType.DefaultSlab)
           {
             setPlane1.Begin(filigreeCoordiante.Origin, filigreeCoordiante.AxisX, loftTopVector);
@@ -422,19 +422,19 @@ namespace ObnoLia
               {
                 FiligreeObject filigreeObject = new FiligreeObject(points, coordinateSystem, beam, list, line1, line3, mainBorder, new List<Point>(), startDir, settings.filigreeGap, currentSlabDefinition.slabProfileWidth, rightFillerIndices, leftFillerIndices);
                 this.AssignShapeGroup(points, startDir, isLeftSide, ref filigreeObject);
-                rightFiligreeObjects.Add(filigreeObject);
+                leftMiddleFiligrees.Add(filigreeObject);
               }
               else
               {
                 FiligreeObject filigreeObject = new FiligreeObject(points, coordinateSystem, beam, list, line1, line3, new List<Point>(), mainBorder, startDir, settings.filigreeGap, currentSlabDefinition.slabProfileWidth, rightFillerIndices, leftFillerIndices);
                 this.AssignShapeGroup(points, startDir, isLeftSide, ref filigreeObject);
-                endFiligrees.Add(filigreeObject);
+                rightMiddleFiligrees.Add(filigreeObject);
               }
             }
             else if (isLeftSide)
-              rightFiligreeObjects.Add((FiligreeObject) null);
+              leftMiddleFiligrees.Add((FiligreeObject) null);
             else
-              endFiligrees.Add((FiligreeObject) null);
+              rightMiddleFiligrees.Add((FiligreeObject) null);
             setPlane1.End();
             return;
           }
@@ -453,7 +453,7 @@ namespace ObnoLia
                 point4
               }, line1, line3, mainBorder, new List<Point>(), startDir, settings.filigreeGap, currentSlabDefinition.slabProfileWidth, rightFillerIndices, leftFillerIndices);
               this.AssignShapeGroup(points, startDir, isLeftSide, ref filigreeObject);
-              rightFiligreeObjects.Add(filigreeObject);
+              leftMiddleFiligrees.Add(filigreeObject);
             }
             else
             {
@@ -463,14 +463,14 @@ namespace ObnoLia
                 point4
               }, line1, line3, new List<Point>(), mainBorder, startDir, settings.filigreeGap, currentSlabDefinition.slabProfileWidth, rightFillerIndices, leftFillerIndices);
               this.AssignShapeGroup(points, startDir, isLeftSide, ref filigreeObject);
-              endFiligrees.Add(filigreeObject);
+              rightMiddleFiligrees.Add(filigreeObject);
             }
             setPlane1.End();
           }
           else if (isLeftSide)
-            rightFiligreeObjects.Add((FiligreeObject) null);
+            leftMiddleFiligrees.Add((FiligreeObject) null);
           else
-            endFiligrees.Add((FiligreeObject) null);
+            rightMiddleFiligrees.Add((FiligreeObject) null);
         }
 
         private void RegisterShapeGroup(List<Point> points, ref FiligreeObject filigreeObject)
@@ -480,15 +480,15 @@ namespace ObnoLia
           if (points.Count != 4)
             return;
           Constants.ShapeStruct shape;
-          Int32 shapeIndex = filigreeObject.FindSimilarShapeInList(leftShapeStructs, dimensions, pointTolerance, out shape, null);
+          Int32 shapeIndex = filigreeObject.FindSimilarShapeInList(mainShapes, dimensions, pointTolerance, out shape, null);
           if (shapeIndex < 0)
           {
-            leftShapeStructs.Add(shape);
-            filigreeObject.SetShapeGroup(leftShapeStructs.Count - 1, FiligreeObject.ListType.Main);
+            mainShapes.Add(shape);
+            filigreeObject.SetShapeGroup(mainShapes.Count - 1, FiligreeObject.ListType.Main);
           }
           else
           {
-            leftShapeStructs[shapeIndex] = shape;
+            mainShapes[shapeIndex] = shape;
             filigreeObject.SetShapeGroup(shapeIndex, FiligreeObject.ListType.Main);
           }
         }

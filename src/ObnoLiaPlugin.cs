@@ -68,17 +68,17 @@ namespace ObnoLia
         private LineSegment baseLine;
         private GeometricPlane baseLinePlane = new GeometricPlane();
         private LineSegment endBoundaryLine;
-        private GeometricPlane rightSeamPlane = new GeometricPlane();
+        private GeometricPlane endBoundaryPlane = new GeometricPlane();
 
         private List<List<Part>> partGroups;
         private List<Point> cornerPointsA;
         private List<Point> cornerPointsB;
 
         private List<FiligreeObject> filigreeObjects;
-        private List<Constants.ShapeStruct> leftShapeStructs;
-        private List<FiligreeObject> rightFiligreeObjects;
+        private List<Constants.ShapeStruct> mainShapes;
+        private List<FiligreeObject> leftMiddleFiligrees;
         private List<Constants.ShapeStruct> primaryShapes;
-        private List<FiligreeObject> endFiligrees;
+        private List<FiligreeObject> rightMiddleFiligrees;
         private List<Constants.ShapeStruct> endShapes;
 
         private List<Fitting> fittings;
@@ -86,10 +86,10 @@ namespace ObnoLia
         private Constants.PointTolerance pointTolerance;
         private List<double> dimensions;
 
-        private double leftOffset;
-        private double height;
-        private double angleX;
-        private double angleY;
+        private double leftMiddleSlabLength;
+        private double rightMiddleSlabLength;
+        private double leftSlabAngle;
+        private double rightSlabAngle;
 
         #endregion
 
@@ -252,23 +252,23 @@ namespace ObnoLia
             fittings = new List<Fitting>();
 
             filigreeObjects = new List<FiligreeObject>();
-            leftShapeStructs = new List<Constants.ShapeStruct>();
+            mainShapes = new List<Constants.ShapeStruct>();
 
-            rightFiligreeObjects = new List<FiligreeObject>();
+            leftMiddleFiligrees = new List<FiligreeObject>();
             primaryShapes = new List<Constants.ShapeStruct>();
 
-            endFiligrees = new List<FiligreeObject>();
+            rightMiddleFiligrees = new List<FiligreeObject>();
             endShapes = new List<Constants.ShapeStruct>();
 
             //Initialize tolerances
             InitializeTolerances();
 
             //Set default procedure slab start values
-            leftOffset = 0;
-            height = 0;
+            leftMiddleSlabLength = 0;
+            rightMiddleSlabLength = 0;
 
-            angleX = settings.LeftSlabAngle;
-            angleY = settings.RightSlabAngle;
+            leftSlabAngle = settings.LeftSlabAngle;
+            rightSlabAngle = settings.RightSlabAngle;
 
             SlabLayoutDefinition = new List<Constants.SlabDefinition>();
 
