@@ -390,8 +390,8 @@ internal static class FiligreeGeometry
             plane.AxisX = new Vector(polygon[index] - polygon[i]);
             plane.AxisY = new Vector(0.0, 0.0, axisSign * 100);
             plane.AxisX.Normalize(100.0);
-            bool currentAligned = IsPointAligned(polygon[i], beam.StartPoint, beam.EndPoint);
-            bool previousAligned = IsPointAligned(polygon[index], beam.StartPoint, beam.EndPoint);
+            bool currentAligned = IsAtSegmentEnd(polygon[i], beam.StartPoint, beam.EndPoint);
+            bool previousAligned = IsAtSegmentEnd(polygon[index], beam.StartPoint, beam.EndPoint);
             if ((currentAligned && !previousAligned) || (!currentAligned && previousAligned))
             {
                 if (polygon.Count != 3)
@@ -434,7 +434,7 @@ internal static class FiligreeGeometry
         return result;
     }
 
-    public static bool IsPointAligned(Point point, Point start, Point end)
+    public static bool IsAtSegmentEnd(Point point, Point start, Point end)
     {
         if (Compare.EQ(point.X, end.X) && Compare.EQ(point.Y, end.Y))
         {

@@ -459,7 +459,7 @@ namespace ObnoLia
             return inserted;
         }
 
-        private bool CreatePrimaryBeam(Point start, Point end, out Beam beam, TS.PlaneEnum plane = TS.PlaneEnum.MIDDLE)
+        private bool CreateLeftBorderBeam(Point start, Point end, out Beam beam, TS.PlaneEnum plane = TS.PlaneEnum.MIDDLE)
         {
             bool created = false;
 
@@ -495,7 +495,7 @@ namespace ObnoLia
             return created;
         }
 
-        private bool CreateSecondaryBeam(Point start, Point end, out Beam beam, TS.PlaneEnum plane = TS.PlaneEnum.MIDDLE)
+        private bool CreateRightBorderBeam(Point start, Point end, out Beam beam, TS.PlaneEnum plane = TS.PlaneEnum.MIDDLE)
         {
             bool created = false;
 

@@ -71,7 +71,7 @@ namespace ObnoLia
               if (!filigreeObject.startDir)
                 planeEnum = Position.PlaneEnum.RIGHT;
               Beam beam;
-              if (this.CreatePrimaryBeam(point4, point5, out beam, planeEnum))
+              if (this.CreateLeftBorderBeam(point4, point5, out beam, planeEnum))
               {
                 FiligreeGeometry.InsertCutBooleans(ref beam, filigreeObject.intersectionPoints, origin, point3);
                 setPlane.Add(new ModelObject[1] { (ModelObject) beam });
@@ -120,7 +120,7 @@ namespace ObnoLia
               if (filigreeObject.startDir)
                 planeEnum = Position.PlaneEnum.RIGHT;
               Beam beam;
-              if (this.CreateSecondaryBeam(point4, point5, out beam, planeEnum))
+              if (this.CreateRightBorderBeam(point4, point5, out beam, planeEnum))
               {
                 FiligreeGeometry.InsertCutBooleans(ref beam, filigreeObject.intersectionPoints, origin, point3);
                 setPlane.Add(new ModelObject[1] { (ModelObject) beam });
@@ -306,7 +306,7 @@ namespace ObnoLia
             Tekla.Structures.Model.Position.PlaneEnum planeEnum = Position.PlaneEnum.LEFT;
             if (!filigreeObject.startDir && isLeft || filigreeObject.startDir && !isLeft)
               planeEnum = Position.PlaneEnum.RIGHT;
-            if (isLeft && this.CreatePrimaryBeam(point5, point6, out beam, planeEnum) || !isLeft && this.CreateSecondaryBeam(point5, point6, out beam, planeEnum))
+            if (isLeft && this.CreateLeftBorderBeam(point5, point6, out beam, planeEnum) || !isLeft && this.CreateRightBorderBeam(point5, point6, out beam, planeEnum))
             {
               FiligreeGeometry.InsertCutBooleans(ref beam, filigreeObject.intersectionPoints, point3, point4);
               setPlane.Add(new ModelObject[1] { (ModelObject) beam });

@@ -139,7 +139,7 @@ internal static class PolygonGeometry
     /// <param name="tolerance">Tolerance</param>
     /// <param name="withoutSign">If true, numbers will be without sign</param>
     /// <returns>If the two given vectors are on the given range -> true, otherwise -> false</returns>
-    public static bool ArePointsNear(T3D.Vector a, T3D.Vector c, double tolerance, bool withoutSign = false)
+    public static bool AreVectorsNear(T3D.Vector a, T3D.Vector c, double tolerance, bool withoutSign = false)
     {
         a.Normalize(100);
         c.Normalize(100);
