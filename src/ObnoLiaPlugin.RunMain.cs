@@ -93,7 +93,7 @@ namespace ObnoLia
                         }
                         else
                         {
-                            if (settings.beamSide == 0 || element.beam is Beam)
+                            if (settings.filigreeType == 0 || element.beam is Beam)
                             {
                                 element.ModifyBeam(model, mainShapes, shapeSlab, angleForShape, intersectionPointsStartIndexes,
                                                   RightMainFillerObjectList, LeftMainFillerObjectList, useDefaultProcedure);
@@ -107,7 +107,7 @@ namespace ObnoLia
                     }
                     else if (!refresh)
                     {
-                        if (settings.beamSide == 0 || element.beam is Beam)
+                        if (settings.filigreeType == 0 || element.beam is Beam)
                         {
                             element.ModifyBeam(model, shapes, Constants.SlabRightAnglesShape.Default, 0,
                                                null, RightMainFillerObjectList, LeftMainFillerObjectList, useDefaultProcedure);
@@ -195,7 +195,7 @@ namespace ObnoLia
                                 }
                             }
 
-                            if (settings.beamSide == 0 || element.beam is Beam)
+                            if (settings.filigreeType == 0 || element.beam is Beam)
                             {
                                 element.ModifyBeam(model, Shapes, settings.slabShape, angleForShape, intersectionPointsStartIndexes,
                                                    RightMainFillerObjectList, LeftMainFillerObjectList, useDefaultProcedure, leftSlabAngle);
@@ -209,7 +209,7 @@ namespace ObnoLia
                     }
                     else if (!refresh)
                     {
-                        if (settings.beamSide == 0 || element.beam is Beam)
+                        if (settings.filigreeType == 0 || element.beam is Beam)
                         {
                             element.ModifyBeam(model, shapes, Constants.SlabRightAnglesShape.Default, 0, null,
                                                RightMainFillerObjectList, LeftMainFillerObjectList, useDefaultProcedure, leftSlabAngle);
@@ -296,7 +296,7 @@ namespace ObnoLia
                                 }
                             }
 
-                            if (settings.beamSide == 0 || element.beam is Beam)
+                            if (settings.filigreeType == 0 || element.beam is Beam)
                             {
                                 element.ModifyBeam(model, Shapes, settings.slabShape, angleForShape, intersectionPointsStartIndexes,
                                                    RightMainFillerObjectList, LeftMainFillerObjectList, useDefaultProcedure, rightSlabAngle);                                
@@ -310,7 +310,7 @@ namespace ObnoLia
                     }
                     else if (!refresh)
                     {
-                        if (settings.beamSide == 0 || element.beam is Beam)
+                        if (settings.filigreeType == 0 || element.beam is Beam)
                         {
                             element.ModifyBeam(model, shapes, Constants.SlabRightAnglesShape.Default, 0, null,
                                                RightMainFillerObjectList, LeftMainFillerObjectList, useDefaultProcedure, rightSlabAngle);
@@ -761,7 +761,7 @@ namespace ObnoLia
 
             LeftSecInObjList.Sort(PolygonGeometry.CompareByX);
 
-            LeftMainObjList = FiligreeGeometry.TrimPolygonToBounds(LeftMainObjList, settings.aMainFmin, baseLinePlane, endBoundaryPlane, leftPlateCorners, slabBoundPoints);
+            LeftMainObjList = FiligreeGeometry.TrimPolygonToBounds(LeftMainObjList, settings.MainLeftDist, baseLinePlane, endBoundaryPlane, leftPlateCorners, slabBoundPoints);
 
             RightMainObjList.Sort(PolygonGeometry.CompareByX);
 
@@ -773,19 +773,19 @@ namespace ObnoLia
 
             RightSecInObjList.Sort(PolygonGeometry.CompareByX);
 
-            RightMainObjList = FiligreeGeometry.TrimPolygonToBounds(RightMainObjList, -settings.dMainFplus, baseLinePlane, endBoundaryPlane, rightPlateCorners, slabBoundPoints);
+            RightMainObjList = FiligreeGeometry.TrimPolygonToBounds(RightMainObjList, -settings.MainRightDist, baseLinePlane, endBoundaryPlane, rightPlateCorners, slabBoundPoints);
 
             LeftSecObjList.Sort(PolygonGeometry.CompareByX);
 
-            LeftSecObjList = FiligreeGeometry.TrimPolygonToBounds(LeftSecObjList, -settings.aSecFmin, baseLinePlane, endBoundaryPlane, false, slabBoundPoints);
+            LeftSecObjList = FiligreeGeometry.TrimPolygonToBounds(LeftSecObjList, -settings.LeftLeftDist, baseLinePlane, endBoundaryPlane, false, slabBoundPoints);
 
-            LeftSecInObjList = FiligreeGeometry.TrimPolygonToBounds(LeftSecInObjList, -settings.aSecInFmin, baseLinePlane, endBoundaryPlane, leftPlateCorners, slabBoundPoints);
+            LeftSecInObjList = FiligreeGeometry.TrimPolygonToBounds(LeftSecInObjList, -settings.LeftRightDist, baseLinePlane, endBoundaryPlane, leftPlateCorners, slabBoundPoints);
 
             RightSecObjList.Sort(PolygonGeometry.CompareByX);
 
-            RightSecObjList = FiligreeGeometry.TrimPolygonToBounds(RightSecObjList, settings.dSecFplus, baseLinePlane, endBoundaryPlane, false, slabBoundPoints);
+            RightSecObjList = FiligreeGeometry.TrimPolygonToBounds(RightSecObjList, settings.RightRightDist, baseLinePlane, endBoundaryPlane, false, slabBoundPoints);
 
-            RightSecInObjList = FiligreeGeometry.TrimPolygonToBounds(RightSecInObjList, settings.dSecInFplus, baseLinePlane, endBoundaryPlane, rightPlateCorners, slabBoundPoints);
+            RightSecInObjList = FiligreeGeometry.TrimPolygonToBounds(RightSecInObjList, settings.RightLeftDist, baseLinePlane, endBoundaryPlane, rightPlateCorners, slabBoundPoints);
         }
 
         Constants.PolygonProperties GetMainPolygonProperties()

@@ -208,7 +208,7 @@ namespace ObnoLia
                 List<Point> list;
                 if (this.CreateBeamWithOutline(point3, point4, out beam, out list, currentSlabDefinition, Position.PlaneEnum.MIDDLE))
                 {
-                  FiligreeObject filigreeObject = new FiligreeObject(points, coordinateSystem, beam, list, intersectLine, currentMiddleLine, leftBorderPoints, rightBorderPoints, startDir, settings.filigreeGap, currentSlabDefinition.slabProfileWidth, rightFillerIndices, leftFillerIndices);
+                  FiligreeObject filigreeObject = new FiligreeObject(points, coordinateSystem, beam, list, intersectLine, currentMiddleLine, leftBorderPoints, rightBorderPoints, startDir, settings.UnifyAngleTolerance, currentSlabDefinition.slabProfileWidth, rightFillerIndices, leftFillerIndices);
                   this.RegisterShapeGroup(points, ref filigreeObject);
                   filigreeObjects.Add(filigreeObject);
                 }
@@ -223,7 +223,7 @@ namespace ObnoLia
                 setPlane1.Add(new ModelObject[1] { (ModelObject) baseContourPlate });
                 setPlane1.Begin(slopedCoordination.Origin, slopedCoordination.AxisX, loftTopVector);
                 CoordinateSystem coordinateSystem = new CoordinateSystem(slopedCoordination.Origin, slopedCoordination.AxisX, loftTopVector);
-                FiligreeObject filigreeObject = new FiligreeObject(points, coordinateSystem, baseContourPlate, new List<Point>(), intersectLine, currentMiddleLine, leftBorderPoints, rightBorderPoints, startDir, settings.filigreeGap, currentSlabDefinition.slabProfileWidth, rightFillerIndices, leftFillerIndices);
+                FiligreeObject filigreeObject = new FiligreeObject(points, coordinateSystem, baseContourPlate, new List<Point>(), intersectLine, currentMiddleLine, leftBorderPoints, rightBorderPoints, startDir, settings.UnifyAngleTolerance, currentSlabDefinition.slabProfileWidth, rightFillerIndices, leftFillerIndices);
                 this.RegisterShapeGroup(points, ref filigreeObject);
                 filigreeObjects.Add(filigreeObject);
               }
@@ -420,13 +420,13 @@ namespace ObnoLia
             {
               if (isLeftSide)
               {
-                FiligreeObject filigreeObject = new FiligreeObject(points, coordinateSystem, beam, list, line1, line3, mainBorder, new List<Point>(), startDir, settings.filigreeGap, currentSlabDefinition.slabProfileWidth, rightFillerIndices, leftFillerIndices);
+                FiligreeObject filigreeObject = new FiligreeObject(points, coordinateSystem, beam, list, line1, line3, mainBorder, new List<Point>(), startDir, settings.UnifyAngleTolerance, currentSlabDefinition.slabProfileWidth, rightFillerIndices, leftFillerIndices);
                 this.AssignShapeGroup(points, startDir, isLeftSide, ref filigreeObject);
                 leftMiddleFiligrees.Add(filigreeObject);
               }
               else
               {
-                FiligreeObject filigreeObject = new FiligreeObject(points, coordinateSystem, beam, list, line1, line3, new List<Point>(), mainBorder, startDir, settings.filigreeGap, currentSlabDefinition.slabProfileWidth, rightFillerIndices, leftFillerIndices);
+                FiligreeObject filigreeObject = new FiligreeObject(points, coordinateSystem, beam, list, line1, line3, new List<Point>(), mainBorder, startDir, settings.UnifyAngleTolerance, currentSlabDefinition.slabProfileWidth, rightFillerIndices, leftFillerIndices);
                 this.AssignShapeGroup(points, startDir, isLeftSide, ref filigreeObject);
                 rightMiddleFiligrees.Add(filigreeObject);
               }
@@ -451,7 +451,7 @@ namespace ObnoLia
               {
                 point3,
                 point4
-              }, line1, line3, mainBorder, new List<Point>(), startDir, settings.filigreeGap, currentSlabDefinition.slabProfileWidth, rightFillerIndices, leftFillerIndices);
+              }, line1, line3, mainBorder, new List<Point>(), startDir, settings.UnifyAngleTolerance, currentSlabDefinition.slabProfileWidth, rightFillerIndices, leftFillerIndices);
               this.AssignShapeGroup(points, startDir, isLeftSide, ref filigreeObject);
               leftMiddleFiligrees.Add(filigreeObject);
             }
@@ -461,7 +461,7 @@ namespace ObnoLia
               {
                 point3,
                 point4
-              }, line1, line3, new List<Point>(), mainBorder, startDir, settings.filigreeGap, currentSlabDefinition.slabProfileWidth, rightFillerIndices, leftFillerIndices);
+              }, line1, line3, new List<Point>(), mainBorder, startDir, settings.UnifyAngleTolerance, currentSlabDefinition.slabProfileWidth, rightFillerIndices, leftFillerIndices);
               this.AssignShapeGroup(points, startDir, isLeftSide, ref filigreeObject);
               rightMiddleFiligrees.Add(filigreeObject);
             }

@@ -103,7 +103,7 @@ namespace ObnoLia
                     FiligreeGeometry.SelectPolygons(LeftMainFillerContourList, numberOfMainFillerInLeft[0]), 
                     planeFromUserPoint_1, 
                     Backgroud, 
-                    settings.Filler_Side__Keep_Main_Left_Contour, 
+                    settings.MainLeftDist, 
                     ref tempLeft, false, ref BolHasSomethingInMain, ref nLM, use0, ref cutOnLeftMain, false));
 
                 // Right
@@ -117,7 +117,7 @@ namespace ObnoLia
                     FiligreeGeometry.SelectPolygons(RightMainFillerContourList, numberOfMainFillerInRight[0]), 
                     planeFromUserPoint_1, 
                     Backgroud, 
-                    settings.Filler_Side__Keep_Main_Right_Contour, 
+                    settings.MainRightDist, 
                     ref tempRight, true, ref BolHasSomethingInMain, ref nRM, use0, ref cutOnLeftMain, true));
                 #endregion
 
@@ -138,7 +138,7 @@ namespace ObnoLia
                             FiligreeGeometry.SelectPolygons(LeftMainFillerContourList, numberOfMainFillerInLeft[0]),
                             planeFromUserPoint_1, 
                             Backgroud, 
-                            settings.Filler_Side__Keep_Mid_Left1_Contour, ref tempPointList, true, ref BolHasSomethingInMain, ref nLinS, use0, ref cutOnLeftSec, true);
+                            settings.LeftRightDist, ref tempPointList, true, ref BolHasSomethingInMain, ref nLinS, use0, ref cutOnLeftSec, true);
 
                         leftPointListSec.AddRange(ClipContourByPlane(LeftSecObjList, planeFromUserPoint_1, Backgroud, LeftSecInObjList, ref nLS, ref tempLeftSec, use0, ref cutOnLeftSec, false));
                         leftPointListSec.AddRange(fillerCutPoints);
@@ -161,7 +161,7 @@ namespace ObnoLia
                             FiligreeGeometry.SelectPolygons(RightMainFillerContourList,
                             numberOfMainFillerInRight[0]), planeFromUserPoint_1, 
                             Backgroud, 
-                            settings.Filler_Side__Keep_Mid_Right1_Contour,
+                            settings.RightLeftDist,
                             ref tempPointList,
                             false,
                             ref BolHasSomethingInMain, ref nRinS, use0, ref cutOnRightSec, true);
@@ -229,7 +229,7 @@ namespace ObnoLia
                             FiligreeGeometry.SelectPolygons(RightMainFillerContourList, numberOfMainFillerInRight[1]),
                             planeFromUserPoint_1, 
                             Backgroud, 
-                            settings.Filler_Side__Keep_Main_Right_Contour, 
+                            settings.MainRightDist, 
                             ref tempPointList, true, ref BolHasSomethingInMain,
                             ref nSaveRM, use0, ref cutOnLeftMain_Save, false));
 
@@ -245,7 +245,7 @@ namespace ObnoLia
                             FiligreeGeometry.SelectPolygons(LeftMainFillerContourList, numberOfMainFillerInLeft[1]),
                             planeFromUserPoint_1, 
                             Backgroud,
-                            settings.Filler_Side__Keep_Main_Left_Contour,
+                            settings.MainLeftDist,
                             ref tempPointList, false, ref BolHasSomethingInMain, ref nSaveLM, use0, ref cutOnLeftMain_Save, true));
                     #endregion
                 }
@@ -268,7 +268,7 @@ namespace ObnoLia
                         {
                             var fillerCutPoints = BuildCutPoints(FiligreeGeometry.GetFillerParts(LeftMainFillerObjectList, numberOfMainFillerInLeft[1]),
                                 LeftSecInObjList, LeftSecObjList, FiligreeGeometry.SelectPolygons(LeftMainFillerContourList, numberOfMainFillerInLeft[1]),
-                                planeFromUserPoint_1, Backgroud, settings.Filler_Side__Keep_Mid_Left1_Contour, ref tempPointList, true, ref BolHasSomethingInMain, ref nSaveRM, 
+                                planeFromUserPoint_1, Backgroud, settings.LeftRightDist, ref tempPointList, true, ref BolHasSomethingInMain, ref nSaveRM, 
                                 use0, ref cutOnLeftMain_Save, false);
                             contourPointList_Save.AddRange(fillerCutPoints);
                             contourPointList_Save.AddRange(
@@ -291,7 +291,7 @@ namespace ObnoLia
                         {
                             var fillerCutPoints = BuildCutPoints(FiligreeGeometry.GetFillerParts(RightMainFillerObjectList, numberOfMainFillerInRight[1]),
                                 RightSecInObjList, RightSecObjList, FiligreeGeometry.SelectPolygons(RightMainFillerContourList, numberOfMainFillerInRight[1]),
-                                planeFromUserPoint_1, Backgroud, settings.Filler_Side__Keep_Mid_Right1_Contour, ref tempPointList, false, ref BolHasSomethingInMain, ref nSaveRM, 
+                                planeFromUserPoint_1, Backgroud, settings.RightLeftDist, ref tempPointList, false, ref BolHasSomethingInMain, ref nSaveRM, 
                                 use0, ref cutOnLeftMain_Save, false);
                             contourPointList_Save.AddRange(fillerCutPoints);
                             contourPointList_Save.AddRange(
@@ -441,7 +441,7 @@ namespace ObnoLia
                 else
                     contourPointList.AddRange(BuildCutPoints(FiligreeGeometry.GetFillerParts(RightMainFillerObjectList, numberOfMainFillerInRight[1])
                         , RightMainObjList, LeftMainObjList, FiligreeGeometry.SelectPolygons(RightMainFillerContourList, numberOfMainFillerInRight[1])
-                    , planeFromUserPoint_1, Backgroud, settings.Filler_Side__Keep_Main_Right_Contour
+                    , planeFromUserPoint_1, Backgroud, settings.MainRightDist
                         , ref tempPointList, true, ref BolHasSomethingInMain, ref nRM, use0, ref cutOnLeftMain, false));
                 tempRight.AddRange(tempPointList);
 
@@ -452,7 +452,7 @@ namespace ObnoLia
                 else
                     contourPointList.AddRange(BuildCutPoints(FiligreeGeometry.GetFillerParts(LeftMainFillerObjectList, numberOfMainFillerInLeft[1])
                     , LeftMainObjList, RightMainObjList, FiligreeGeometry.SelectPolygons(LeftMainFillerContourList, numberOfMainFillerInLeft[1])
-                    , planeFromUserPoint_1, Backgroud, settings.Filler_Side__Keep_Main_Left_Contour
+                    , planeFromUserPoint_1, Backgroud, settings.MainLeftDist
                     , ref tempPointList, false, ref BolHasSomethingInMain, ref nLM, use0, ref cutOnLeftMain, true));
                 tempLeft.AddRange(tempPointList);
 
@@ -471,7 +471,7 @@ namespace ObnoLia
                     {
                         var fillerCutPoints = BuildCutPoints(FiligreeGeometry.GetFillerParts(LeftMainFillerObjectList, numberOfMainFillerInLeft[1]),
                             LeftSecInObjList, LeftSecObjList, FiligreeGeometry.SelectPolygons(LeftMainFillerContourList, numberOfMainFillerInLeft[1]), 
-                            planeFromUserPoint_1, Backgroud, settings.Filler_Side__Keep_Mid_Left1_Contour, ref tempPointList, true, ref BolHasSomethingInMain,
+                            planeFromUserPoint_1, Backgroud, settings.LeftRightDist, ref tempPointList, true, ref BolHasSomethingInMain,
                             ref nLinS, use0, ref cutOnLeftSec, false);
                         tempPointList.Clear();
 
@@ -496,7 +496,7 @@ namespace ObnoLia
                     {
                         var fillerCutPoints = BuildCutPoints(FiligreeGeometry.GetFillerParts(RightMainFillerObjectList, numberOfMainFillerInRight[1]),
                             RightSecInObjList, RightSecObjList, FiligreeGeometry.SelectPolygons(RightMainFillerContourList, numberOfMainFillerInRight[1])
-                            , planeFromUserPoint_1, Backgroud, settings.Filler_Side__Keep_Mid_Right1_Contour, ref tempPointList, false, ref BolHasSomethingInMain, 
+                            , planeFromUserPoint_1, Backgroud, settings.RightLeftDist, ref tempPointList, false, ref BolHasSomethingInMain, 
                             ref nRinS, use0, ref cutOnRightSec, false);
                         tempPointList.Clear();
                         rightPointListSec.AddRange(fillerCutPoints);
@@ -580,9 +580,9 @@ namespace ObnoLia
 
                 partGroups.Add(aPartFilter);
 
-                if (settings.Main_Column__spacer_between_slabs > 0)
+                if (settings.Spacing > 0)
                 {
-                    VecCsX.Normalize(settings.Main_Column__spacer_between_slabs);
+                    VecCsX.Normalize(settings.Spacing);
                     point += VecCsX;
                     planeFromUserPoint_1.Origin = point;
                 }

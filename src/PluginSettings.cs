@@ -12,7 +12,7 @@ namespace ObnoLia
     {
         #region Fields
 
-        private double leftLeftDist, leftRightDist, mainLeftDist, mainRightDist, rightLeftDist, rightRightDist;
+        public double LeftLeftDist, LeftRightDist, MainLeftDist, MainRightDist, RightLeftDist, RightRightDist;
         public double LeftSlabAngle;
         public int LeftSlabAngleType;
         public double RightSlabAngle;
@@ -32,8 +32,7 @@ namespace ObnoLia
         private int slabType;
         public string SlabBeamPrefix;
         public int SlabJoin, UnifySlabs;
-        public double UnifyBiggerTolerance, UnifySmallerTolerance;
-        private double unifyAngleTolerance;
+        public double UnifyBiggerTolerance, UnifySmallerTolerance, UnifyAngleTolerance;
         private Constants.SlabRightAnglesShape rightAnglesStart;
         private double rightAnglesShapeStartValue;
         public Constants.SlabDefinition SlabDefinition1, SlabDefinition2, SlabDefinition3, SlabDefinition4, SlabDefinition5;
@@ -67,27 +66,14 @@ namespace ObnoLia
 
         #region Other names of the same values
 
-        public double aSecFmin => leftLeftDist;
-        public double aSecInFmin => leftRightDist;
-        public double aMainFmin => mainLeftDist;
-        public double dMainFplus => mainRightDist;
-        public double dSecInFplus => rightLeftDist;
-        public double dSecFplus => rightRightDist;
-        public double Filler_Side__Keep_Mid_Left1_Contour => leftRightDist;
-        public double Filler_Side__Keep_Main_Left_Contour => mainLeftDist;
-        public double Filler_Side__Keep_Main_Right_Contour => mainRightDist;
-        public double Filler_Side__Keep_Mid_Right1_Contour => rightLeftDist;
         public int useMiddleLeftSlabInput => MainLeftSlab;
         public int useMiddleRightSlabInput => MainRightSlab;
         public int userMainUpperLineType => LeftMainObjects;
         public int userMainLowerLineType => RightMainObjects;
         public double Spacing => playBetweenSlabs;
-        public double Main_Column__spacer_between_slabs => playBetweenSlabs;
         public int filigreeType => slabType;
-        public int beamSide => slabType;
         public int groupSameShapes => UnifySlabs;
         public int shapeRefreshing => UnifySlabs;
-        public double filigreeGap => unifyAngleTolerance;
         public Constants.SlabRightAnglesShape slabShape => rightAnglesStart;
         public double angleForShape => rightAnglesShapeStartValue;
         public Constants.SlabDefinition SlabAlteration1 => SlabDefinition1;
@@ -108,8 +94,8 @@ namespace ObnoLia
 
         public PluginSettings(ObnoLiaPlugin plugin, StructuresData data)
         {
-            leftLeftDist = data.LeftLeftDist; leftRightDist = data.LeftRightDist; mainLeftDist = data.MainLeftDist;
-            mainRightDist = data.MainRightDist; rightLeftDist = data.RightLeftDist; rightRightDist = data.RightRightDist;
+            LeftLeftDist = data.LeftLeftDist; LeftRightDist = data.LeftRightDist; MainLeftDist = data.MainLeftDist;
+            MainRightDist = data.MainRightDist; RightLeftDist = data.RightLeftDist; RightRightDist = data.RightRightDist;
             LeftSlabAngle = data.LeftSlabAngle; LeftSlabAngleType = data.LeftSlabAngleType;
             RightSlabAngle = data.RightSlabAngle; RightSlabAngleType = data.RightSlabAngleType;
             MainLeftSlab = data.MainLeftSlab; MainRightSlab = data.MainRightSlab;
@@ -123,7 +109,7 @@ namespace ObnoLia
             SlabComment = data.SlabComment; SlabComment2 = data.SlabComment2; SlabFinish = data.SlabFinish;
             SlabUserField1 = data.SlabUserField1; SlabUserField2 = data.SlabUserField2; SlabUserField3 = data.SlabUserField3; SlabUserField4 = data.SlabUserField4;
             playBetweenSlabs = data.PlayBetweenSlabs; slabType = data.SlabType; SlabBeamPrefix = data.SlabBeamPrefix; SlabJoin = data.SlabJoin;
-            UnifySlabs = data.UnifySlabs; UnifyBiggerTolerance = data.UnifyBiggerTolerance; UnifySmallerTolerance = data.UnifySmallerTolerance; unifyAngleTolerance = data.UnifyAngleTolerance;
+            UnifySlabs = data.UnifySlabs; UnifyBiggerTolerance = data.UnifyBiggerTolerance; UnifySmallerTolerance = data.UnifySmallerTolerance; UnifyAngleTolerance = data.UnifyAngleTolerance;
             rightAnglesStart = Constants.GetSlabRightAnglesType(data.RightAnglesStart, Constants.SlabRightAnglesShape.PerpendicularHalfPosition);
             rightAnglesShapeStartValue = data.RightAnglesShapeStartValue;
 
