@@ -28,7 +28,7 @@ namespace ObnoLia
                 shapeSlab = Constants.SlabRightAnglesShape.PerpendicularHalfPosition;
             }
 
-            // Processing of the left separable plates
+            // Processing of the main slabs
             for (int i = 0; i < filigreeObjects.Count; i++)
             {
                 if (filigreeObjects[i] != null)
@@ -130,7 +130,7 @@ namespace ObnoLia
                 }
             }
 
-            // Processing of the right separable plates
+            // Processing of the left middle slabs
             for (int i = 0; i < leftMiddleFiligrees.Count; i++)
             {
                 if (leftMiddleFiligrees[i] != null)
@@ -231,7 +231,7 @@ namespace ObnoLia
                 }
             }
 
-            // Processing of the center separable plates
+            // Processing of the right middle slabs
             for (int i = 0; i < rightMiddleFiligrees.Count; i++)
             {
                 if (rightMiddleFiligrees[i] != null)
@@ -718,20 +718,20 @@ namespace ObnoLia
                 double minY = int.MaxValue;
                 double minZ = minY;
 
-                double maxY = int.MinValue;
-                double maxZ = minY;
+                double maxZ = int.MinValue;
+                double minX = minY;
 
-                PolygonGeometry.GetBoundingBox(LeftMainObjList, ref minY, ref minZ, ref maxY, ref maxZ);
-                PolygonGeometry.GetBoundingBox(RightMainObjList, ref minY, ref minZ, ref maxY, ref maxZ);
+                PolygonGeometry.GetBoundingBox(LeftMainObjList, ref minY, ref minZ, ref maxZ, ref minX);
+                PolygonGeometry.GetBoundingBox(RightMainObjList, ref minY, ref minZ, ref maxZ, ref minX);
 
                 if (LeftSecObjList.Count > 0)
                 {
-                    PolygonGeometry.GetBoundingBox(LeftSecObjList, ref minY, ref minZ, ref maxY, ref maxZ);
+                    PolygonGeometry.GetBoundingBox(LeftSecObjList, ref minY, ref minZ, ref maxZ, ref minX);
                 }
 
                 if (RightSecObjList.Count > 0)
                 {
-                    PolygonGeometry.GetBoundingBox(RightSecObjList, ref minY, ref minZ, ref maxY, ref maxZ);
+                    PolygonGeometry.GetBoundingBox(RightSecObjList, ref minY, ref minZ, ref maxZ, ref minX);
                 }
 
                 Tekla.Structures.Geometry3d.Point originPoint = new Tekla.Structures.Geometry3d.Point(0, minY, minZ);

@@ -368,7 +368,7 @@ internal static class PolygonGeometry
     }
 
     /// <summary>
-    /// Get the highest coordinates of the given points
+    /// Extends the lowest Y, Z and X and the highest Z by the given points
     /// </summary>
     /// <param name="points">Points</param>
     /// <param name="minY">Lower Y</param>
