@@ -14,7 +14,7 @@ namespace ObnoLia
     {
         #region Slab
         void BuildSlabOutline(Point point,
-            bool Backgroud,
+            bool startDir,
             ref GeometricPlane planeFromUserPoint_1,
             Point endPoint,
             int limitCount,
@@ -23,11 +23,11 @@ namespace ObnoLia
             bool isDiagonal = false, Point PointStop = null)
         {
             bool bLastSlab = false;
-            bool use0 = !useDefaultProcedure && (Backgroud || endPoint == null || isDiagonal);
+            bool use0 = !useDefaultProcedure && (startDir || endPoint == null || isDiagonal);
 
             Constants.SlabDefinition slabAdjustmentType;
 
-            var useMainFiller = (Backgroud && !useDefaultProcedure);
+            var useMainFiller = (startDir && !useDefaultProcedure);
             int nLM = FiligreeGeometry.FindCrossingIndex(point, LeftMainObjList, useMainFiller);
             int nRM = FiligreeGeometry.FindCrossingIndex(point, RightMainObjList, useMainFiller);
             int nLS = FiligreeGeometry.FindCrossingIndex(point, LeftSecObjList, useMainFiller);
@@ -59,11 +59,11 @@ namespace ObnoLia
             #region For While
             GeometricPlane planeFromFirstPoint;
             int iLoopForBoard = 0;
-            bool Loop = (((Backgroud && ((nLM >= 0 || nRM >= 0))) ||
-                              (!Backgroud && ((nLM < LeftMainObjList.Count || nRM < RightMainObjList.Count)))) &&
+            bool Loop = (((startDir && ((nLM >= 0 || nRM >= 0))) ||
+                              (!startDir && ((nLM < LeftMainObjList.Count || nRM < RightMainObjList.Count)))) &&
                               (iLoopForBoard < 200));
             int KPlusMinus = 1;
-            if (Backgroud)
+            if (startDir)
                 KPlusMinus = -1;
 
             while (Loop == true)
@@ -94,7 +94,7 @@ namespace ObnoLia
                 #region Slab
                 // Left
                 if (LeftMainFillerObjectList.Count == 0)
-                    contourPointList.AddRange(ClipContourByPlane(LeftMainObjList, planeFromUserPoint_1, Backgroud, RightMainObjList, ref nLM, ref tempLeft, use0, ref cutOnLeftMain, false));
+                    contourPointList.AddRange(ClipContourByPlane(LeftMainObjList, planeFromUserPoint_1, startDir, RightMainObjList, ref nLM, ref tempLeft, use0, ref cutOnLeftMain, false));
                 else
                     contourPointList.AddRange(BuildCutPoints(
                     FiligreeGeometry.GetFillerParts(LeftMainFillerObjectList, numberOfMainFillerInLeft[0]), 
@@ -102,13 +102,13 @@ namespace ObnoLia
                     RightMainObjList, 
                     FiligreeGeometry.SelectPolygons(LeftMainFillerContourList, numberOfMainFillerInLeft[0]), 
                     planeFromUserPoint_1, 
-                    Backgroud, 
+                    startDir, 
                     settings.MainLeftDist, 
                     ref tempLeft, false, ref BolHasSomethingInMain, ref nLM, use0, ref cutOnLeftMain, false));
 
                 // Right
                 if (RightMainFillerObjectList.Count == 0)
-                    contourPointList.AddRange(ClipContourByPlane(RightMainObjList, planeFromUserPoint_1, Backgroud, LeftMainObjList, ref nRM, ref tempRight, use0, ref cutOnLeftMain, true));
+                    contourPointList.AddRange(ClipContourByPlane(RightMainObjList, planeFromUserPoint_1, startDir, LeftMainObjList, ref nRM, ref tempRight, use0, ref cutOnLeftMain, true));
                 else
                     contourPointList.AddRange(BuildCutPoints(
                     FiligreeGeometry.GetFillerParts(RightMainFillerObjectList, numberOfMainFillerInRight[0]), 
@@ -116,7 +116,7 @@ namespace ObnoLia
                     LeftMainObjList,
                     FiligreeGeometry.SelectPolygons(RightMainFillerContourList, numberOfMainFillerInRight[0]), 
                     planeFromUserPoint_1, 
-                    Backgroud, 
+                    startDir, 
                     settings.MainRightDist, 
                     ref tempRight, true, ref BolHasSomethingInMain, ref nRM, use0, ref cutOnLeftMain, true));
                 #endregion
@@ -126,8 +126,8 @@ namespace ObnoLia
                 {
                     if (LeftMainFillerObjectList.Count == 0)
                     {
-                        leftPointListSec.AddRange(ClipContourByPlane(LeftSecObjList, planeFromUserPoint_1, Backgroud, LeftSecInObjList, ref nLS, ref tempLeftSec, use0, ref cutOnLeftSec, false));
-                        leftPointListSec.AddRange(ClipContourByPlane(LeftSecInObjList, planeFromUserPoint_1, Backgroud, LeftSecObjList, ref nLinS, ref tempPointList, use0, ref cutOnLeftSec, true));
+                        leftPointListSec.AddRange(ClipContourByPlane(LeftSecObjList, planeFromUserPoint_1, startDir, LeftSecInObjList, ref nLS, ref tempLeftSec, use0, ref cutOnLeftSec, false));
+                        leftPointListSec.AddRange(ClipContourByPlane(LeftSecInObjList, planeFromUserPoint_1, startDir, LeftSecObjList, ref nLinS, ref tempPointList, use0, ref cutOnLeftSec, true));
                     }
                     else
                     {
@@ -137,10 +137,10 @@ namespace ObnoLia
                             LeftSecObjList,
                             FiligreeGeometry.SelectPolygons(LeftMainFillerContourList, numberOfMainFillerInLeft[0]),
                             planeFromUserPoint_1, 
-                            Backgroud, 
+                            startDir, 
                             settings.LeftRightDist, ref tempPointList, true, ref BolHasSomethingInMain, ref nLinS, use0, ref cutOnLeftSec, true);
 
-                        leftPointListSec.AddRange(ClipContourByPlane(LeftSecObjList, planeFromUserPoint_1, Backgroud, LeftSecInObjList, ref nLS, ref tempLeftSec, use0, ref cutOnLeftSec, false));
+                        leftPointListSec.AddRange(ClipContourByPlane(LeftSecObjList, planeFromUserPoint_1, startDir, LeftSecInObjList, ref nLS, ref tempLeftSec, use0, ref cutOnLeftSec, false));
                         leftPointListSec.AddRange(fillerCutPoints);
                     }
                 }
@@ -149,8 +149,8 @@ namespace ObnoLia
                 {
                     if (RightMainFillerObjectList.Count == 0)
                     {
-                        rightPointListSec.AddRange(ClipContourByPlane(RightSecObjList, planeFromUserPoint_1, Backgroud, RightSecInObjList, ref nRS, ref tempRightSec, use0, ref cutOnRightSec, false));
-                        rightPointListSec.AddRange(ClipContourByPlane(RightSecInObjList, planeFromUserPoint_1, Backgroud, RightSecObjList, ref nRinS, ref tempPointList, use0, ref cutOnRightSec, true));
+                        rightPointListSec.AddRange(ClipContourByPlane(RightSecObjList, planeFromUserPoint_1, startDir, RightSecInObjList, ref nRS, ref tempRightSec, use0, ref cutOnRightSec, false));
+                        rightPointListSec.AddRange(ClipContourByPlane(RightSecInObjList, planeFromUserPoint_1, startDir, RightSecObjList, ref nRinS, ref tempPointList, use0, ref cutOnRightSec, true));
                     }
                     else
                     {
@@ -160,13 +160,13 @@ namespace ObnoLia
                             RightSecObjList,
                             FiligreeGeometry.SelectPolygons(RightMainFillerContourList,
                             numberOfMainFillerInRight[0]), planeFromUserPoint_1, 
-                            Backgroud, 
+                            startDir, 
                             settings.RightLeftDist,
                             ref tempPointList,
                             false,
                             ref BolHasSomethingInMain, ref nRinS, use0, ref cutOnRightSec, true);
 
-                        rightPointListSec.AddRange(ClipContourByPlane(RightSecObjList, planeFromUserPoint_1, Backgroud, RightSecInObjList, ref nRS, ref tempRightSec, use0, ref cutOnRightSec, false));
+                        rightPointListSec.AddRange(ClipContourByPlane(RightSecObjList, planeFromUserPoint_1, startDir, RightSecInObjList, ref nRS, ref tempRightSec, use0, ref cutOnRightSec, false));
                         rightPointListSec.AddRange(fillerCutPoints);
                     }
                 }
@@ -174,7 +174,7 @@ namespace ObnoLia
 
                 bool saveUse0 = use0;
                 use0 = false;
-                if (endPoint != null && !Backgroud)
+                if (endPoint != null && !startDir)
                 {
                     if (useDefaultProcedure)
                     {
@@ -182,7 +182,7 @@ namespace ObnoLia
                     }
                     else
                     {
-                        slabAdjustmentType = SelectSlabDefinition(iLoopForBoard, (!Backgroud));
+                        slabAdjustmentType = SelectSlabDefinition(iLoopForBoard, (!startDir));
                         if (!(slabAdjustmentType.slabAdjustmentType == Constants.SlabAdjustmentType.RestSlabCutBothSides ||
                             slabAdjustmentType.slabAdjustmentType == Constants.SlabAdjustmentType.RestSlabCutLeftSide ||
                             slabAdjustmentType.slabAdjustmentType == Constants.SlabAdjustmentType.RestSlabCutRightSide))
@@ -194,7 +194,7 @@ namespace ObnoLia
                 }
                 else
                 {
-                    slabAdjustmentType = SelectSlabDefinition(iLoopForBoard, (!Backgroud));
+                    slabAdjustmentType = SelectSlabDefinition(iLoopForBoard, (!startDir));
                     if ((slabAdjustmentType.slabAdjustmentType == Constants.SlabAdjustmentType.RestSlabCutBothSides ||
                         slabAdjustmentType.slabAdjustmentType == Constants.SlabAdjustmentType.RestSlabCutLeftSide ||
                         slabAdjustmentType.slabAdjustmentType == Constants.SlabAdjustmentType.RestSlabCutRightSide))
@@ -219,7 +219,7 @@ namespace ObnoLia
                     #region Get 2 main slabs
                     // Right
                     if (RightMainFillerObjectList.Count == 0)
-                        contourPointList_Save.AddRange(ClipContourByPlane(RightMainObjList, planeFromUserPoint_1, Backgroud, LeftMainObjList, ref nSaveRM, ref tempPointList, 
+                        contourPointList_Save.AddRange(ClipContourByPlane(RightMainObjList, planeFromUserPoint_1, startDir, LeftMainObjList, ref nSaveRM, ref tempPointList, 
                             use0, ref cutOnLeftMain_Save, false));
                     else
                         contourPointList_Save.AddRange(BuildCutPoints(
@@ -228,14 +228,14 @@ namespace ObnoLia
                             LeftMainObjList, 
                             FiligreeGeometry.SelectPolygons(RightMainFillerContourList, numberOfMainFillerInRight[1]),
                             planeFromUserPoint_1, 
-                            Backgroud, 
+                            startDir, 
                             settings.MainRightDist, 
                             ref tempPointList, true, ref BolHasSomethingInMain,
                             ref nSaveRM, use0, ref cutOnLeftMain_Save, false));
 
                     // Left
                     if (LeftMainFillerObjectList.Count == 0)
-                        contourPointList_Save.AddRange(ClipContourByPlane(LeftMainObjList, planeFromUserPoint_1, Backgroud, RightMainObjList, ref nSaveLM, ref tempPointList,
+                        contourPointList_Save.AddRange(ClipContourByPlane(LeftMainObjList, planeFromUserPoint_1, startDir, RightMainObjList, ref nSaveLM, ref tempPointList,
                             use0, ref cutOnLeftMain_Save, true));
                     else
                         contourPointList_Save.AddRange(BuildCutPoints(
@@ -244,7 +244,7 @@ namespace ObnoLia
                             RightMainObjList, 
                             FiligreeGeometry.SelectPolygons(LeftMainFillerContourList, numberOfMainFillerInLeft[1]),
                             planeFromUserPoint_1, 
-                            Backgroud,
+                            startDir,
                             settings.MainLeftDist,
                             ref tempPointList, false, ref BolHasSomethingInMain, ref nSaveLM, use0, ref cutOnLeftMain_Save, true));
                     #endregion
@@ -259,20 +259,20 @@ namespace ObnoLia
                         contourPointList_Save = new List<Point>(leftPointListSec);
                         if (LeftMainFillerObjectList.Count == 0)
                         {
-                            contourPointList_Save.AddRange(ClipContourByPlane(LeftSecInObjList, planeFromUserPoint_1, Backgroud, LeftSecObjList,
+                            contourPointList_Save.AddRange(ClipContourByPlane(LeftSecInObjList, planeFromUserPoint_1, startDir, LeftSecObjList,
                                 ref nSaveRM, ref tempPointList, use0, ref cutOnLeftMain_Save, false));
-                            contourPointList_Save.AddRange(ClipContourByPlane(LeftSecObjList, planeFromUserPoint_1, Backgroud, LeftSecInObjList,
+                            contourPointList_Save.AddRange(ClipContourByPlane(LeftSecObjList, planeFromUserPoint_1, startDir, LeftSecInObjList,
                                 ref nSaveLM, ref tempPointList, use0, ref cutOnLeftMain_Save, true));
                         }
                         else
                         {
                             var fillerCutPoints = BuildCutPoints(FiligreeGeometry.GetFillerParts(LeftMainFillerObjectList, numberOfMainFillerInLeft[1]),
                                 LeftSecInObjList, LeftSecObjList, FiligreeGeometry.SelectPolygons(LeftMainFillerContourList, numberOfMainFillerInLeft[1]),
-                                planeFromUserPoint_1, Backgroud, settings.LeftRightDist, ref tempPointList, true, ref BolHasSomethingInMain, ref nSaveRM, 
+                                planeFromUserPoint_1, startDir, settings.LeftRightDist, ref tempPointList, true, ref BolHasSomethingInMain, ref nSaveRM, 
                                 use0, ref cutOnLeftMain_Save, false);
                             contourPointList_Save.AddRange(fillerCutPoints);
                             contourPointList_Save.AddRange(
-                            ClipContourByPlane(LeftSecObjList, planeFromUserPoint_1, Backgroud, LeftSecInObjList, ref nSaveLM, ref tempPointList, use0, ref cutOnLeftMain_Save, true));
+                            ClipContourByPlane(LeftSecObjList, planeFromUserPoint_1, startDir, LeftSecInObjList, ref nSaveLM, ref tempPointList, use0, ref cutOnLeftMain_Save, true));
                         }
                     }
                     else if (settings.useMiddleRightSlabInput == 1)
@@ -282,20 +282,20 @@ namespace ObnoLia
                         contourPointList_Save = new List<Point>(rightPointListSec);
                         if (RightMainFillerObjectList.Count == 0)
                         {
-                            contourPointList_Save.AddRange(ClipContourByPlane(RightSecInObjList, planeFromUserPoint_1, Backgroud, RightSecObjList,
+                            contourPointList_Save.AddRange(ClipContourByPlane(RightSecInObjList, planeFromUserPoint_1, startDir, RightSecObjList,
                                 ref nSaveRM, ref tempPointList, use0, ref cutOnLeftMain_Save, false));
-                            contourPointList_Save.AddRange(ClipContourByPlane(RightSecObjList, planeFromUserPoint_1, Backgroud, RightSecInObjList,
+                            contourPointList_Save.AddRange(ClipContourByPlane(RightSecObjList, planeFromUserPoint_1, startDir, RightSecInObjList,
                                 ref nSaveLM, ref tempPointList, use0, ref cutOnLeftMain_Save, true));
                         }
                         else
                         {
                             var fillerCutPoints = BuildCutPoints(FiligreeGeometry.GetFillerParts(RightMainFillerObjectList, numberOfMainFillerInRight[1]),
                                 RightSecInObjList, RightSecObjList, FiligreeGeometry.SelectPolygons(RightMainFillerContourList, numberOfMainFillerInRight[1]),
-                                planeFromUserPoint_1, Backgroud, settings.RightLeftDist, ref tempPointList, false, ref BolHasSomethingInMain, ref nSaveRM, 
+                                planeFromUserPoint_1, startDir, settings.RightLeftDist, ref tempPointList, false, ref BolHasSomethingInMain, ref nSaveRM, 
                                 use0, ref cutOnLeftMain_Save, false);
                             contourPointList_Save.AddRange(fillerCutPoints);
                             contourPointList_Save.AddRange(
-                                ClipContourByPlane(RightSecObjList, planeFromUserPoint_1, Backgroud, RightSecInObjList, ref nSaveLM, ref tempPointList, use0, ref cutOnLeftMain_Save, true));
+                                ClipContourByPlane(RightSecObjList, planeFromUserPoint_1, startDir, RightSecInObjList, ref nSaveLM, ref tempPointList, use0, ref cutOnLeftMain_Save, true));
                         }
                     }
                     #endregion
@@ -308,15 +308,15 @@ namespace ObnoLia
                 #region findSlab
                 Tekla.Structures.Model.Part p4 = LeftMainFillerObjectList.Count > 0 ? LeftMainFillerObjectList[numberOfMainFillerInLeft[0][0]].Part : null;
                 Tekla.Structures.Model.Part p5 = RightMainFillerObjectList.Count > 0 ? RightMainFillerObjectList[numberOfMainFillerInRight[0][0]].Part : null;
-                var plane_1 = FiligreeGeometry.ComputeSlabPlane(planeFromFirstPoint, planeFromUserPoint_1, contourPointList_Save, out CoordinateSystem cs, out Vector VecCsX, p5, p4, model, Backgroud);
+                var plane_1 = FiligreeGeometry.ComputeSlabPlane(planeFromFirstPoint, planeFromUserPoint_1, contourPointList_Save, out CoordinateSystem cs, out Vector VecCsX, p5, p4, model, startDir);
                 VecCsX.Normalize();
 
-                if ((cs_net_lib.Compare.GT(VecCsX.X, 0) && Backgroud) || (cs_net_lib.Compare.LT(VecCsX.X, 0) && !Backgroud))
+                if ((cs_net_lib.Compare.GT(VecCsX.X, 0) && startDir) || (cs_net_lib.Compare.LT(VecCsX.X, 0) && !startDir))
                 {
                     VecCsX *= -1;
                 }
 
-                if ((cs_net_lib.Compare.GT(cs.AxisX.X, 0) && Backgroud) || (cs_net_lib.Compare.LT(cs.AxisX.X, 0) && !Backgroud))
+                if ((cs_net_lib.Compare.GT(cs.AxisX.X, 0) && startDir) || (cs_net_lib.Compare.LT(cs.AxisX.X, 0) && !startDir))
                 {
                     cs.AxisX *= -1;
                 }
@@ -364,7 +364,7 @@ namespace ObnoLia
                 Line lineP4P5_1 = Intersection.PlaneToPlane(plane_1, planeFromUserPoint_1);
 
                 point = nextSlabStart;
-                if (!useDefaultProcedure && endPoint == null && !Backgroud)
+                if (!useDefaultProcedure && endPoint == null && !startDir)
                 {
                     if (PointStop != null)
                     {
@@ -375,15 +375,15 @@ namespace ObnoLia
 
                 if (endPoint != null)
                 {
-                    if (Backgroud && cs_net_lib.Compare.LT(point.X, endPoint.X) && !useAdditionalSlab)
+                    if (startDir && cs_net_lib.Compare.LT(point.X, endPoint.X) && !useAdditionalSlab)
                     {
                         planeFromUserPoint_1.Origin -= (layingDirection * (slabAdjustmentType.slabProfileWidth / 2));
                         return;
                     }
                     else
                     {
-                        if ((!Backgroud && cs_net_lib.Compare.GT(point.X, endPoint.X)) ||
-                            (Backgroud && cs_net_lib.Compare.LT(point.X, endPoint.X)))
+                        if ((!startDir && cs_net_lib.Compare.GT(point.X, endPoint.X)) ||
+                            (startDir && cs_net_lib.Compare.LT(point.X, endPoint.X)))
                         {
                             if (generatedSlabDefinition.slabAdjustmentType != 0 &&
                                 (!useAdditionalSlab || (useAdditionalSlab && (generatedSlabDefinition.slabColumnNumberList.Count == 0 || generatedSlabDefinition.slabColumnNumberList.Contains(iLoopForBoard)))))
@@ -436,23 +436,23 @@ namespace ObnoLia
                 numberOfMainFillerInLeft.Add(FiligreeGeometry.FindFillerIndices(LeftMainFillerObjectList, planeFromUserPoint_1.Origin.X));
                 numberOfMainFillerInRight.Add(FiligreeGeometry.FindFillerIndices(RightMainFillerObjectList, planeFromUserPoint_1.Origin.X));
                 if (RightMainFillerObjectList.Count == 0)
-                    contourPointList.AddRange(ClipContourByPlane(RightMainObjList, planeFromUserPoint_1, Backgroud, LeftMainObjList, ref nRM, ref tempPointList,
+                    contourPointList.AddRange(ClipContourByPlane(RightMainObjList, planeFromUserPoint_1, startDir, LeftMainObjList, ref nRM, ref tempPointList,
                         use0, ref cutOnLeftMain, false));
                 else
                     contourPointList.AddRange(BuildCutPoints(FiligreeGeometry.GetFillerParts(RightMainFillerObjectList, numberOfMainFillerInRight[1])
                         , RightMainObjList, LeftMainObjList, FiligreeGeometry.SelectPolygons(RightMainFillerContourList, numberOfMainFillerInRight[1])
-                    , planeFromUserPoint_1, Backgroud, settings.MainRightDist
+                    , planeFromUserPoint_1, startDir, settings.MainRightDist
                         , ref tempPointList, true, ref BolHasSomethingInMain, ref nRM, use0, ref cutOnLeftMain, false));
                 tempRight.AddRange(tempPointList);
 
                 tempPointList.Clear();
                 if (LeftMainFillerObjectList.Count == 0)
-                    contourPointList.AddRange(ClipContourByPlane(LeftMainObjList, planeFromUserPoint_1, Backgroud, RightMainObjList, ref nLM, ref tempPointList,
+                    contourPointList.AddRange(ClipContourByPlane(LeftMainObjList, planeFromUserPoint_1, startDir, RightMainObjList, ref nLM, ref tempPointList,
                         use0, ref cutOnLeftMain, true));
                 else
                     contourPointList.AddRange(BuildCutPoints(FiligreeGeometry.GetFillerParts(LeftMainFillerObjectList, numberOfMainFillerInLeft[1])
                     , LeftMainObjList, RightMainObjList, FiligreeGeometry.SelectPolygons(LeftMainFillerContourList, numberOfMainFillerInLeft[1])
-                    , planeFromUserPoint_1, Backgroud, settings.MainLeftDist
+                    , planeFromUserPoint_1, startDir, settings.MainLeftDist
                     , ref tempPointList, false, ref BolHasSomethingInMain, ref nLM, use0, ref cutOnLeftMain, true));
                 tempLeft.AddRange(tempPointList);
 
@@ -460,10 +460,10 @@ namespace ObnoLia
                 {
                     if (LeftMainFillerObjectList.Count == 0)
                     {
-                        leftPointListSec.AddRange(ClipContourByPlane(LeftSecInObjList, planeFromUserPoint_1, Backgroud, LeftSecObjList, 
+                        leftPointListSec.AddRange(ClipContourByPlane(LeftSecInObjList, planeFromUserPoint_1, startDir, LeftSecObjList, 
                             ref nLinS, ref tempPointList, use0, ref cutOnLeftSec, false));
                         tempPointList.Clear();
-                        leftPointListSec.AddRange(ClipContourByPlane(LeftSecObjList, planeFromUserPoint_1, Backgroud, LeftSecInObjList, 
+                        leftPointListSec.AddRange(ClipContourByPlane(LeftSecObjList, planeFromUserPoint_1, startDir, LeftSecInObjList, 
                             ref nLS, ref tempPointList, use0, ref cutOnLeftSec, true));
                         tempLeftSec.AddRange(tempPointList);
                     }
@@ -471,12 +471,12 @@ namespace ObnoLia
                     {
                         var fillerCutPoints = BuildCutPoints(FiligreeGeometry.GetFillerParts(LeftMainFillerObjectList, numberOfMainFillerInLeft[1]),
                             LeftSecInObjList, LeftSecObjList, FiligreeGeometry.SelectPolygons(LeftMainFillerContourList, numberOfMainFillerInLeft[1]), 
-                            planeFromUserPoint_1, Backgroud, settings.LeftRightDist, ref tempPointList, true, ref BolHasSomethingInMain,
+                            planeFromUserPoint_1, startDir, settings.LeftRightDist, ref tempPointList, true, ref BolHasSomethingInMain,
                             ref nLinS, use0, ref cutOnLeftSec, false);
                         tempPointList.Clear();
 
                         leftPointListSec.AddRange(fillerCutPoints);
-                        leftPointListSec.AddRange(ClipContourByPlane(LeftSecObjList, planeFromUserPoint_1, Backgroud, LeftSecInObjList, ref nLS, ref tempPointList, use0, ref cutOnLeftSec, true));
+                        leftPointListSec.AddRange(ClipContourByPlane(LeftSecObjList, planeFromUserPoint_1, startDir, LeftSecInObjList, ref nLS, ref tempPointList, use0, ref cutOnLeftSec, true));
                         tempLeftSec.AddRange(tempPointList);
                     }
                 }
@@ -486,21 +486,21 @@ namespace ObnoLia
                     if (RightMainFillerObjectList.Count == 0)
                     {
                         rightPointListSec.AddRange(
-                        ClipContourByPlane(RightSecInObjList, planeFromUserPoint_1, Backgroud, RightSecObjList, ref nRinS, ref tempPointList, use0, ref cutOnRightSec, false));
+                        ClipContourByPlane(RightSecInObjList, planeFromUserPoint_1, startDir, RightSecObjList, ref nRinS, ref tempPointList, use0, ref cutOnRightSec, false));
                         tempPointList.Clear();
                         rightPointListSec.AddRange(
-                        ClipContourByPlane(RightSecObjList, planeFromUserPoint_1, Backgroud, RightSecInObjList, ref nRS, ref tempPointList, use0, ref cutOnRightSec, true));
+                        ClipContourByPlane(RightSecObjList, planeFromUserPoint_1, startDir, RightSecInObjList, ref nRS, ref tempPointList, use0, ref cutOnRightSec, true));
                         tempRightSec.AddRange(tempPointList);
                     }
                     else
                     {
                         var fillerCutPoints = BuildCutPoints(FiligreeGeometry.GetFillerParts(RightMainFillerObjectList, numberOfMainFillerInRight[1]),
                             RightSecInObjList, RightSecObjList, FiligreeGeometry.SelectPolygons(RightMainFillerContourList, numberOfMainFillerInRight[1])
-                            , planeFromUserPoint_1, Backgroud, settings.RightLeftDist, ref tempPointList, false, ref BolHasSomethingInMain, 
+                            , planeFromUserPoint_1, startDir, settings.RightLeftDist, ref tempPointList, false, ref BolHasSomethingInMain, 
                             ref nRinS, use0, ref cutOnRightSec, false);
                         tempPointList.Clear();
                         rightPointListSec.AddRange(fillerCutPoints);
-                        rightPointListSec.AddRange(ClipContourByPlane(RightSecObjList, planeFromUserPoint_1, Backgroud, RightSecInObjList, ref nRS, ref tempPointList, use0, ref cutOnRightSec, true));
+                        rightPointListSec.AddRange(ClipContourByPlane(RightSecObjList, planeFromUserPoint_1, startDir, RightSecInObjList, ref nRS, ref tempPointList, use0, ref cutOnRightSec, true));
                         tempRightSec.AddRange(tempPointList);
                     }
                 }
@@ -508,7 +508,7 @@ namespace ObnoLia
                 Line nLine = Intersection.PlaneToPlane(plane_1, planeFromUserPoint_1);
                 var aPartFilter = new List<Part>();
 
-                if (!Backgroud)
+                if (!startDir)
                 {
                     if (contourPointList.Count == 4)
                     {
@@ -534,30 +534,30 @@ namespace ObnoLia
 
 
                 if (cutOnLeftMain != Constants.CutWithPlane.NoCut)
-                    contourPointList = PolygonGeometry.FilterPointsByThreshold(contourPointList, point.X, Backgroud);
+                    contourPointList = PolygonGeometry.FilterPointsByThreshold(contourPointList, point.X, startDir);
 
                 if (cutOnLeftSec != Constants.CutWithPlane.NoCut)
-                    leftPointListSec = PolygonGeometry.FilterPointsByThreshold(leftPointListSec, point.X, Backgroud);
+                    leftPointListSec = PolygonGeometry.FilterPointsByThreshold(leftPointListSec, point.X, startDir);
 
                 if (cutOnRightSec != Constants.CutWithPlane.NoCut)
-                    rightPointListSec = PolygonGeometry.FilterPointsByThreshold(rightPointListSec, point.X, Backgroud);
+                    rightPointListSec = PolygonGeometry.FilterPointsByThreshold(rightPointListSec, point.X, startDir);
 
                 BuildPlaneFiligree(contourPointList, out GeometricPlane plane_2, lineP5P4, nLine, lineP4P5_1, ref aPartFilter, plane_1,
                     ref cs, out Vector ret2,
-                    Backgroud, tempLeft, tempRight, slabAdjustmentType,
+                    startDir, tempLeft, tempRight, slabAdjustmentType,
                     numberOfMainFillerInRight,
                     numberOfMainFillerInLeft);
                 if (settings.useMiddleLeftSlabInput == 1)
                 {
                     if (!saveUse0 && nLinS >= 0 && nLinS < LeftSecInObjList.Count && nLS >= 0 && nLS < LeftSecObjList.Count)
                         BuildSlabLayout(leftPointListSec, plane_2, lineP5P4, nLine, lineP4P5_1, ref aPartFilter, cs, ret2, true,
-                            Backgroud, tempLeftSec, slabAdjustmentType,
+                            startDir, tempLeftSec, slabAdjustmentType,
                             numberOfMainFillerInRight,
                             numberOfMainFillerInLeft
                             );
                     else
                         BuildSlabLayout(leftPointListSec, plane_2, lineP5P4, null, lineP4P5_1, ref aPartFilter, cs, ret2, true,
-                            Backgroud, tempLeftSec, slabAdjustmentType,
+                            startDir, tempLeftSec, slabAdjustmentType,
                             numberOfMainFillerInRight,
                             numberOfMainFillerInLeft
                             );
@@ -566,13 +566,13 @@ namespace ObnoLia
                 {
                     if (!saveUse0 && nRinS >= 0 && nRinS < RightSecInObjList.Count && nRS >= 0 && nRS < RightSecObjList.Count)
                         BuildSlabLayout(rightPointListSec, plane_2, lineP5P4, nLine, lineP4P5_1, ref aPartFilter, cs, ret2, false,
-                            Backgroud, tempRightSec, slabAdjustmentType,
+                            startDir, tempRightSec, slabAdjustmentType,
                             numberOfMainFillerInRight,
                             numberOfMainFillerInLeft
                             );
                     else
                         BuildSlabLayout(rightPointListSec, plane_2, lineP5P4, null, lineP4P5_1, ref aPartFilter, cs, ret2, false,
-                            Backgroud, tempRightSec, slabAdjustmentType,
+                            startDir, tempRightSec, slabAdjustmentType,
                             numberOfMainFillerInRight,
                             numberOfMainFillerInLeft
                             );
@@ -587,7 +587,7 @@ namespace ObnoLia
                     planeFromUserPoint_1.Origin = point;
                 }
                 if ((bLastSlab || (slabAdjustmentType.slabAdjustmentType != 0 && !useAdditionalSlab)) && (
-                    (((!Backgroud && iLoopForBoard >= limitCount) || (Backgroud && iLoopForBoard >= limitCountBG && generatedSlabDefinition.slabColumnNumberList.Count == 0)) ||
+                    (((!startDir && iLoopForBoard >= limitCount) || (startDir && iLoopForBoard >= limitCountBG && generatedSlabDefinition.slabColumnNumberList.Count == 0)) ||
                     (bLastSlab))
                 ))
                     return;
@@ -595,9 +595,9 @@ namespace ObnoLia
                 if (BolHasSomethingInMain)
                     Loop = false;
                 else
-                    Loop = ((Backgroud && ((nLM >= 0 || nRM >= 0 || (settings.useMiddleLeftSlabInput == 1 && (nLS >= 0 || nLinS >= 0)) ||
+                    Loop = ((startDir && ((nLM >= 0 || nRM >= 0 || (settings.useMiddleLeftSlabInput == 1 && (nLS >= 0 || nLinS >= 0)) ||
                     (settings.useMiddleRightSlabInput == 1 && (nRinS >= 0 || nRS >= 0))))) ||
-                    (!Backgroud && ((nLM < LeftMainObjList.Count || nRM < RightMainObjList.Count ||
+                    (!startDir && ((nLM < LeftMainObjList.Count || nRM < RightMainObjList.Count ||
                     (settings.useMiddleLeftSlabInput == 1 && (nLS < LeftSecObjList.Count || nLinS < LeftSecInObjList.Count)) ||
                     (settings.useMiddleRightSlabInput == 1 && (nRinS < RightSecInObjList.Count || nRS < RightSecObjList.Count))
                     ))));
